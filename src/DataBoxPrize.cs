@@ -1,7 +1,6 @@
 using UnityEngine;
 using Swrve;
 using Swrve.ResourceManager;
-using Swrve.Helpers;
 using System;
 using System.Collections.Generic;
 

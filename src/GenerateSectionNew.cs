@@ -4,10 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using com.ootii.Helpers;
-using MM;
 
 namespace LORVINEX
 {

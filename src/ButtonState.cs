@@ -1,0 +1,9 @@
+namespace LORVINEX
+{
+	public enum ButtonState
+	{
+		Pressed,
+		Repeat,
+		Released
+	}
+}

@@ -1,0 +1,9 @@
+namespace LORVINEX
+{
+	/// <summary>
+	/// "prerun": prepares a run before "run".
+	/// </summary>
+	public class GSPreRun : GameState
+	{
+	}
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+
+namespace LORVINEX
+{
+	/// <summary>
+	/// Base of one game state (GSLoading, GSWorldMap, GSPreRun, GSRun, GSPreRobot, GSRobot).
+	/// GameStateMgr calls Enter, Update every frame, and Exit.
+	/// </summary>
+	public class GameState
+	{
+		/// <summary>
+		/// The root object of the state's world, if it has one.
+		/// </summary>
+		public GameObject goBase{get;set;}
+
+		protected float timeElapsed;
+
+		public GameState(){}
+
+		public UIMgr GetUIMgr()
+		{
+			return GameMgr.Instance.GetUIMgr();
+		}
+
+		public GameStateMgr GetGameStateMgr()
+		{
+			return GameMgr.Instance.GetGameStateMgr();
+		}
+
+		public virtual void Enter()
+		{
+			timeElapsed = 0;
+		}
+
+		public virtual void Update()
+		{
+			timeElapsed += Time.deltaTime;
+		}
+
+		public virtual void Exit(){}
+
+		/// <summary>
+		/// The player's object in this state (GameMgr.GetPlayerGO), or null.
+		/// </summary>
+		public virtual GameObject GetPlayerGO()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// True while the player is playing; GameStateMgr counts the playing time over such frames.
+		/// </summary>
+		public virtual bool IsPlaying()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Seconds since the state was entered (scaled time).
+		/// </summary>
+		public float GetTimeElapsed()
+		{
+			return timeElapsed;
+		}
+
+		/// <summary>
+		/// Playing time, this session, since the player last levelled up (or since the start).
+		/// </summary>
+		public float GetTimeSinceLevelUp()
+		{
+			return GetGameStateMgr().GetTimeSinceLevelUp();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace LORVINEX
+{
+	public enum Mode
+	{
+		Run
+	}
+}

@@ -1,0 +1,4 @@
+namespace LORVINEX
+{
+	public delegate void NotifyCallback(Notify n);
+}

@@ -1,0 +1,8 @@
+namespace LORVINEX
+{
+	public enum PlatformBarMode
+	{
+		Null,
+		LoggedIn
+	}
+}

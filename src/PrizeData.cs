@@ -1,0 +1,9 @@
+using System;
+
+namespace LORVINEX
+{
+	[Serializable]
+	public class PrizeData
+	{
+	}
+}

@@ -1,0 +1,13 @@
+namespace LORVINEX
+{
+	public enum ResourcesType
+	{
+		RunData,
+		RunSection,
+		RunTheme,
+		RunChar,
+		RobotData,
+		RobotTheme,
+		RobotChar
+	}
+}

@@ -1,0 +1,11 @@
+namespace LORVINEX
+{
+	public enum RobotAttackColor
+	{
+		Red,
+		Green,
+		Blue,
+		Yellow,
+		Pink
+	}
+}

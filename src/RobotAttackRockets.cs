@@ -1,0 +1,6 @@
+namespace LORVINEX
+{
+	public class RobotAttackRockets : RobotAttackBehaviour
+	{
+	}
+}

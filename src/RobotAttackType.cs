@@ -1,0 +1,14 @@
+namespace LORVINEX
+{
+	public enum RobotAttackType
+	{
+		Punch,
+		Rocket,
+		Sword,
+		Heal,
+		Shield,
+		Counter,
+		Bazooka,
+		Grenade
+	}
+}

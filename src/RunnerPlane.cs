@@ -1,0 +1,11 @@
+namespace LORVINEX
+{
+	/// <summary>
+	/// Data is the ground plane.
+	/// </summary>
+	public enum RunnerPlane
+	{
+		Data,
+		Sky
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine: Animator (parameters kept; a played state lasts a fixed 0.5 s).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct AnimatorStateInfo
+	{
+		internal string state;
+		public float normalizedTime { get; internal set; }
+		public float length => Animator.StateLength;
+		public bool IsName(string name) => state == name;
+	}
+
+	public class Animator : Behaviour
+	{
+		internal const float StateLength = 0.5f;
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		string state = "";
+		float stateTime;
+
+		public float speed { get; set; } = 1f;
+
+		internal override void ResetForCopy(GameObject owner)
+		{
+			base.ResetForCopy(owner);
+			parameters = new Dictionary<string, object>(parameters);
+		}
+
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
+		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(name); }
+
+		/// <summary>Starts the named state from its beginning; its normalizedTime grows 0 → 1 over 0.5 s (times speed).</summary>
+		public void Play(string stateName) { state = stateName; stateTime = 0; }
+		public void Play(string stateName, int layer) { Play(stateName); }
+		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; stateTime = normalizedTime * StateLength; }
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+			new AnimatorStateInfo { state = state, normalizedTime = stateTime / StateLength };
+
+		internal void Advance(float dt) { if (isEnabledFlag && gameObject.activeInHierarchy) stateTime += dt * speed; }
+	}
+}

@@ -1,5 +1,6 @@
-// The host's typed commands, one a line; each answers in a few lines starting with the command's name,
-// then one more frame runs. The program and the tests drive the game through Run.
+// The host's typed commands, one a line; each answers in a few lines starting with the command's name.
+// "frames N" runs N frames; every other command runs one frame after its work, so its effect takes
+// place. The program and the tests drive the game through Run.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -29,7 +30,7 @@ namespace LorvinexHost
 			string answer;
 			switch (cmd)
 			{
-				case "frames": answer = Frames(words); break;
+				case "frames": return Frames(words);
 				case "tap": answer = Tap(); break;
 				case "key": answer = Key(words); break;
 				case "click": answer = Click(line.Trim().Substring(5).Trim().Trim('"')); break;
@@ -147,7 +148,7 @@ namespace LorvinexHost
 			}
 			if (arg != null)
 			{
-				go.SendMessage(method, ParseArg(arg));
+				go.SendMessage(method, ArgFor(go, method, arg));
 			}
 			else
 			{
@@ -166,6 +167,32 @@ namespace LorvinexHost
 				}
 			}
 			return false;
+		}
+
+		/// <summary>The argument as the type of the receiving method's one parameter (e.g. a phone number as a string).</summary>
+		static object ArgFor(GameObject go, string method, string s)
+		{
+			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+			{
+				for (Type t = b.GetType(); t != null; t = t.BaseType)
+				{
+					MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
+					if (m != null)
+					{
+						Type p = m.GetParameters()[0].ParameterType;
+						try
+						{
+							return p.IsEnum ? Enum.Parse(p, s, true) : p == typeof(object) ? ParseArg(s) : Convert.ChangeType(s, p, CultureInfo.InvariantCulture);
+						}
+						catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
+						{
+							return ParseArg(s); // the engine then reports the mismatch
+						}
+					}
+				}
+			}
+			return ParseArg(s);
 		}
 
 		static object ParseArg(string s)
@@ -319,15 +346,28 @@ namespace LorvinexHost
 			return string.Join("/", names);
 		}
 
-		/// <summary>Words split on spaces; a "double-quoted part" is one word (paths such as "UI Root/...").</summary>
+		/// <summary>
+		/// Words split on spaces; a "double-quoted part" is one word (paths such as "UI Root/..."); a backslash
+		/// takes the next character as it is (\" for a quote in a JSON argument).
+		/// </summary>
 		static List<string> Split(string line)
 		{
 			List<string> words = new List<string>();
 			StringBuilder cur = new StringBuilder();
-			bool quoted = false, any = false;
+			bool quoted = false, any = false, escaped = false;
 			foreach (char c in line ?? string.Empty)
 			{
-				if (c == '"')
+				if (escaped)
+				{
+					cur.Append(c);
+					any = true;
+					escaped = false;
+				}
+				else if (c == '\\')
+				{
+					escaped = true;
+				}
+				else if (c == '"')
 				{
 					quoted = !quoted;
 					any = true;

@@ -1,6 +1,6 @@
-// The start: builds the boot scene, then reads typed commands from stdin, one a line, and answers each on
-// stdout (the engine's log goes to stderr). Time advances only by commands: every command runs one frame
-// of 1/30 s after its work, "frames N" runs N. End of input, "quit" or Application.Quit() ends it.
+// The start: builds the boot scene, runs its first frame, then reads typed commands from stdin, one a
+// line, and answers each on stdout (the engine's log goes to stderr). Time advances only by commands, in
+// frames of 1/30 s (see Commands). End of input, "quit" or Application.Quit() ends it.
 using System;
 using UnityEngine;
 

@@ -48,6 +48,7 @@ namespace LorvinexHost
 			heroSpriteCamera.enabled = false;
 
 			GameObject uiRoot = BuildUI();
+			MiscScreens(gameMgr);
 			BuildWorldData();
 
 			BuildRobotWorld(gameMgr);
@@ -241,8 +242,13 @@ namespace LorvinexHost
 			Label(gate, "PhoneNumber");
 			Label(gate, "ConnectError");
 
-			Add<UIConsoleWindow>(Obj("UIConsoleWindow", root, false));
-			Add<UIGemReward>(Obj("UIGemReward", root, false));
+			// The platform's console and gem pop-up: shown by AltitudePlatformMgr, closed by their button.
+			UIConsoleWindow console = Add<UIConsoleWindow>(Obj("UIConsoleWindow", root, false));
+			console.label = Label(console.gameObject, "Lines");
+			Handler(console.gameObject, console, "OnCancel");
+			UIGemReward gems = Add<UIGemReward>(Obj("UIGemReward", root, false));
+			gems.label = Label(gems.gameObject, "Gems");
+			Handler(gems.gameObject, gems, "OnCancel");
 
 			root.SetActive(true);
 			return root;

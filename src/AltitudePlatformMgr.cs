@@ -845,6 +845,15 @@ namespace LORVINEX
 			StartCoroutine( "RetrieveAssetsCoroutine" );
 		}
 
+		IEnumerator RetrieveAssetsCoroutine(){
+			// the prizes' icons, by file name; DownloadIcon skips the ones already downloaded
+			DataPrize.Load();
+			var prizes = (List<InfoPrize>)typeof(DataPrize).GetField("prizes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			foreach(InfoPrize prize in prizes.ToArray()){
+				yield return StartCoroutine( DownloadIcon( Path.GetFileName(prize.icon) ) );
+			}
+		}
+
 		IEnumerator DownloadIcon(string path){
 
 			string destFile = Path.Combine(Application.persistentDataPath, path);

@@ -1,13 +1,13 @@
 namespace LORVINEX
 {
 	/// <summary>
-	/// Facebook sign-in. There is no Facebook SDK; the platform sign-in answers for it.
+	/// Facebook sign-in. There is no Facebook SDK here, so the player is never signed in.
 	/// </summary>
 	public static class FBHelper
 	{
 		public static bool IsLoggedIn()
 		{
-			return GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated();
+			return false;
 		}
 	}
 }

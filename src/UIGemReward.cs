@@ -3,15 +3,19 @@ using UnityEngine;
 namespace LORVINEX
 {
 	/// <summary>
-	/// Pop-up for gems the platform awards: adds them to TotalGems and shows itself.
+	/// Pop-up for gems the platform awards: adds them to TotalGems and shows how many.
 	/// </summary>
-	public class UIGemReward : MonoBehaviour
+	public class UIGemReward : UIBase
 	{
+		public UILabel label;
+
 		public void awardGems(int gems)
 		{
 			UserDataMgr udm = GameMgr.GetUDM();
 			udm.SetInt("TotalGems", udm.GetInt("TotalGems", 0) + gems);
-			gameObject.SetActive(true);
+			if(label != null)
+				label.text = "+" + gems + " gems";
+			Show(null);
 		}
 	}
 }

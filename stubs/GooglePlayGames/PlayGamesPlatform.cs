@@ -42,6 +42,7 @@ namespace GooglePlayGames
 
 		public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
 		{
+			Debug.Log("PlayGamesPlatform: IncrementAchievement " + achievementID + " failed (not signed in)");
 			if (callback != null)
 				callback(false);
 		}

@@ -12,12 +12,14 @@ namespace UnityEngine
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
+			Debug.Log("Social: ReportScore " + score + " to " + board + " failed (not signed in)");
 			if (callback != null)
 				callback(false);
 		}
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
+			Debug.Log("Social: ReportProgress " + achievementID + " failed (not signed in)");
 			if (callback != null)
 				callback(false);
 		}

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		internal string state;
 		public float normalizedTime { get; internal set; }
-		public float length => Animator.StateLength;
 		public bool IsName(string name) => state == name;
 	}
 
@@ -28,17 +27,9 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 
 		/// <summary>Starts the named state from its beginning; its normalizedTime grows 0 → 1 over 0.5 s (times speed).</summary>
 		public void Play(string stateName) { state = stateName; stateTime = 0; }
-		public void Play(string stateName, int layer) { Play(stateName); }
-		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; stateTime = normalizedTime * StateLength; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
 			new AnimatorStateInfo { state = state, normalizedTime = stateTime / StateLength };

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Renderer renderer => hostGO.GetComponent<Renderer>();
 
 		public T GetComponent<T>() => hostGO.GetComponent<T>();
-		public Component GetComponent(Type type) => hostGO.GetComponent(type);
 		public T[] GetComponents<T>() => hostGO.GetComponents<T>();
 		public T GetComponentInChildren<T>() => hostGO.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => hostGO.GetComponentsInChildren<T>(false);
@@ -52,7 +51,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled => isEnabledFlag && hostGO != null && hostGO.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -87,7 +85,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
 		/// <summary>Calls the method of this name (any access) after time seconds of scaled time.</summary>
 		public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Time.time + time)); }

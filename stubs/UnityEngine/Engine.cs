@@ -29,6 +29,11 @@ namespace UnityEngine
 		/// <summary>Application.LoadLevelAdditiveAsync(name) runs build on the next frame, then the operation is done.</summary>
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
+		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+		/// <summary>Resources.Load&lt;GameObject&gt;(path) answers this prefab (an inactive object; Instantiate copies it).</summary>
+		public static void RegisterPrefab(string path, GameObject prefab) { prefabs[path] = prefab; }
+
 		internal static AsyncOperation LoadScene(string name)
 		{
 			var op = new AsyncOperation();
@@ -114,7 +119,7 @@ namespace UnityEngine
 				foreach (var c in g.components) c.wasDestroyed = true;
 			}
 			objects.Clear(); behaviours.Clear(); colliders.Clear(); bodies.Clear(); cameras.Clear(); animators.Clear();
-			coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear(); loads.Clear(); Exceptions.Clear();
+			coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear(); prefabs.Clear(); loads.Clear(); Exceptions.Clear();
 			fixedAccumulator = 0;
 			Time.Reset();
 			Input.Reset();

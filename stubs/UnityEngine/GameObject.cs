@@ -12,7 +12,6 @@ namespace UnityEngine
 		readonly Transform tf;
 		string tagName = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool unused)
 		{
@@ -48,8 +47,6 @@ namespace UnityEngine
 				if (!c.wasDestroyed && c is T t) return t;
 			return default;
 		}
-
-		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.wasDestroyed && type.IsInstanceOfType(c));
 
 		public T[] GetComponents<T>() => components.Where(c => !c.wasDestroyed).OfType<T>().ToArray();
 

@@ -29,8 +29,6 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -44,7 +42,6 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 back => new Vector3(0, 0, -1);
@@ -56,13 +53,9 @@ namespace UnityEngine
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
@@ -103,8 +96,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white => new Color(1, 1, 1, 1);
-		public static Color black => new Color(0, 0, 0, 1);
-		public static Color clear => new Color(0, 0, 0, 0);
 		public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
 		public static bool operator !=(Color x, Color y) => !(x == y);
 		public override bool Equals(object o) => o is Color c && this == c;
@@ -126,25 +117,16 @@ namespace UnityEngine
 		public const float Infinity = float.PositiveInfinity;
 		public const float PI = (float)Math.PI;
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-		public static float Abs(float f) => Math.Abs(f);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
-		public static float Sqrt(float f) => (float)Math.Sqrt(f);
-		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
-		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 	}
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
-		/// <summary>Reseeds the generator (tests).</summary>
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static float value => (float)rng.NextDouble();
+		static readonly System.Random rng = new System.Random();
 		/// <summary>Float in [min, max].</summary>
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		/// <summary>Int in [min, max) (min when max &lt;= min).</summary>

@@ -17,8 +17,6 @@ namespace UnityEngine
 		internal virtual string GetObjName() => objName;
 		internal virtual void SetObjName(string value) { objName = value; }
 
-		public int GetInstanceID() => id;
-
 		static bool IsNull(Object o) => (object)o == null || o.wasDestroyed;
 		public static implicit operator bool(Object exists) => !IsNull(exists);
 		public static bool operator ==(Object x, Object y)
@@ -63,8 +61,6 @@ namespace UnityEngine
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return copy;
 		}
-
-		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
 		internal Object ShallowCopy()
 		{

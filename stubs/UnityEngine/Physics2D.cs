@@ -14,9 +14,6 @@ namespace UnityEngine
 			names[8] = "Ground"; names[9] = "Player"; names[10] = "Enemy"; names[11] = "Hazard"; names[12] = "Projectile";
 			names[13] = "PowerUp"; names[14] = "Coin";
 		}
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
 		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 		public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
@@ -29,7 +26,6 @@ namespace UnityEngine
 		public Vector2 velocity { get => v; set { v = value; sleeping = false; } }
 		public bool isKinematic { get; set; }
 		public float gravityScale { get; set; } = 1f;
-		public float mass { get; set; } = 1f;
 		public void Sleep() { sleeping = true; v = Vector2.zero; }
 		public void WakeUp() { sleeping = false; }
 		public bool IsSleeping() => sleeping;
@@ -39,9 +35,9 @@ namespace UnityEngine
 	{
 		public bool isTrigger { get; set; }
 		public PhysicsMaterial2D sharedMaterial { get; set; }
-		public Vector2 offset { get; set; }
+		internal Vector2 offset;
 		/// <summary>The body on this object or the nearest parent.</summary>
-		public Rigidbody2D attachedRigidbody
+		internal Rigidbody2D attachedRigidbody
 		{
 			get
 			{
@@ -91,17 +87,12 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public GameObject gameObject => collider?.gameObject;
-		public Rigidbody2D rigidbody => collider?.attachedRigidbody;
 	}
 
 	public struct RaycastHit2D
 	{
 		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
-		public float distance { get; internal set; }
 		public Collider2D collider { get; internal set; }
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public class Physics2D
@@ -123,7 +114,6 @@ namespace UnityEngine
 			if (layer1 < 0 || layer2 < 0) return;
 			ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
 		}
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
 		static bool Overlaps(Bounds a, Bounds b) =>
 			a.min.x <= b.max.x + Eps && b.min.x <= a.max.x + Eps && a.min.y <= b.max.y + Eps && b.min.y <= a.max.y + Eps;
@@ -235,7 +225,6 @@ namespace UnityEngine
 				if (!c.Live || !InMask(c, layerMask)) continue;
 				var b = c.bounds;
 				float tmin = 0, tmax = distance;
-				Vector2 normal = Vector2.zero;
 				bool hit = true;
 				for (int axis = 0; axis < 2 && hit; axis++)
 				{
@@ -244,14 +233,14 @@ namespace UnityEngine
 					if (Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) hit = false; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					if (t1 > t2) (t1, t2) = (t2, t1);
-					if (t1 > tmin) { tmin = t1; normal = axis == 0 ? new Vector2(-Math.Sign(d), 0) : new Vector2(0, -Math.Sign(d)); }
+					if (t1 > tmin) tmin = t1;
 					tmax = Math.Min(tmax, t2);
 					if (tmin > tmax) hit = false;
 				}
 				if (hit && tmin < bestT)
 				{
 					bestT = tmin;
-					best = new RaycastHit2D { collider = c, distance = tmin, point = origin + dir * tmin, normal = normal };
+					best = new RaycastHit2D { collider = c, point = origin + dir * tmin };
 				}
 			}
 			return best;

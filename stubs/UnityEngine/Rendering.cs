@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		public float orthographicSize { get; set; } = 5f;
 		public bool orthographic { get; set; } = true;
-		public float aspect => (float)Screen.width / Screen.height;
+		float aspect => (float)Screen.width / Screen.height;
 
 		/// <summary>The enabled camera tagged MainCamera on an active object, else the first such camera.</summary>
 		public static Camera main
@@ -33,23 +33,12 @@ namespace UnityEngine
 			return new Vector3((position.x - p.x) / (2f * orthographicSize * aspect) + 0.5f,
 				(position.y - p.y) / (2f * orthographicSize) + 0.5f, position.z - p.z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) =>
-			ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			var v = WorldToViewportPoint(position);
-			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-		}
 	}
 
 	public class Renderer : Component
 	{
 		Material mat;
-		public bool enabled { get; set; } = true;
 		public Material material { get => mat ??= new Material(); set => mat = value; }
-		public Material sharedMaterial { get => material; set => mat = value; }
 		/// <summary>A unit box scaled by the transform.</summary>
 		public Bounds bounds
 		{

@@ -10,11 +10,12 @@ namespace UnityEngine
 {
 	public class Resources
 	{
-		/// <summary>For a ScriptableObject type: a new T filled from Resources/&lt;path&gt;.json beside the program; else null.</summary>
+		/// <summary>For a ScriptableObject type: a new T filled from Resources/&lt;path&gt;.json beside the program; a GameObject: the prefab registered under path; else null.</summary>
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
 		public static Object Load(string path, Type type)
 		{
+			if (type == typeof(GameObject)) return Engine.prefabs.TryGetValue(path, out var prefab) ? prefab : null;
 			if (!typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract) return null;
 			string file = null;
 			foreach (var dir in new[] { Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location ?? ""), AppContext.BaseDirectory })
@@ -28,6 +29,7 @@ namespace UnityEngine
 			obj.name = Path.GetFileName(path);
 			using (var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
 				Fill(obj, type, doc.RootElement);
+			type.GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(obj, null); // as Unity does when an asset loads
 			return obj;
 		}
 
@@ -56,6 +58,7 @@ namespace UnityEngine
 				double d = v.ValueKind == JsonValueKind.String ? double.Parse(v.GetString(), System.Globalization.CultureInfo.InvariantCulture) : v.GetDouble();
 				return System.Convert.ChangeType(d, t);
 			}
+			if (t == typeof(AudioClip) && v.ValueKind == JsonValueKind.String) return new AudioClip { name = v.GetString() }; // a blank sound placeholder
 			if (typeof(Object).IsAssignableFrom(t)) return null;
 			if (t.IsArray)
 			{
@@ -112,17 +115,11 @@ namespace UnityEngine
 		static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
 
 		public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static float GetFloat(string key, float defaultValue) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
-		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
 		public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value ?? ""; Save(); }
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); storePath = FilePath; Save(); }
 		public static void Save() { var d = Data; File.WriteAllText(storePath, JsonSerializer.Serialize(d)); }
 	}
 }

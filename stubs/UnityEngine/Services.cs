@@ -17,7 +17,7 @@ namespace UnityEngine
 		/// <summary>Scaled time since the start.</summary>
 		public static float time => now;
 		public static float realtimeSinceStartup => realNow;
-		public static float fixedDeltaTime => 0.02f;
+		internal const float fixedDeltaTime = 0.02f;
 		public static int frameCount => frames;
 		public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
 
@@ -137,7 +137,6 @@ namespace UnityEngine
 	{
 		static int level;
 		public static void SetQualityLevel(int index) { level = index; }
-		public static int GetQualityLevel() => level;
 	}
 
 	public sealed class SystemInfo

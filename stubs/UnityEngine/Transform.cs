@@ -31,7 +31,7 @@ namespace UnityEngine
 			set => localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
 
-		public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
+		internal Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
 
 		static Vector3 Div(Vector3 a, Vector3 b) =>
 			new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
@@ -39,9 +39,7 @@ namespace UnityEngine
 		/// <summary>Setting the parent keeps the world position, rotation and scale.</summary>
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == parentT || wasDestroyed) return;
 			for (var p = newParent; p != null; p = p.parentT)
@@ -61,9 +59,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(Vector3 eulerAngles) { localRot = localRot * Quaternion.Euler(eulerAngles); }
-
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 
 		/// <summary>A child by name, or a descendant by path "a/b/c" (inactive ones included).</summary>
 		public Transform Find(string name)

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
 	/// <summary>An HTTP request didStart at construction; yield it in a coroutine to wait until isDone.</summary>
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
@@ -20,7 +20,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Task.Run(() => Fetch(url, form));
 		}
 
@@ -45,12 +44,9 @@ namespace UnityEngine
 			catch (Exception e) { err = e.InnerException?.Message ?? e.Message; }
 		}
 
-		public string url { get; }
 		public bool isDone => task.IsCompleted;
-		public float progress => isDone ? 1f : 0f;
 		/// <summary>Null on success, else "code reason" or the failure's message.</summary>
 		public string error { get { task.Wait(); return err; } }
-		public byte[] bytes { get { task.Wait(); return body; } }
 		public string text { get { task.Wait(); return Encoding.UTF8.GetString(body); } }
 		/// <summary>Upper-case header names, plus STATUS ("HTTP/1.1 200 OK").</summary>
 		public Dictionary<string, string> responseHeaders { get { task.Wait(); return headers; } }
@@ -67,14 +63,12 @@ namespace UnityEngine
 				return new Texture2D(w, h) { png = png ? body : null };
 			}
 		}
-		public void Dispose() { }
 	}
 
 	public sealed class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int value) { AddField(fieldName, value.ToString()); }
 		/// <summary>The fields, URL-encoded.</summary>
 		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
 	}

@@ -10,9 +10,11 @@ namespace HTTP
 {
 	/// <summary>
 	/// Send() starts the request on a background task; the caller polls isDone (a coroutine's
-	/// `while (!request.isDone) yield return null;`). The result is taken over, and logged, by the
-	/// isDone check that sees the task finished, so response is set on the caller's (main) thread.
-	/// A request that fails to connect ends done with response null.
+	/// `while (!request.isDone) yield return null;`). Each isDone check waits up to AnswerWait for the
+	/// answer, so frames stepped faster than real time (host, tests) see a local server answer by the
+	/// next frame. The result is taken over, and logged, by the isDone check that sees the task
+	/// finished, so response is set on the caller's (main) thread. A request that fails to connect
+	/// ends done with response null.
 	/// </summary>
 	public class Request
 	{
@@ -20,6 +22,7 @@ namespace HTTP
 		public static bool VerboseLogging;
 
 		static readonly HttpClient client = new HttpClient();
+		static readonly TimeSpan AnswerWait = TimeSpan.FromSeconds(5);
 
 		public Response response;
 
@@ -44,7 +47,7 @@ namespace HTTP
 		{
 			get
 			{
-				if (!done && task != null && task.IsCompleted)
+				if (!done && task != null && ((IAsyncResult)task).AsyncWaitHandle.WaitOne(AnswerWait))
 				{
 					done = true;
 					if (task.IsCompletedSuccessfully)

@@ -1,0 +1,230 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LORVINEX;
+using LorvinexHost;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The boot scene (or a bare engine) with its own data folder and, when given, its own Swrve resources file.</summary>
+	public abstract class MiscTestBase : FrameworkTestBase, IDisposable
+	{
+		readonly string oldSwrve = Environment.GetEnvironmentVariable("SWRVE_RESOURCES");
+
+		public new void Dispose()
+		{
+			Environment.SetEnvironmentVariable("SWRVE_RESOURCES", oldSwrve);
+			Time.timeScale = 1f;
+			base.Dispose();
+		}
+
+		/// <summary>Serves json (or, when null, nothing) as the Swrve resources from the next boot on.</summary>
+		protected void SwrveFile(string json)
+		{
+			string path = Path.Combine(dataDir, "swrve.json");
+			Directory.CreateDirectory(dataDir);
+			if (json != null)
+				File.WriteAllText(path, json);
+			Environment.SetEnvironmentVariable("SWRVE_RESOURCES", path);
+		}
+
+		protected static void Boot()
+		{
+			Scene.Build();
+			for (int i = 0; i < 300 && Focus() != "UIWorldMap"; i++)
+				Commands.Run("frames 1");
+			Assert.Equal("UIWorldMap", Focus());
+		}
+
+		protected static string Focus()
+		{
+			UIBase ui = GameMgr.Instance != null ? GameMgr.Instance.GetUIMgr().GetFocusUI() : null;
+			return ui != null ? ui.name : null;
+		}
+
+		protected static string Log(Action a)
+		{
+			TextWriter old = Console.Error;
+			StringWriter sw = new StringWriter();
+			Console.SetError(sw);
+			try { a(); } finally { Console.SetError(old); }
+			return sw.ToString();
+		}
+
+		protected static object Private(object target, string method, params object[] args)
+		{
+			return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+		}
+	}
+
+	public class ConfigTests : MiscTestBase
+	{
+		static DataRunBoosts.Info RunBoost(DataRunBoosts.LogicType logic)
+		{
+			return new DataRunBoosts.Info { logic = logic, costGems = 1, costCoins = 2 };
+		}
+
+		static DataRobotBoosts.Info RobotBoost(string effect)
+		{
+			DataRobotBoosts.Info info = new DataRobotBoosts.Info();
+			Scene.Set(info, "effectName", effect);
+			Scene.Set(info, "costGems", 1);
+			Scene.Set(info, "costCoins", 2);
+			return info;
+		}
+
+		[Fact]
+		public void TheSampleRemoteConfigReachesTheGame()
+		{
+			Boot();
+			Assert.Equal(10, RunBoost(DataRunBoosts.LogicType.Revive).GetCostGems());
+			Assert.Equal(500, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
+			Assert.Equal(400, RobotBoost("RobotHealth").GetCostCoins());
+			Assert.True(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
+
+			GameObject sky = new GameObject("Runner_Sky");
+			sky.SetActive(false);
+			Assert.Equal(10f, (float)Private(sky.AddComponent<RunnerSky>(), "GetSwrveVehicleTimeLimit", "Runner_Sky", 3f));
+			GameObject ground = new GameObject("Runner_Ground");
+			ground.SetActive(false);
+			RunnerGround rg = ground.AddComponent<RunnerGround>();
+			Private(rg, "loadRunnerSwrveVariables");
+			Assert.Equal(new[] { 0f, 1000f }, rg.speedTarget.Select(d => d.distance));
+			Assert.Equal(new[] { 10f, 12f }, rg.speedTarget.Select(d => d.speed));
+
+			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
+			rewards.UpdateSwrveDataLevelRewards();
+			Assert.Equal("Starter Gems", rewards.infoSet[0].GetLocName());
+			Assert.Equal(DataLevelRewards.RewardType.RobotHP, rewards.infoSet[2].GetRewardType());
+			Assert.Equal("50", rewards.infoSet[2].GetRewardValue());
+
+			DataBoxPrize.PrizeResult prize = DataBoxPrize.GetRandomPrize();
+			Assert.Contains(prize.type + " " + prize.amount, new[] { "Coins 100", "Coins 500", "Gems 5", "Gems 20", "None 0" });
+		}
+
+		[Fact]
+		public void PricesTakeGemsThenCoinsAndFallBackWhenAbsentOrBad()
+		{
+			SwrveFile("{\"BoostPrices\": {\"Revive\": \"x, 7\", \"HeadStart\": \"4\", \"Shield\": \"6\\n70\"}}");
+			Boot();
+			Assert.Equal(1, RunBoost(DataRunBoosts.LogicType.Revive).GetCostGems());
+			Assert.Equal(7, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
+			Assert.Equal(4, RunBoost(DataRunBoosts.LogicType.HeadStart).GetCostGems());
+			Assert.Equal(2, RunBoost(DataRunBoosts.LogicType.HeadStart).GetCostCoins());
+			Assert.Equal(1, RunBoost(DataRunBoosts.LogicType.PowerUpTime).GetCostGems());
+			Assert.Equal(6, RobotBoost("Shield").GetCostGems());
+			Assert.Equal(70, RobotBoost("Shield").GetCostCoins());
+			Assert.Equal(2, RobotBoost("Laser").GetCostCoins());
+		}
+
+		[Fact]
+		public void WithoutResourcesEverythingKeepsItsDefault()
+		{
+			SwrveFile(null);
+			Boot();
+			Assert.Equal(2, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
+			Assert.Equal(2, RobotBoost("RobotHealth").GetCostCoins());
+			Assert.True(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
+			GameObject sky = new GameObject("Runner_Sky");
+			sky.SetActive(false);
+			Assert.Equal(3f, (float)Private(sky.AddComponent<RunnerSky>(), "GetSwrveVehicleTimeLimit", "Runner_Sky", 3f));
+			DataBoxPrize.PrizeResult prize = DataBoxPrize.GetRandomPrize();
+			Assert.Equal(PrizeType.Coins, prize.type);
+			Assert.Equal(100, prize.amount);
+		}
+
+		[Fact]
+		public void MysteryBoxDrawsTypesAndAmountsByWeight()
+		{
+			const string extras = "\"uid\": \"u\", \"name\": \"n\", \"item_class\": \"\", \"description\": \"\", \"category\": \"\"";
+			SwrveFile("{\"MysteryBoxPercentages\": {" + extras + ", \"PercentageID0\": \"75, 1\", \"PercentageID1\": \"25, 2\"}," +
+				"\"CoinsPercentages\": {" + extras + ", \"ChanceValue0\": \"1, 10\", \"ChanceValue1\": \"3, 30\"}," +
+				"\"GemsPercentages\": {" + extras + ", \"ChanceValue0\": \"1, 2\"}}");
+			Boot();
+			int coins = 0, thirty = 0;
+			for (int i = 0; i < 4000; i++)
+			{
+				DataBoxPrize.PrizeResult p = DataBoxPrize.GetRandomPrize();
+				Assert.Contains(p.type + " " + p.amount, new[] { "Coins 10", "Coins 30", "Gems 2" });
+				coins += p.type == PrizeType.Coins ? 1 : 0;
+				thirty += p.amount == 30 ? 1 : 0;
+			}
+			Assert.InRange(coins, 2800, 3200);
+			Assert.InRange(thirty, 2050, 2450);
+		}
+
+		[Fact]
+		public void LevelRewardsLoadSortedAndLinkedAndTakeTwoDigitKeys()
+		{
+			SwrveFile("{\"DataLevelRewards.3\": {\"1\": \"A,a,1,5\", \"02\": \"Big Bag\\nlots,1,900\", \"03\": \"Bad,b,x,1\"}," +
+				"\"SingleKaijuFight\": {\"IsEnabled\": \"0\"}}");
+			Boot();
+			Assert.False(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
+
+			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
+			Assert.Equal(new[] { 2, 4, 6 }, rewards.infoSet.Select(i => i.GetLevelReq()));
+			Assert.Null(rewards.infoSet[0].prevReward);
+			Assert.Same(rewards.infoSet[1], rewards.infoSet[0].nextReward);
+			Assert.Same(rewards.infoSet[1], rewards.infoSet[2].prevReward);
+
+			Assert.ThrowsAny<Exception>(() => rewards.UpdateSwrveDataLevelRewards());
+			Assert.Equal("Gem Pouch", rewards.infoSet[0].GetLocName());
+			Assert.Equal("Big Bag", rewards.infoSet[1].GetLocName());
+			Assert.Equal("lots", rewards.infoSet[1].GetLocDesc());
+			Assert.Equal("900", rewards.infoSet[1].GetRewardValue());
+			Assert.Equal("Tough Hide", rewards.infoSet[2].GetLocName());
+		}
+
+		[Fact]
+		public void AnalyticsEventsReachTheSwrveEventFile()
+		{
+			string log = Log(() =>
+			{
+				Boot();
+				Commands.Run("frames 30");
+			});
+			Assert.Equal("YOUR_SWRVE_API_KEY", SwrveComponent.Instance.ApiKey);
+			Assert.Equal(SystemInfo.deviceUniqueIdentifier, SwrveComponent.Instance.Config.UserId);
+			Assert.Equal(1, log.Split('\n').Count(l => l == "GA hit: session start"));
+			Assert.Equal(13, log.Split('\n').Count(l => l.StartsWith("GA hit: ")));
+
+			Analytics.EventDataBegin();
+			Analytics.EventSetName("run.test.finish");
+			Analytics.EventAddData("distance", "120");
+			Analytics.EventDataEnd();
+			Analytics.Purchase("revive", "gems", 10, 1);
+			string[] events = File.ReadAllLines(Path.Combine(dataDir, "swrve_events.log"));
+			Assert.Contains("{\"name\":\"show.uiworldmap\",\"payload\":{}}", events);
+			Assert.Contains("{\"name\":\"run.test.finish\",\"payload\":{\"distance\":\"120\"}}", events);
+			Assert.Contains(events, e => e.StartsWith("{\"name\":\"purchase\"") && e.Contains("\"item\":\"revive\""));
+		}
+
+		[Fact]
+		public void GooglePlayAnswersSignedOutAndSendsNothing()
+		{
+			Boot();
+			bool? answer = null;
+			string log = Log(() =>
+			{
+				GPHelper.Init();
+				GPHelper.LogIn(ok => answer = ok);
+				GPHelper.UpdateScore(WorldCity.Beach, 500);
+				GPHelper.ShowLeaderboardUI();
+			});
+			Assert.False(answer);
+			Assert.False(GPHelper.IsLoggedIn());
+			Assert.True(GameMgr.GetUDM().HasKey("GooglePlayIsLoggedIn"));
+			Assert.False(GameMgr.GetUDM().GetBool("GooglePlayIsLoggedIn", true));
+			Assert.False(FBHelper.IsLoggedIn());
+			Assert.DoesNotContain("ReportScore", log);
+
+			DataGPLeaderboard boards = DataGPLeaderboard.GetInstance();
+			Assert.Equal(8, boards.levels.Length);
+			Assert.Equal("leaderboard_beach", boards.levels.Single(l => l.city == WorldCity.Beach).id);
+		}
+	}
+}

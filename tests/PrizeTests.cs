@@ -1,0 +1,179 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LORVINEX;
+using LorvinexHost;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class PrizeTests : MiscTestBase
+	{
+		[Fact]
+		public void PrizesLoadSaveAndFallBackToTheDefaults()
+		{
+			string file = DataPrize.GetFilePath();
+			DataPrize.Load();
+			Assert.True(File.Exists(file));
+			Assert.Equal("P10 Load", DataPrize.GetByCode("L10").name);
+			Assert.Null(DataPrize.GetByCode("l10"));
+			Assert.Equal("n9", DataPrize.GetByName("a Nexus 9").code);
+
+			DataPrize.AddOrReplace(new InfoPrize("tab", "a Tablet", "tab.png"));
+			DataPrize.AddOrReplace(new InfoPrize("L10", "P10 Credit", ""));
+			DataPrize.Save();
+			DataPrize.Load();
+			Assert.Equal("a Tablet", DataPrize.GetByCode("tab").name);
+			Assert.Equal("P10 Credit", DataPrize.GetByCode("L10").name);
+			Assert.EndsWith("UI_MB_load.png", DataPrize.GetByCode("L10").icon);
+
+			File.WriteAllText(file, "not a prize file");
+			DataPrize.Load();
+			Assert.Null(DataPrize.GetByCode("tab"));
+			Assert.Equal("P10 Load", DataPrize.GetByCode("L10").name);
+		}
+
+		[Fact]
+		public void ThePrizeListShowsThePrizes()
+		{
+			Boot();
+			Commands.Run("click UI Root/UIWorldMap/OnPrizesBtn");
+			Commands.Run("frames 10");
+			string shown = Commands.Run("show");
+			Assert.Contains("show focus UIPrizeList", shown);
+			Assert.Contains("Prizes=\"P10 Load, P20 Load,", shown);
+			Assert.Contains("a Nexus 6, a Nexus 9\"", shown);
+		}
+
+		static void Start(int daysAgo, int count)
+		{
+			DateTime d = DateTime.Now.Date.AddDays(-daysAgo);
+			UserDataMgr udm = GameMgr.GetUDM();
+			udm.SetInt("DailyRewardStartY", d.Year);
+			udm.SetInt("DailyRewardStartM", d.Month);
+			udm.SetInt("DailyRewardStartD", d.Day);
+			udm.SetInt("DailyRewardCount", count);
+		}
+
+		static DateTime StartDate()
+		{
+			UserDataMgr udm = GameMgr.GetUDM();
+			return new DateTime(udm.GetInt("DailyRewardStartY"), udm.GetInt("DailyRewardStartM"), udm.GetInt("DailyRewardStartD"));
+		}
+
+		[Fact]
+		public void DailyRewardDatesKeepOrRestartTheStreak()
+		{
+			Boot();
+			DateTime today = DateTime.Now.Date;
+			Assert.False(new DailyReward().Exists());
+			Assert.Equal(today, StartDate());
+
+			Start(1, 0);
+			DailyReward first = new DailyReward();
+			Assert.True(first.Exists());
+			first.Given();
+			Assert.False(first.Exists());
+			Assert.False(new DailyReward().Exists());
+			Assert.Equal(1, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+
+			Start(3, 2);
+			Assert.True(new DailyReward().Exists());
+			Assert.Equal(2, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+
+			Start(5, 1);
+			Assert.True(new DailyReward().Exists());
+			Assert.Equal(0, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal(today.AddDays(-1), StartDate());
+
+			Start(-1, 0);
+			Assert.False(new DailyReward().Exists());
+			Assert.Equal(today, StartDate());
+		}
+
+		[Fact]
+		public void ClaimingTheDailyRewardGivesTheDaysPrize()
+		{
+			Boot();
+			Start(3, 2);
+			GameMgr.Instance.GetDailyReward().Show();
+			Commands.Run("frames 10");
+			Assert.Contains("show UIDailyReward: Day=\"Day 3\" Prize=\"2 Gems\"", Commands.Run("show"));
+			Commands.Run("click UI Root/UIDailyReward/OnClaim");
+			Commands.Run("frames 10");
+			Assert.Equal(2, GameMgr.GetUDM().GetInt("TotalGems"));
+			Assert.Equal(3, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal("UIWorldMap", Focus());
+		}
+
+		[Fact]
+		public void SettingsTogglesTakeEffectAndPersist()
+		{
+			Boot();
+			Commands.Run("click UI Root/UIWorldMap/OnSettingsBtn");
+			Commands.Run("frames 10");
+			Assert.Contains("Music=\"MUSIC ON\" Sound=\"SOUND ON\"", Commands.Run("show"));
+			Commands.Run("click UI Root/UISettings/OnMusicBtn");
+			Commands.Run("click UI Root/UISettings/OnSoundBtn");
+			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Commands.Run("show"));
+			Assert.Contains("BGMusicMute=1", Commands.Run("prefs BGMusicMute"));
+			Assert.True(GameObject.Find("BGMusicSource").GetComponent<AudioSource>().mute);
+			AudioClip clip = new AudioClip();
+			GameMgr.Instance.GetAudioMgr().PlaySFX(clip, 1f);
+			Assert.DoesNotContain(GameObject.Find("AudioMgrObj").GetComponentsInChildren<AudioSource>(), s => s.lastOneShot == clip);
+
+			Engine.Reset();
+			Boot();
+			Assert.True(GameObject.Find("BGMusicSource").GetComponent<AudioSource>().mute);
+			Assert.Equal(1, PlayerPrefs.GetInt("SFXMute", 0));
+			Commands.Run("click UI Root/UIWorldMap/OnSettingsBtn");
+			Commands.Run("frames 10");
+			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Commands.Run("show"));
+		}
+
+		[Fact]
+		public void CoinPickupsRiseInPitchInAStreak()
+		{
+			Boot();
+			AudioMgr audio = GameMgr.Instance.GetAudioMgr();
+			foreach (float gap in new[] { 0.1f, 0.1f, 0.1f, 1f, 0.01f, 0.1f })
+			{
+				Engine.Frame(gap);
+				audio.PlayCoinCollect();
+			}
+			Assert.Equal(new[] { 1f, 1.1f, 1.2f, 1f, 1.1f }, new[] { 1, 2, 3, 4, 0 }.Select(i => (float)Math.Round(Coin(i).pitch, 2)));
+			Assert.Equal("coin_collect", Coin(1).lastOneShot.name);
+			for (int i = 0; i < 15; i++)
+			{
+				Engine.Frame(0.1f);
+				audio.PlayCoinCollect();
+			}
+			Assert.Equal(2f, Coin(0).pitch);
+		}
+
+		static AudioSource Coin(int i)
+		{
+			return GameObject.Find("coinSource" + i).GetComponent<AudioSource>();
+		}
+
+		[Fact]
+		public void UIRewardShowsARewardAndNothingWithout()
+		{
+			Boot();
+			UIMgr ui = GameMgr.Instance.GetUIMgr();
+			ui.ShowUI("UIReward");
+			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", "Gem Pouch" } });
+			Commands.Run("frames 10");
+			Assert.False(ui.IsUIActive("UIReward"));
+
+			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
+			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", rewards.infoSet[0] } });
+			Commands.Run("frames 10");
+			Assert.Contains("show UIReward: RewardName=\"Gem Pouch\"", Commands.Run("show"));
+			Assert.Equal("reward_gems", GameObject.Find("UI Root/UIReward/RewardSprite").GetComponent<UISprite>().spriteName);
+		}
+	}
+}

@@ -32,8 +32,8 @@ namespace LorvinexHost
 				DataComicBtn btn = Add<DataComicBtn>(b.gameObject);
 				b.onClick.Add(new EventDelegate(btn, "OnClick"));
 				btn.thumbnailSprite = b.gameObject;
-				btn.lockedGO = Label(b.gameObject, "Locked", "LOCKED").gameObject;
 				Label(b.gameObject, "Title");
+				btn.lockedGO = Label(b.gameObject, "Locked", "LOCKED").gameObject;
 				comics.buttons[i] = btn;
 			}
 			comics.selectedLabel = Label(go, "Selected");

@@ -232,6 +232,7 @@ namespace LorvinexHost
 					case UIStoreChar sc: StoreChar(sc); break;
 					case UIStoreCoins co: StoreCoins(co); break;
 					case UITapToStart ts: Label(go, "Label", "TAP TO START"); break;
+					case UIKaijuSelect ks: ks.label = Label(go, "Label"); HandlerButtons(ks, go, true); break;
 					default: HandlerButtons(ui, go, true); break;
 				}
 			}

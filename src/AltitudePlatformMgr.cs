@@ -846,11 +846,14 @@ namespace LORVINEX
 		}
 
 		IEnumerator RetrieveAssetsCoroutine(){
-			// the prizes' icons, by file name; DownloadIcon skips the ones already downloaded
+			// the icons of the prizes the prize list shows, by file name; DownloadIcon skips the ones already downloaded
+			UIPrizeList prizeList = (UIPrizeList)GameMgr.Instance.GetUIMgr().GetUI("UIPrizeList");
 			DataPrize.Load();
-			var prizes = (List<InfoPrize>)typeof(DataPrize).GetField("prizes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-			foreach(InfoPrize prize in prizes.ToArray()){
-				yield return StartCoroutine( DownloadIcon( Path.GetFileName(prize.icon) ) );
+			foreach(string code in prizeList.codes){
+				InfoPrize prize = DataPrize.GetByCode(code);
+				if(prize != null){
+					yield return StartCoroutine( DownloadIcon( Path.GetFileName(prize.icon) ) );
+				}
 			}
 		}
 

@@ -563,6 +563,7 @@ namespace LORVINEX
                     slotIndex = kaijuCityIndex[city.ToString()]++,
                     button = CreateButton(runButton)
                 };
+                endlessData.run = GSRun.GetRunDataObject(endlessData.fight.dataRunIndex).GetComponent<DataProcHolder>();
 
                 // When several cities qualify, the last one in enum order is the one focused for
                 // the endless tutorial.

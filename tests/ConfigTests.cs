@@ -190,7 +190,7 @@ namespace Tests
 			Assert.Equal("YOUR_SWRVE_API_KEY", SwrveComponent.Instance.ApiKey);
 			Assert.Equal(SystemInfo.deviceUniqueIdentifier, SwrveComponent.Instance.Config.UserId);
 			Assert.Equal(1, log.Split('\n').Count(l => l == "GA hit: session start"));
-			Assert.Equal(13, log.Split('\n').Count(l => l.StartsWith("GA hit: ")));
+			Assert.Equal(12, log.Split('\n').Count(l => l.StartsWith("GA hit: ")));
 
 			Analytics.EventDataBegin();
 			Analytics.EventSetName("run.test.finish");

@@ -139,7 +139,7 @@ namespace Tests
 		{
 			Boot();
 			AudioMgr audio = GameMgr.Instance.GetAudioMgr();
-			foreach (float gap in new[] { 0.1f, 0.1f, 0.1f, 1f, 0.01f, 0.1f })
+			foreach (float gap in new[] { 1f, 0.1f, 0.1f, 1f, 0.01f, 0.1f })
 			{
 				Engine.Frame(gap);
 				audio.PlayCoinCollect();
@@ -174,6 +174,145 @@ namespace Tests
 			Commands.Run("frames 10");
 			Assert.Contains("show UIReward: RewardName=\"Gem Pouch\"", Commands.Run("show"));
 			Assert.Equal("reward_gems", GameObject.Find("UI Root/UIReward/RewardSprite").GetComponent<UISprite>().spriteName);
+		}
+	}
+	public class WidgetTests : MiscTestBase
+	{
+		[Fact]
+		public void ComicsUnlockByLevelAndAClickSelectsOne()
+		{
+			Boot();
+			GameMgr.GetUDM().SetInt("PlayerLevel", 3);
+			int posts = 0;
+			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.ComicSelected, n => posts++);
+			Commands.Run("click UI Root/UIWorldMap/OnComicsBtn");
+			Commands.Run("frames 10");
+			string shown = Commands.Run("show");
+			Assert.Contains("Comic0 Comic1 Comic2(off)", shown);
+			Assert.Contains("Title=\"Origin\" Title=\"Night Run\" Title=\"Kaiju Rising\" Locked=\"LOCKED\"", shown);
+			Assert.Contains("error: button disabled", Commands.Run("click UI Root/UIHQComics/Comic2"));
+			Commands.Run("click UI Root/UIHQComics/Comic1");
+			Assert.Equal(1, posts);
+			Assert.Contains("Selected=\"Night Run\"", Commands.Run("show"));
+		}
+
+		[Fact]
+		public void SavedValuesShowWhilePaused()
+		{
+			Boot();
+			Time.timeScale = 0f;
+			GameMgr.Instance.GetUIMgr().ShowUI("UIPause");
+			Commands.Run("frames 10");
+			Assert.DoesNotContain("ENDLESS RUN", Commands.Run("show"));
+			GameMgr.GetUDM().SetInt("TotalCoins", 77);
+			GameMgr.GetUDM().SetBool("RunIsEndlessMode", true);
+			Commands.Run("frames 5");
+			string shown = Commands.Run("show");
+			Assert.Contains("TotalCoins=\"77(c)\"", shown);
+			Assert.Contains("Endless=\"ENDLESS RUN\"", shown);
+		}
+
+		class PlayerState : GameState
+		{
+			public GameObject player;
+			public override GameObject GetPlayerGO() { return player; }
+		}
+
+		[Fact]
+		public void SetPrefsTriggerFiresOnceAndOnlyForThePlayer()
+		{
+			Boot();
+			GameObject player = new GameObject("Player");
+			GameStateMgr gsm = GameMgr.Instance.GetGameStateMgr();
+			gsm.Add("test", new PlayerState { player = player });
+			gsm.SetState("test");
+			SetPrefsTrigger trigger = new GameObject("Trigger").AddComponent<SetPrefsTrigger>();
+			trigger.prefsName = "TutorialJumpSeen";
+			trigger.intValue = 3;
+			Commands.Run("frames 1");
+			trigger.SendMessage("OnTriggerEnter2D", new GameObject("Enemy").AddComponent<BoxCollider2D>());
+			Assert.False(GameMgr.GetUDM().HasKey("TutorialJumpSeen"));
+			trigger.SendMessage("OnTriggerEnter2D", player.AddComponent<BoxCollider2D>());
+			Assert.Equal(3, GameMgr.GetUDM().GetInt("TutorialJumpSeen"));
+			GameMgr.GetUDM().SetInt("TutorialJumpSeen", 0);
+			trigger.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
+			Assert.Equal(0, GameMgr.GetUDM().GetInt("TutorialJumpSeen"));
+		}
+
+		[Fact]
+		public void QualityFollowsScreenSizeAndFrameRate()
+		{
+			string log = Log(() =>
+			{
+				Boot();
+				Commands.Run("frames 180");
+			});
+			Assert.Contains("Change Quality to 1", log);
+			log = Log(() =>
+			{
+				for (int i = 0; i < 60; i++)
+					Engine.Frame(0.1f);
+			});
+			Assert.Contains("Change Quality to 0", log);
+		}
+
+		[Fact]
+		public void TheTooltipClosesOnATapAfterItsDelay()
+		{
+			Boot();
+			UIMgr ui = GameMgr.Instance.GetUIMgr();
+			ui.ShowUI("UITooltip", new Hashtable { { "label", "Tap to jump" } });
+			Commands.Run("tap");
+			Assert.Contains("show UITooltip: Label=\"Tap to jump\"", Commands.Run("show"));
+			Commands.Run("frames 15");
+			Commands.Run("tap");
+			Commands.Run("frames 10");
+			Assert.False(ui.IsUIActive("UITooltip"));
+		}
+
+		[Fact]
+		public void TapToStartPostsOnlyAfterItsTransition()
+		{
+			Boot();
+			int taps = 0;
+			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.UITapToStart, n => taps++);
+			GameMgr.Instance.GetUIMgr().ShowUI("UITapToStart");
+			Commands.Run("tap");
+			Assert.Equal(0, taps);
+			Commands.Run("frames 10");
+			Commands.Run("tap");
+			Assert.Equal(1, taps);
+		}
+
+		[Fact]
+		public void ResourcesLoaderClonesACategoryUnderItsParent()
+		{
+			GameObject prefab = new GameObject("RoboV");
+			prefab.SetActive(false);
+			new GameObject("Sprite").transform.parent = prefab.transform;
+			Engine.RegisterPrefab("Robots/RoboV", prefab);
+			GameObject root = new GameObject("RobotWorld");
+			GameObject parent = new GameObject("RobotChars");
+			parent.transform.parent = root.transform;
+			ResourcesLoader loader = root.AddComponent<ResourcesLoader>();
+			loader.Load(ResourcesType.RobotChar);
+			Engine.Frame(0.1f);
+			Assert.True(loader.IsLoadDone());
+			GameObject clone = Assert.Single(loader.GetLoadedObjects());
+			Assert.NotSame(prefab, clone);
+			Assert.Equal("RoboV", clone.name);
+			Assert.Same(parent.transform, clone.transform.parent);
+			Assert.NotNull(clone.transform.Find("Sprite"));
+		}
+
+		[Fact]
+		public void TheQuitPromptsYesQuits()
+		{
+			Boot();
+			Commands.Run("click UI Root/UIWorldMap/OnExitBtn");
+			Commands.Run("frames 10");
+			Commands.Run("click UI Root/UIQuitPrompt/OnYesBtn");
+			Assert.True(Application.quitRequested);
 		}
 	}
 }

@@ -44,7 +44,8 @@ namespace UnityEngine
 			catch (Exception e) { err = e.InnerException?.Message ?? e.Message; }
 		}
 
-		public bool isDone => task.IsCompleted;
+		/// <summary>Waits up to 5 s for the answer, so frames stepped faster than real time see a local server's answer by the next frame.</summary>
+		public bool isDone => task.Wait(TimeSpan.FromSeconds(5));
 		/// <summary>Null on success, else "code reason" or the failure's message.</summary>
 		public string error { get { task.Wait(); return err; } }
 		public string text { get { task.Wait(); return Encoding.UTF8.GetString(body); } }

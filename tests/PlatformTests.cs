@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LORVINEX;
+using LorvinexHost;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The boot scene at the world map, its platform calls going to a server stand-in started on a free port
+	/// (AltitudePlatformConfig points at it before AltitudePlatformMgr wakes).
+	/// </summary>
+	public abstract class PlatformTestBase : FrameworkTestBase, IDisposable
+	{
+		protected const string Id = "9171234567";
+		readonly StringWriter serverText = new StringWriter();
+		readonly TextWriter serverLog;
+		readonly AltitudeServer.Server server;
+		readonly string oldURL = AltitudePlatformConfig.Instance.stagingDetails.altitudeURL;
+
+		protected PlatformTestBase(string minVersion = "1.0")
+		{
+			serverLog = TextWriter.Synchronized(serverText);
+			server = new AltitudeServer.Server(0, minVersion, 5, serverLog);
+			server.Start();
+			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = "http://127.0.0.1:" + server.Port;
+			Scene.Build();
+			Until(() => Focus() == "UIWorldMap");
+		}
+
+		public new void Dispose()
+		{
+			server.Stop();
+			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = oldURL;
+			base.Dispose();
+		}
+
+		protected static AltitudePlatformMgr Apm => AltitudePlatformMgr.Instance;
+		protected static UserDataMgr Udm => GameMgr.GetUDM();
+		/// <summary>The server's lines so far (the synchronized writer locks on itself).</summary>
+		protected string ServerLog { get { lock (serverLog) return serverText.ToString(); } }
+
+		protected static string Focus()
+		{
+			UIBase ui = GameMgr.Instance != null ? GameMgr.Instance.GetUIMgr().GetFocusUI() : null;
+			return ui != null ? ui.name : null;
+		}
+
+		/// <summary>Runs frames until done (at most 30 game seconds; platform calls poll every 3).</summary>
+		protected static void Until(Func<bool> done)
+		{
+			for (int i = 0; i < 900 && !done(); i++)
+				Commands.Run("frames 1");
+			Assert.True(done());
+		}
+
+		/// <summary>Types the call, then runs frames until its request has been answered.</summary>
+		protected static void Call(string method, string arg = Id)
+		{
+			Assert.StartsWith("call", Commands.Run("call GameMgr " + method + " " + arg));
+			Until(() => !Apm.hasPendingRequests());
+		}
+
+		/// <summary>The server's log line for a request to path (the last one).</summary>
+		protected string Served(string path)
+		{
+			string line = null;
+			Until(() => (line = ServerLog.Split('\n').LastOrDefault(l => l.Contains(" " + path))) != null);
+			return line.Trim();
+		}
+
+		protected static string CaptureLog(Action a)
+		{
+			TextWriter old = Console.Error;
+			StringWriter sw = new StringWriter();
+			Console.SetError(sw);
+			try { a(); } finally { Console.SetError(old); }
+			return sw.ToString();
+		}
+	}
+
+	public class PlatformTests : PlatformTestBase
+	{
+		[Fact]
+		public void TheTokenIsStoredAndLaterCallsCarryItAndTheSession()
+		{
+			Call("apiCreateUser");
+			Assert.Equal(Id, Udm.GetString("UserMIN", ""));
+			string token = Udm.GetString("AccessToken", "");
+			Assert.NotEmpty(token);
+			Assert.Equal((int)AltitudePlatformMgr.AccessTokenState.AccessTokenValid, Udm.GetInt("AccessTokenState", 0));
+
+			Call("apiSendTermsAndConditions");
+			string line = Served("/lantevia/terms");
+			Assert.Contains("token=" + token.Substring(0, 8), line);
+			Assert.DoesNotContain("session=-", line);
+			Assert.EndsWith("-> 200", line);
+		}
+
+		[Fact]
+		public void ACompatibleVersionSendsTheTransactionLog()
+		{
+			Transactions.Add(new Transactions.Entry { eventCode = "iap", description = "gems.pack", delta = 10, balance = 10, itemCode = "gem" });
+			string logFile = Path.Combine(Application.persistentDataPath, "transactions.log");
+			Assert.True(File.Exists(logFile));
+
+			Call("ApiCheckVersion", "");
+			Until(() => !File.Exists(logFile));
+			Assert.EndsWith("-> 201", Served("/log/audit"));
+			Assert.Null(Application.lastOpenedURL);
+		}
+
+		[Fact]
+		public void NotificationsAreParsedAndMarkingOneReadSyncsIt()
+		{
+			string log = CaptureLog(() => Call("ApiGetNotifications"));
+			Assert.Contains("Message, Welcome to Lorvinex, " + Id + "!", log);
+			Assert.Contains("Gift, A welcome gift of 10 gems.", log);
+			Assert.Contains(", gems, ", log);
+
+			Apm.ApiReadNotifications(Id, 1);
+			Until(() => !Apm.hasPendingRequests());
+			Assert.EndsWith("-> 200", Served("/player/" + Id + "/sync/"));
+			Assert.Contains("\"success\":true", Apm.lastRequest.response.Text);
+
+			log = CaptureLog(() => Call("ApiGetNotifications"));
+			Assert.DoesNotContain("Message, Welcome", log);
+			Assert.Contains("Gift, ", log);
+		}
+
+		[Fact]
+		public void RegistrationCallsGoOutAndVerificationAndSubscriptionAreRefused()
+		{
+			Call("apiCreateUser");
+			string sms = CaptureLog(() => Call("apiSendVerificationSMS"));
+			Assert.Contains("sent: game=lorvinex&mobile_id=" + Id + "&game_data=", sms);
+			Call("apiCreateUser");
+			Commands.Run("call GameMgr checkRegistrationStatus");
+			Assert.True(Apm.userPreviouslyRegistered);
+			Assert.False(Apm.userPreviouslyVerified);
+			Assert.False(Apm.userPreviouslySubscribed);
+
+			Apm.apiVerifyUser(Id, "1234");
+			Until(() => !Apm.hasPendingRequests());
+			Assert.Contains("verify_code=1234", Apm.lastRequest.InfoString(true));
+			Assert.Equal(400, Apm.lastRequest.response.status);
+
+			Call("apiSubscribeUser");
+			Assert.Contains("identifier=" + Id, Apm.lastRequest.InfoString(true));
+			Assert.Equal(403, Apm.lastRequest.response.status);
+		}
+
+		[Fact]
+		public void SyncingBringsTheAwardedGemsThroughTheRewardWindow()
+		{
+			Call("apiCreateUser");
+			Call("SyncPlayerData");
+			Assert.Equal(5, Udm.GetInt("TotalGems", 0));
+			Assert.Equal("UIGemReward", Focus());
+			Assert.Equal("+5 gems", Apm.gemRewardWindow.label.text);
+			Assert.EndsWith("-> 200", Served("/game_user"));
+		}
+
+		[Fact]
+		public void AnUnsubscribedUserHitsTheGateAndTheCheckShowsSubscriptionFailed()
+		{
+			Call("apiCreateUser");
+			Call("CallHeartbeat", "");
+			Assert.Equal(1, Udm.GetInt("LanteviaRegGateHit", 0));
+			Assert.Equal("UIGateSubscription_Lantevia", Focus());
+
+			Call("apiCheckSubscription");
+			Assert.Equal("UISubscriptionFailed", Focus());
+		}
+
+		[Fact]
+		public void TheRewardAnswerIsReadAndIconsAreDownloadedOnce()
+		{
+			Call("apiRetrieveLanteviaReward");
+			Assert.False(Apm.isRealPrize);
+			Assert.Equal("lorvinex-" + Id + "-1", Apm.prizeCode);
+
+			string icons = Application.persistentDataPath;
+			Commands.Run("call GameMgr RetrieveAssets");
+			Until(() => File.Exists(Path.Combine(icons, "UI_MB_n9.png")));
+			Assert.Equal(13, Directory.GetFiles(icons, "UI_MB_*.png").Length);
+			int downloads = ServerLog.Split('\n').Count(l => l.Contains("/media/"));
+			Assert.Equal(13, downloads);
+
+			Commands.Run("call GameMgr RetrieveAssets");
+			Commands.Run("frames 30");
+			Assert.Equal(downloads, ServerLog.Split('\n').Count(l => l.Contains("/media/")));
+		}
+
+		[Fact]
+		public void AReceiptIsRefused()
+		{
+			Call("apiVerifyReceipt", "{\\\"json\\\":\\\"{}\\\",\\\"signature\\\":\\\"sig\\\"}");
+			Assert.EndsWith("-> 200", Served("/iap/purchase/verify/"));
+			Assert.Contains("\"is_valid\":false", Apm.lastRequest.response.Text);
+			Assert.False(Apm.IAPTransactionWasValid());
+		}
+
+		[Fact]
+		public void TheConsoleShowsWhatTheCallsLogged()
+		{
+			Call("apiCreateUser");
+			Commands.Run("call GameMgr showConsole");
+			Commands.Run("frames 10");
+			Assert.Equal("UIConsoleWindow", Focus());
+			string shown = Commands.Run("show");
+			Assert.Contains("Access Token retrieved", shown);
+			Assert.Contains("connecting to: /lantevia/register", shown);
+		}
+
+		// ---- the rules the callbacks rest on ----
+
+		[Fact]
+		public void NotificationTypesAreReadInAnyCaseAndUnknownOnesAreUnknown()
+		{
+			Assert.Equal(PlatformNotification.NotificationType.Gift, PlatformNotification.GetNotificationType("gift"));
+			Assert.Equal(PlatformNotification.NotificationType.Message, PlatformNotification.GetNotificationType("MESSAGE"));
+			Assert.Equal(PlatformNotification.NotificationType.Unknown, PlatformNotification.GetNotificationType("promo"));
+		}
+
+		static object Parse(string method, string json)
+		{
+			return typeof(AltitudePlatformMgr).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Apm, new object[] { json });
+		}
+
+		[Fact]
+		public void SubscriptionIsAssumedUnlessTheFlagsSayOtherwise()
+		{
+			Assert.True((bool)Parse("parseUserSubscribed", "{\"flags\":{}}"));
+			Assert.True((bool)Parse("parseUserSubscribed", "not json"));
+			Assert.False((bool)Parse("parseUserSubscribed", "{\"flags\":{\"is_subscribed\":false}}"));
+		}
+
+		[Fact]
+		public void GemsToRewardComeFromTheFlagsOnly()
+		{
+			Assert.Equal(7, (int)Parse("parseGemsToReward", "{\"flags\":{\"hard_currency_awarded\":7}}"));
+			Assert.Equal(0, (int)Parse("parseGemsToReward", "{\"hard_currency_awarded\":7}"));
+		}
+	}
+
+	public class PlatformOldVersionTests : PlatformTestBase
+	{
+		public PlatformOldVersionTests() : base("99.0") { }
+
+		[Fact]
+		public void AnIncompatibleVersionOpensTheStoreAndQuits()
+		{
+			Call("ApiCheckVersion", "");
+			Assert.StartsWith("market://details?id=", Application.lastOpenedURL);
+			Assert.True(Application.quitRequested);
+		}
+	}
+
+	public class PlatformBarTests : FrameworkTestBase
+	{
+		/// <summary>A bar state that records its calls; with a scene name it looks for the loaded root each update.</summary>
+		class RecordingState : PlatformBarState
+		{
+			readonly string name;
+			readonly List<string> calls;
+
+			public RecordingState(string name, List<string> calls, string scene = "")
+			{
+				this.name = name;
+				this.calls = calls;
+				sceneName = scene;
+			}
+
+			public override void Enter() { calls.Add("enter " + name); base.Enter(); }
+			public override void Exit() { calls.Add("exit " + name); base.Exit(); }
+
+			public override void Update()
+			{
+				if (calls.Last() != "update " + name)
+					calls.Add("update " + name);
+				base.Update();
+				if (sceneName != string.Empty && sceneGameObject == null)
+					PostLoadScene();
+			}
+
+			public override GameObject GetRootGO() { return sceneGameObject; }
+		}
+
+		[Fact]
+		public void StatesRunInOrderAndASceneStateFindsItsRoot()
+		{
+			Scene.Build();
+			Engine.RegisterScene("LoginBar", () => new GameObject("LoginBar") { tag = "Root" });
+			Commands.Run("frames 1");
+			var calls = new List<string>();
+			var bar = new PlatformBarMgr();
+			bar.Add("loggedOut", new RecordingState("loggedOut", calls), true);
+			bar.Add("loggedIn", new RecordingState("loggedIn", calls, "LoginBar"));
+
+			bar.Update();
+			Assert.Equal(PlatformBarMode.Null, bar.GetCurrentMode());
+			bar.SetState("loggedIn");
+			for (int i = 0; i < 5; i++)
+			{
+				Commands.Run("frames 1");
+				bar.Update();
+			}
+			Assert.Equal(PlatformBarMode.LoggedIn, bar.GetCurrentMode());
+			GameObject root = bar.GetCurrentState().GetRootGO();
+			Assert.NotNull(root);
+			Assert.Equal("LoginBar", root.name);
+
+			bar.SetState("loggedOut");
+			Commands.Run("frames 1");
+			Assert.True(root == null);
+			Assert.Equal(new[] { "enter loggedOut", "update loggedOut", "exit loggedOut", "enter loggedIn", "update loggedIn", "exit loggedIn", "enter loggedOut" }, calls);
+		}
+	}
+}

@@ -211,7 +211,7 @@ namespace LorvinexHost
 		}
 
 		/// <summary>
-		/// "show focus NAME", then per active screen under UI Root "show NAME: Label="text" ..." and
+		/// "show focus NAME", then per active screen under UI Root "show NAME: Label="text" ... Bar=0.50" and
 		/// "show NAME buttons: path ..." (paths relative to the screen; "(off)" marks a disabled button).
 		/// </summary>
 		static string Show()
@@ -221,6 +221,10 @@ namespace LorvinexHost
 			object focus = uimgr != null ? uimgr.GetFocusUI() : null;
 			Component fc = focus as Component;
 			sb.Append("show focus " + (fc != null ? fc.name : focus != null ? focus.ToString() : "none"));
+			if (GameObject.Find("HeroSpriteCamera") != null)
+			{
+				sb.Append("\nshow HeroSpriteCamera on"); // the character store's hero view
+			}
 
 			GameObject root = GameObject.Find("UI Root");
 			if (root == null)
@@ -240,6 +244,10 @@ namespace LorvinexHost
 					{
 						sb.Append(" " + l.name + "=\"" + l.text + "\"");
 					}
+				}
+				foreach (UIProgressBar bar in t.GetComponentsInChildren<UIProgressBar>())
+				{
+					sb.Append(" " + bar.name + "=" + bar.value.ToString("0.00", CultureInfo.InvariantCulture));
 				}
 				List<string> buttons = new List<string>();
 				foreach (UIButton b in t.GetComponentsInChildren<UIButton>())

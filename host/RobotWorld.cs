@@ -30,6 +30,7 @@ namespace LorvinexHost
 			info.descLocalized = kaiju + " attacks the city";
 			info.aiType = "Basic";
 			info.baseHP = hp;
+			info.bgMusic = new AudioClip { name = kaiju.ToLower() + "_theme" };
 
 			DataRobotFight fight = Add<DataRobotFight>(go);
 			fight.kaijuName = kaiju;
@@ -71,7 +72,7 @@ namespace LorvinexHost
 			Attack(root, "_AttackRocket1", RobotAttackType.Rocket, RobotAttackColor.Yellow, 4f, 18, 0, 0.5f);
 			Attack(root, "_AttackSword1", RobotAttackType.Sword, RobotAttackColor.Red, 3f, 14, 0, 0.4f);
 			Attack(root, "_AttackHeal1", RobotAttackType.Heal, RobotAttackColor.Green, 6f, 0, 15, 0f).targetSelf = true;
-			Attack(root, "_AttackShield1", RobotAttackType.Shield, RobotAttackColor.Blue, 5f, 0, 0, 0f).targetSelf = true;
+			Attack(root, "_AttackShield1", RobotAttackType.Shield, RobotAttackColor.Blue, 5f, 0, 0, 0.5f).targetSelf = true;
 			Attack(root, "_AttackCounter1", RobotAttackType.Counter, RobotAttackColor.Pink, 5f, 8, 0, 0f).interrupt = true;
 			Attack(root, "_AttackGrenade1", RobotAttackType.Grenade, RobotAttackColor.Yellow, 4f, 16, 0, 0.5f);
 
@@ -108,6 +109,27 @@ namespace LorvinexHost
 			r.min = min;
 			r.max = max;
 			return r;
+		}
+
+		/// <summary>
+		/// The fight's screens, whose labels GSRobot writes: UIRobotHUD (both fighters' hit points,
+		/// the kaiju's attack, one line per player attack) and UIChargeAttack (the bazooka's meter).
+		/// </summary>
+		static void RobotScreen(GameObject go)
+		{
+			if (go.name == "UIChargeAttack")
+			{
+				Label(go, "Charge");
+				return;
+			}
+			foreach (string name in new[] { "PlayerHP", "KaijuHP", "KaijuAttack" })
+			{
+				Label(go, name);
+			}
+			for (int i = 1; i <= PlayerAttacks.Length; i++)
+			{
+				Label(go, "Attack" + i);
+			}
 		}
 
 		/// <summary>

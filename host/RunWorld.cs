@@ -12,8 +12,9 @@ namespace LorvinexHost
 
 		/// <summary>
 		/// One run data set, "Run00" (the level index is the name's last two digits): a ground set
-		/// "Ground00" and a sky set "Sky00", each one endless auto part that picks the plane's flat
-		/// section with no gap.
+		/// "Ground00" (flat sections from x = 20 to 140, the pit section from 140 to 180, then flat
+		/// sections on; end sections instead of flat ones once the next would reach the target) and
+		/// a sky set "Sky00" (flat sections), with no gaps between sections.
 		/// </summary>
 		static void BuildRunData(GameObject root)
 		{
@@ -25,23 +26,34 @@ namespace LorvinexHost
 			holder.playerLevel = 0;
 			holder.theme = "City";
 			holder.city = WorldCity.Beach;
-			holder.dataSet = new[] { SectionSet(run, "Ground00", RunnerPlane.Data), SectionSet(run, "Sky00", RunnerPlane.Sky) };
+			holder.dataSet = new[]
+			{
+				SectionSet(run, "Ground00", RunnerPlane.Data, Part(100, ""), Part(0, "SectionPit00"), Part(1000000, "")),
+				SectionSet(run, "Sky00", RunnerPlane.Sky, Part(1000000, "")),
+			};
 			holder.repeatFirst = true;
 		}
 
-		static GameObject SectionSet(GameObject parent, string name, RunnerPlane plane)
+		static GameObject SectionSet(GameObject parent, string name, RunnerPlane plane, params InfoProcPart[] parts)
 		{
 			GameObject go = Obj(name, parent);
 			DataProcSections sections = Add<DataProcSections>(go);
 			sections.plane = plane;
+			sections.parts = parts;
+			return go;
+		}
+
+		/// <summary>An auto part of the given length, or (with obstacle names) the named sections in order.</summary>
+		static InfoProcPart Part(int length, string obstacleNames)
+		{
 			InfoProcPart part = new InfoProcPart();
-			part.length = 1000000;
-			part.auto = true;
-			part.obstacleNames = string.Empty;
+			part.length = length;
+			part.auto = obstacleNames.Length == 0;
+			part.random = false;
+			part.obstacleNames = obstacleNames;
 			part.space = new MinMaxF(0, 0);
 			part.diffMinMax = new MinMaxF(0, 1);
-			sections.parts = new[] { part };
-			return go;
+			return part;
 		}
 
 		/// <summary>
@@ -62,9 +74,10 @@ namespace LorvinexHost
 			Add<BoxCollider2D>(start).size = new Vector2(80f, 2f);
 
 			GameObject templates = Obj("Sections", world, false);
-			FlatSection(templates, "SectionFlat00", RunnerPlane.Data, false);
-			FlatSection(templates, "SectionEnd00", RunnerPlane.Data, true);
-			FlatSection(templates, "SectionSky00", RunnerPlane.Sky, false);
+			Floor(Section(templates, "SectionFlat00", RunnerPlane.Data, false, 1), "Ground", 0f, 40f);
+			Floor(Section(templates, "SectionEnd00", RunnerPlane.Data, true, 0), "Ground", 0f, 40f);
+			Section(templates, "SectionSky00", RunnerPlane.Sky, false, 1);
+			PitSection(templates);
 
 			Generator(world, "GroundGenerator", RunnerPlane.Data, 0f);
 			Generator(world, "SkyGenerator", RunnerPlane.Sky, 6f);
@@ -76,10 +89,10 @@ namespace LorvinexHost
 		}
 
 		/// <summary>
-		/// A 40 m section: a trigger box on the section root gives its length; ground sections have a
-		/// "Ground" child on the Ground layer with its top at y = 0.
+		/// A 40 m section: a trigger box on the section root gives its length. Frequency 0 keeps it
+		/// out of the random picks (the end section, and the pit, which a part names).
 		/// </summary>
-		static void FlatSection(GameObject parent, string name, RunnerPlane plane, bool terminal)
+		static GameObject Section(GameObject parent, string name, RunnerPlane plane, bool terminal, int frequency)
 		{
 			GameObject go = Obj(name, parent);
 			BoxCollider2D box = Add<BoxCollider2D>(go);
@@ -89,13 +102,28 @@ namespace LorvinexHost
 			ds.plane = plane;
 			ds.terminalSection = terminal;
 			ds.alwaysUsed = true;
-			ds.frequency = terminal ? 0 : 1;
-			if (plane == RunnerPlane.Data)
-			{
-				GameObject floor = Obj("Ground", go, true, 0f, -1f);
-				floor.layer = LayerMask.NameToLayer("Ground");
-				Add<BoxCollider2D>(floor).size = new Vector2(40f, 2f);
-			}
+			ds.frequency = frequency;
+			return go;
+		}
+
+		/// <summary>A floor piece on the Ground layer, centred at x, with its top at y = 0.</summary>
+		static GameObject Floor(GameObject section, string name, float x, float width)
+		{
+			GameObject floor = Obj(name, section, true, x, -1f);
+			floor.layer = LayerMask.NameToLayer("Ground");
+			Add<BoxCollider2D>(floor).size = new Vector2(width, 2f);
+			return section;
+		}
+
+		/// <summary>"SectionPit00": a 3 m gap in the middle of the floor, a RoadPit trigger (Hazard layer) below it.</summary>
+		static void PitSection(GameObject parent)
+		{
+			GameObject go = Section(parent, "SectionPit00", RunnerPlane.Data, false, 0);
+			Floor(go, "GroundL", -10.75f, 18.5f);
+			Floor(go, "GroundR", 10.75f, 18.5f);
+			GameObject pit = Trigger(go, "RoadPit", 0f, -2f, new Vector2(2.8f, 2f));
+			pit.layer = LayerMask.NameToLayer("Hazard");
+			Add<RoadPit>(pit);
 		}
 
 		static void Generator(GameObject parent, string name, RunnerPlane plane, float y)
@@ -129,6 +157,7 @@ namespace LorvinexHost
 			GameObject sprite = Obj("PlayerSprite", go);
 			Add<SpriteRenderer>(sprite);
 			Animator anim = Add<Animator>(sprite);
+			Add<AnimationChain>(sprite);
 			foreach (string p in new[] { "Sword", "Shield", "Magnet" })
 			{
 				Add<PowerUpController>(Obj(p, go, false));

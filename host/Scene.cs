@@ -16,17 +16,17 @@ namespace LorvinexHost
 		{
 			"UIWorldMap", "UIMainMenu", "UIKaijuAlert", "UIKaijuSelect", "UISettings", "UIHQ", "UIHQComics",
 			"UIChecklist", "UIPrizeList", "UIWinnersList", "UIQuitPrompt", "UIRatingPrompt1", "UIRatingPrompt2",
-			"UIStoreCharacter", "UIStoreCoins", "UIStoreBlocker", "UIDailyReward", "UISubscriptionFailed",
+			"UIStoreCharacter", "UIStoreCoins", "UIStoreBlocker", "UIStoreChar_old", "UIDailyReward", "UISubscriptionFailed",
 			"UIGateSubscription_Lantevia", "UIGateRegistration_Lantevia", "UINemesisHUD", "UITapToStart",
 			"UIPause", "UIRevive", "UIStageSummary", "UIPlayerDeathSummary", "UIVehicleSummary", "UIReward",
-			"UITutorial", "UITooltip",
+			"UITutorial", "UITooltip", "UIRobotHUD", "UIChargeAttack",
 		};
 
 		/// <summary>Public parameterless methods that are engine or screen life-cycle calls, not button handlers.</summary>
 		static readonly HashSet<string> NotHandlers = new HashSet<string>
 		{
 			"Start", "Update", "LateUpdate", "FixedUpdate", "Awake", "OnEnable", "OnDisable", "OnDestroy",
-			"Hide", "OnFinishedShow", "OnFinishedHide", "OnTabChanged", "OnCoinsStore", "OnAltitudeBar",
+			"Hide", "OnFinishedShow", "OnFinishedHide", "OnTabChanged", "OnCoinsStore", "OnAltitudeBar", "OnTabBtn", "TweenGemsComplete",
 		};
 
 		const BindingFlags AnyField = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -44,7 +44,7 @@ namespace LorvinexHost
 
 			Add<AudioSource>(Obj("BGMusicSource")).loop = true;
 			Add<AudioSource>(Obj("StingSource"));
-			heroSpriteCamera = Add<Camera>(Obj("HeroSpriteCamera"));
+			heroSpriteCamera = Add<Camera>(Obj("HeroSpriteCamera", null, false));
 			heroSpriteCamera.enabled = false;
 
 			GameObject uiRoot = BuildUI();
@@ -209,6 +209,7 @@ namespace LorvinexHost
 		{
 			GameObject root = Obj("UI Root", null, false);
 			root.layer = LayerMask.NameToLayer("UI");
+			Add<ShowScreen>(root);
 			GameObject cam = Obj("Camera", root);
 			Add<Camera>(cam).orthographicSize = 1f;
 			Add<UICamera>(cam);
@@ -231,8 +232,10 @@ namespace LorvinexHost
 					case UITooltip tt: tt.label = Label(go, "Label"); break;
 					case UIStoreChar sc: StoreChar(sc); break;
 					case UIStoreCoins co: StoreCoins(co); break;
+					case UIStoreChar_old old: StoreCharOld(old); break;
 					case UITapToStart ts: Label(go, "Label", "TAP TO START"); break;
 					case UIKaijuSelect ks: ks.label = Label(go, "Label"); HandlerButtons(ks, go, true); break;
+					case UIBase _ when name == "UIRobotHUD" || name == "UIChargeAttack": RobotScreen(go); break;
 					default: HandlerButtons(ui, go, true); break;
 				}
 			}
@@ -263,7 +266,7 @@ namespace LorvinexHost
 			string[] general =
 			{
 				"OnStoreBtn", "OnComicsBtn", "OnSettingsBtn", "OnHQBtn", "OnPlayerLevelBtn", "OnPrizesBtn",
-				"OnWinnersBtn", "OnExitBtn", "OnFeedbackBtn", "OnFBBtn", "OnMailBtn", "OnNotificationBtn", "OnAltitudeBar",
+				"OnWinnersBtn", "OnExitBtn", "OnFeedbackBtn", "OnFBBtn", "OnMailBtn", "OnNotificationBtn", "OnAltitudeBar", "OnCoinsStore",
 			};
 			foreach (string h in general)
 			{
@@ -358,7 +361,7 @@ namespace LorvinexHost
 			hud.powerUpParent = Widget(go, "PowerUps", false);
 			foreach (string p in new[] { "Sword", "Shield", "Magnet", "VMLaser", "VMShield" })
 			{
-				Sprite(hud.powerUpParent.gameObject, p, p.ToLower(), false);
+				Label(Sprite(hud.powerUpParent.gameObject, p, p.ToLower(), false).gameObject, "PowerUp", p.ToUpper());
 			}
 			TweenAlpha pulse = Add<TweenAlpha>(hud.powerUpParent.gameObject);
 			pulse.enabled = false;
@@ -480,45 +483,6 @@ namespace LorvinexHost
 					Handler(group, t, "OnCancel");
 				}
 			}
-		}
-
-		static void StoreChar(UIStoreChar sc)
-		{
-			GameObject go = sc.gameObject;
-			List<UIWidget> groups = new List<UIWidget>();
-			List<UICharStoreItemDisplay> displays = new List<UICharStoreItemDisplay>();
-			foreach (string name in new[] { "HeroesGroup", "OutfitsGroup", "SkinsGroup" })
-			{
-				UIWidget group = Widget(go, name, false);
-				Add<UICharStoreItemGroup>(group.gameObject);
-				displays.Add(Add<UICharStoreItemDisplay>(group.gameObject));
-				for (int i = 0; i < 2; i++)
-				{
-					GameObject item = Obj(name.Replace("Group", "") + i, group.gameObject);
-					Add<UISprite>(item);
-					Add<UICharStoreItem>(item).iapID = "com.altitude.lorvinex." + name.Replace("Group", "").ToLower() + i;
-				}
-				groups.Add(group);
-			}
-			sc.tabGroups = groups.ToArray();
-			sc.displays = displays.ToArray();
-			sc.heroSpriteCamera = heroSpriteCamera;
-			sc.tutorialGroupFocus = groups[0];
-			sc.storeItemTutorialFocus = groups[0].GetComponentsInChildren<UICharStoreItem>(true)[0];
-			HandlerButtons(sc, go, true);
-		}
-
-		static void StoreCoins(UIStoreCoins co)
-		{
-			GameObject go = co.gameObject;
-			co.tabGroups = new[] { Widget(go, "CoinsTab", false), Widget(go, "GemsTab", false) };
-			co.coinsDisplay = Widget(go, "CoinsDisplay");
-			PrefsLabel(go, "TotalCoins", "", "(c)");
-			PrefsLabel(go, "TotalGems", "", "(g)");
-			co.coinsCountUp = new InfoClip();
-			co.groupCoinDoublerSell = Widget(go, "CoinDoublerSell");
-			co.groupCoinDoublerBought = Widget(go, "CoinDoublerBought", false);
-			HandlerButtons(co, go, true);
 		}
 
 		// ---- the data the states look up ----

@@ -44,6 +44,7 @@ namespace LORVINEX
         #endregion
 
         public float robotCelebrateDelay = 4f;
+        public int robotBaseHP = 100;
         public string nameRobot = "ROBO-V";
 
         public float coinCollectPitchDelta = 0.1f;

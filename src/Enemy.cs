@@ -1,12 +1,67 @@
+using System.Collections;
 using UnityEngine;
 
 namespace LORVINEX
 {
 	/// <summary>
-	/// An enemy of the run. OnDeath removes it.
+	/// An enemy of the run. Touching a runner kills it (unless shielded), except that a ground
+	/// runner landing on top stomps the enemy and bounces; on the vehicle the touch is also posted
+	/// as VehicleEnemyKillPlayer. A pit (RunPitKillEnemy) or OnDeath removes it.
 	/// </summary>
 	public class Enemy : ALTBehaviour
 	{
+		void OnEnable()
+		{
+			if (GetNotifyMgr() != null)
+			{
+				GetNotifyMgr().AddListener(NotifyType.RunPitKillEnemy, OnPitKillEnemy);
+			}
+		}
+
+		void OnDisable()
+		{
+			if (GetNotifyMgr() != null)
+			{
+				GetNotifyMgr().RemoveListener(NotifyType.RunPitKillEnemy, OnPitKillEnemy);
+			}
+		}
+
+		void OnCollisionEnter2D(Collision2D col)
+		{
+			RunnerController rc = col.collider.GetComponentInParent<RunnerController>();
+			if (rc == null || GetNotifyMgr() == null)
+			{
+				return;
+			}
+
+			if (rc is RunnerGround && col.collider.bounds.min.y >= GetComponent<Collider2D>().bounds.center.y)
+			{
+				GetNotifyMgr().PostNotify(NotifyType.RunPlayerJumpOverEnemy, this);
+				OnDeath(true);
+				return;
+			}
+
+			Hashtable data = new Hashtable();
+			data.Add("gameobject", rc.gameObject);
+			data.Add("name", gameObject.name);
+			Notify n = new Notify();
+			n.sender = this;
+			n.data = data;
+			rc.OnEnemyKillPlayer(n);
+			if (rc is RunnerSky)
+			{
+				GetNotifyMgr().PostNotify(NotifyType.VehicleEnemyKillPlayer, this, data);
+			}
+		}
+
+		private void OnPitKillEnemy(Notify n)
+		{
+			if (n.data["gameobject"] as GameObject == gameObject)
+			{
+				OnDeath();
+			}
+		}
+
 		/// <summary>The flag is true when a weapon killed it (sword or head start).</summary>
 		public void OnDeath(bool killed = false)
 		{

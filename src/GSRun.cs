@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace LORVINEX
@@ -5,15 +6,38 @@ namespace LORVINEX
 	/// <summary>
 	/// The run game state ("run"). The run data objects (each with a DataProcHolder) are kept in
 	/// runData, filled by the loading state.
+	/// The run world (the child of GameMgr that PreRunLoader brought in) holds the runners and the
+	/// section generators; Enter activates it, Exit deactivates it. A run: the ground generators
+	/// start, RunGenerateFinished shows UITapToStart, the first tap (once released) posts
+	/// RunPlayerStartRun; a death shows UIRevive; the target distance ends the run as a win.
 	/// </summary>
 	public class GSRun : GameState
 	{
 		public static GameObject[] runData = new GameObject[0];
 
+		/// <summary>Seconds the runner runs on past the end, then seconds stopped before the summary.</summary>
+		private const float END_RUNOUT = 1f;
+		private const float END_SUMMARY = 1f;
+		private static readonly string[] RUN_SCREENS = { "UINemesisHUD", "UITapToStart", "UIRevive", "UIPause", "UIStageSummary", "UIPlayerDeathSummary" };
+
 		private int coinsFromSky;
 		private int jumps;
 		private int doubleJumps;
 		private RunnerPlane runnerPlane;
+
+		private GameObject world;
+		private RunnerGround runnerGround;
+		private RunnerSky runnerSky;
+		private GenerateSectionNew[] generators;
+		private GameObject playerGO;
+		private Vector3 runnerStart;
+
+		private bool waitTap;
+		private bool tapped;
+		private bool running;
+		private bool reviving;
+		/// <summary>Seconds since RunEndReached; negative before.</summary>
+		private float endTime;
 
 		public GSRun() { }
 
@@ -31,6 +55,263 @@ namespace LORVINEX
 		public static int GetDistanceToKaiju(string fightName, int baseDistance)
 		{
 			return baseDistance;
+		}
+
+		public override void Enter()
+		{
+			base.Enter();
+			if (world == null)
+			{
+				FindWorld();
+			}
+			world.SetActive(true);
+			playerGO = runnerGround.gameObject;
+			runnerPlane = RunnerPlane.Data;
+
+			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
+			nm.AddListener(NotifyType.RunGenerateFinished, OnGenerateFinished);
+			nm.AddListener(NotifyType.UITapToStart, OnTapToStart);
+			nm.AddListener(NotifyType.RunPlayerDead, OnPlayerDead);
+			nm.AddListener(NotifyType.PlayerRevive, OnPlayerRevive);
+			nm.AddListener(NotifyType.UIReviveExpired, OnReviveExpired);
+			nm.AddListener(NotifyType.PauseGame, OnPause);
+			nm.AddListener(NotifyType.UnpauseGame, OnUnpause);
+			nm.AddListener(NotifyType.UIPauseRetry, OnRetry);
+			nm.AddListener(NotifyType.UIPauseQuit, OnQuit);
+			nm.AddListener(NotifyType.UISummaryContinue, OnQuit);
+			nm.AddListener(NotifyType.RunTutorialText, OnTutorialText);
+			nm.AddListener(NotifyType.CurrentSectionChanged, OnSectionChanged);
+
+			GetUIMgr().ShowUI("UINemesisHUD");
+			BeginRun();
+		}
+
+		public override void Update()
+		{
+			base.Update();
+
+			// The tap that starts the run is released first, so the runner does not take it as a jump.
+			if (tapped && Input.touchCount == 0 && !Input.anyKey)
+			{
+				tapped = false;
+				waitTap = false;
+				running = true;
+				StartRunner();
+
+				UserDataMgr udm = GameMgr.GetUDM();
+				udm.AddInt("PlayCountRun", 1, false);
+				udm.AddInt("RunsSinceLevelUp", 1, false);
+				GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunPlayCountUpdate, this);
+			}
+
+			// A revived runner waits in Stop for the next start.
+			if (reviving && GetRunner().IsStop())
+			{
+				reviving = false;
+				StartRunner();
+			}
+
+			if (running && endTime < 0f && DistanceReached())
+			{
+				endTime = 0f;
+				GameMgr.GetUDM().SetInt("TutorialRunDone", 1);
+				GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunEndReached, this);
+			}
+			else if (endTime >= 0f)
+			{
+				float before = endTime;
+				endTime += Time.deltaTime;
+				if (before < END_RUNOUT && endTime >= END_RUNOUT)
+				{
+					GetRunner().EndRun();
+				}
+				if (before < END_RUNOUT + END_SUMMARY && endTime >= END_RUNOUT + END_SUMMARY)
+				{
+					ShowSummary(true);
+				}
+			}
+		}
+
+		public override void Exit()
+		{
+			Time.timeScale = 1f;
+			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
+			nm.RemoveListener(NotifyType.RunGenerateFinished, OnGenerateFinished);
+			nm.RemoveListener(NotifyType.UITapToStart, OnTapToStart);
+			nm.RemoveListener(NotifyType.RunPlayerDead, OnPlayerDead);
+			nm.RemoveListener(NotifyType.PlayerRevive, OnPlayerRevive);
+			nm.RemoveListener(NotifyType.UIReviveExpired, OnReviveExpired);
+			nm.RemoveListener(NotifyType.PauseGame, OnPause);
+			nm.RemoveListener(NotifyType.UnpauseGame, OnUnpause);
+			nm.RemoveListener(NotifyType.UIPauseRetry, OnRetry);
+			nm.RemoveListener(NotifyType.UIPauseQuit, OnQuit);
+			nm.RemoveListener(NotifyType.UISummaryContinue, OnQuit);
+			nm.RemoveListener(NotifyType.RunTutorialText, OnTutorialText);
+			nm.RemoveListener(NotifyType.CurrentSectionChanged, OnSectionChanged);
+
+			foreach (string screen in RUN_SCREENS)
+			{
+				GetUIMgr().HideUI(screen);
+			}
+			world.SetActive(false);
+			playerGO = null;
+			base.Exit();
+		}
+
+		/// <summary>The active runner: the ground runner, or the vehicle on the sky plane.</summary>
+		public override GameObject GetPlayerGO()
+		{
+			return playerGO;
+		}
+
+		/// <summary>
+		/// The world is the child of GameMgr holding the ground runner; goBase is the holder of the
+		/// section templates, found before anything is generated.
+		/// </summary>
+		private void FindWorld()
+		{
+			Transform root = GameMgr.Instance.transform;
+			runnerGround = root.GetComponentsInChildren<RunnerGround>(true)[0];
+			Transform t = runnerGround.transform;
+			while (t.parent != root)
+			{
+				t = t.parent;
+			}
+			world = t.gameObject;
+			runnerSky = world.GetComponentsInChildren<RunnerSky>(true)[0];
+			generators = world.GetComponentsInChildren<GenerateSectionNew>(true);
+			goBase = world.GetComponentsInChildren<DataSection>(true)[0].transform.parent.gameObject;
+			runnerStart = runnerGround.transform.position;
+		}
+
+		/// <summary>
+		/// Puts the ground runner back at the start in Stop and generates the ground plane from the
+		/// level's run data; UITapToStart shows once the sections ahead are there.
+		/// </summary>
+		private void BeginRun()
+		{
+			Time.timeScale = 1f;
+			waitTap = true;
+			tapped = false;
+			running = false;
+			reviving = false;
+			endTime = -1f;
+
+			UserDataMgr udm = GameMgr.GetUDM();
+			udm.SetInt("RunPlayerDistance", 0);
+			udm.SetInt("ReviveCountThisRun", 1);
+
+			runnerGround.transform.position = runnerStart;
+			runnerGround.rigidbody2D.velocity = Vector2.zero;
+			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunEnter, this);
+			runnerGround.InitStartPos();
+
+			GameObject data = GetRunDataObject(udm.GetInt("RunCurrentLevel", 0)) ?? GetRunDataObject(0);
+			foreach (GenerateSectionNew gen in generators)
+			{
+				// The sky plane is generated when the vehicle takes over.
+				if (gen.runnerPlane == RunnerPlane.Sky)
+				{
+					continue;
+				}
+				gen.Init();
+				gen.SetDataObject(data);
+				gen.StartGenerate();
+			}
+		}
+
+		private RunnerController GetRunner()
+		{
+			return playerGO.GetComponent<RunnerController>();
+		}
+
+		private void StartRunner()
+		{
+			Hashtable data = new Hashtable();
+			data.Add("controller", GetRunner());
+			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunPlayerStartRun, this, data);
+		}
+
+		private void ShowSummary(bool win)
+		{
+			Hashtable param = new Hashtable();
+			param.Add("iswin", win);
+			param.Add("isendlessmode", IsEndless());
+			param.Add("gamestate", "run");
+			GetUIMgr().ShowUI("UIStageSummary", param);
+		}
+
+		private void OnGenerateFinished(Notify n)
+		{
+			if (waitTap && !tapped)
+			{
+				GetUIMgr().ShowUI("UITapToStart");
+			}
+		}
+
+		private void OnTapToStart(Notify n)
+		{
+			if (waitTap && !tapped)
+			{
+				tapped = true;
+				GetUIMgr().HideUI("UITapToStart");
+			}
+		}
+
+		private void OnPlayerDead(Notify n)
+		{
+			GetUIMgr().ShowUI("UIRevive");
+		}
+
+		private void OnPlayerRevive(Notify n)
+		{
+			reviving = true;
+		}
+
+		private void OnReviveExpired(Notify n)
+		{
+			GetUIMgr().HideUI("UIRevive");
+			ShowSummary(false);
+		}
+
+		private void OnPause(Notify n)
+		{
+			Time.timeScale = 0f;
+		}
+
+		private void OnUnpause(Notify n)
+		{
+			Time.timeScale = 1f;
+		}
+
+		private void OnRetry(Notify n)
+		{
+			GetUIMgr().HideUI("UITapToStart");
+			BeginRun();
+		}
+
+		private void OnQuit(Notify n)
+		{
+			GetGameStateMgr().SetState("worldmap");
+		}
+
+		private void OnTutorialText(Notify n)
+		{
+			UINemesisHUD hud = GetUIMgr().GetUI("UINemesisHUD") as UINemesisHUD;
+			if (hud != null && n.data["name"] is string)
+			{
+				hud.SetTutorialText((string)n.data["name"]);
+			}
+		}
+
+		private void OnSectionChanged(Notify n)
+		{
+			UINemesisHUD hud = GetUIMgr().GetUI("UINemesisHUD") as UINemesisHUD;
+			GameObject go = n.data["gameobject"] as GameObject;
+			if (hud != null && go != null)
+			{
+				hud.SetCurrentSection(go.name);
+			}
 		}
 
 		/// <summary>Endless when the target distance is -1 or RunIsEndlessMode is set.</summary>

@@ -1,12 +1,15 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace LORVINEX
 {
 	/// <summary>
-	/// One use of a robot attack, added to the fighter by RobotAttack.PreAttack. NotifyStartAttack
-	/// starts it; once attacking and no longer waiting on its animation it is tracked and done.
-	/// When done it posts RobotAttackDone {"behaviour": this} and removes itself.
+	/// One use of a robot attack, added to the fighter by RobotAttack.PreAttack. It waits out the
+	/// tell delay, takes its input (GetInput), and once attacking plays "&lt;anim&gt;Action" (dashing
+	/// by moveDelta when the attack dashes forward); when that is over it is tracked and done.
+	/// Done posts RobotAttackDone {"behaviour": this} and removes the component; the subclasses
+	/// that hit apply it first, through PostFighterHit.
 	/// </summary>
 	public class RobotAttackBehaviour : ALTBehaviour
 	{
@@ -23,14 +26,55 @@ namespace LORVINEX
 		public float tellDelay;
 
 		protected bool isAttacking;
-		/// <summary>Damage multiplier from the charge minigame.</summary>
+		/// <summary>Where the damage and heal ranges are read (the bazooka's charge).</summary>
 		protected float rangeFactor = 1f;
 
+		private float tellLeft;
+		private bool inputTaken;
+		private bool acting;
 		private bool done;
+
+		void Start()
+		{
+			tellLeft = tellDelay;
+			if (tellDelay > 0)
+			{
+				GetAudioMgr().PlaySFX(infoAttack.clipTell);
+			}
+		}
 
 		void Update()
 		{
-			if (!isAttacking || IsWaiting())
+			if (done)
+			{
+				return;
+			}
+			if (tellLeft > 0)
+			{
+				tellLeft -= Time.deltaTime;
+				return;
+			}
+			if (!inputTaken)
+			{
+				inputTaken = true;
+				GetInput();
+			}
+			if (!isAttacking)
+			{
+				return;
+			}
+			if (!acting)
+			{
+				acting = true;
+				if (infoAttack.dashForward)
+				{
+					transform.position = startPos + moveDelta;
+				}
+				Util.SetAnimation(gameObject, GetAnimationName() + "Action", string.Empty, true);
+				GetAudioMgr().PlaySFX(clipOverride != null && clipOverride.clip != null ? clipOverride : infoAttack.clipAttack);
+				return;
+			}
+			if (IsWaiting())
 			{
 				return;
 			}
@@ -39,19 +83,20 @@ namespace LORVINEX
 			OnDone();
 		}
 
+		/// <summary>Starts the attack once the tell is over.</summary>
 		public virtual void NotifyStartAttack()
-		{
-			GetInput();
-		}
-
-		public virtual void GetInput()
 		{
 			isAttacking = true;
 		}
 
+		/// <summary>Called once the tell is over; plain attacks take no input.</summary>
+		public virtual void GetInput()
+		{
+		}
+
 		public virtual bool IsWaiting()
 		{
-			return false;
+			return Util.IsAnimationPlaying(gameObject, GetAnimationName() + "Action");
 		}
 
 		public virtual void TrackAttack() { }
@@ -61,6 +106,7 @@ namespace LORVINEX
 			Finish();
 		}
 
+		/// <summary>Ends the attack at once, without its hit.</summary>
 		public virtual void Interrupt()
 		{
 			isAttacking = false;
@@ -74,28 +120,29 @@ namespace LORVINEX
 				return;
 			}
 			done = true;
-			if (GetNotifyMgr() != null)
+			if (acting && infoAttack.dashForward)
 			{
-				Hashtable data = new Hashtable();
-				data.Add("behaviour", this);
-				GetNotifyMgr().PostNotify(NotifyType.RobotAttackDone, this, data);
+				transform.position = startPos;
 			}
+			Hashtable data = new Hashtable();
+			data.Add("behaviour", this);
+			GetNotifyMgr().PostNotify(NotifyType.RobotAttackDone, this, data);
 			Destroy(this);
 		}
 
 		protected void PauseGame()
 		{
-			if (GetNotifyMgr() != null) { GetNotifyMgr().PostNotify(NotifyType.PauseGame, this); }
+			GetNotifyMgr().PostNotify(NotifyType.PauseGame, this);
 		}
 
 		protected void UnpauseGame()
 		{
-			if (GetNotifyMgr() != null) { GetNotifyMgr().PostNotify(NotifyType.UnpauseGame, this); }
+			GetNotifyMgr().PostNotify(NotifyType.UnpauseGame, this);
 		}
 
 		protected string GetAnimationName()
 		{
-			return infoAttack != null ? infoAttack.animName : string.Empty;
+			return infoAttack.animName;
 		}
 
 		protected string GetTarget()
@@ -103,28 +150,45 @@ namespace LORVINEX
 			return goTarget != null ? goTarget.name : string.Empty;
 		}
 
+		/// <summary>
+		/// The damage; an attack with damage ranges takes the range holding rangeFactor, times the
+		/// damage multiplier (truncated).
+		/// </summary>
 		protected int ComputeFinalDamage()
 		{
-			return (int)(damage * rangeFactor);
+			return ComputeFinal(damage, infoAttack.infoDamageRange, infoMult.multDamage);
 		}
 
+		/// <summary>The heal, from the heal ranges the same way.</summary>
 		protected int ComputeFinalHeal()
 		{
-			return heal;
+			return ComputeFinal(heal, infoAttack.infoHealRange, infoMult.multHeal);
+		}
+
+		int ComputeFinal(int value, List<InfoDamageRange> ranges, float mult)
+		{
+			if (ranges == null || ranges.Count == 0)
+			{
+				return value;
+			}
+			return (int)(infoAttack.GetRangeValue(ranges, rangeFactor) * mult);
 		}
 
 		/// <summary>User property "lastattack": the attack's name.</summary>
 		protected void UpdateUsageProperty()
 		{
-			if (infoAttack == null)
-			{
-				return;
-			}
 			Analytics.AddUserProperty("lastattack", infoAttack.name);
 			Analytics.UpdateUserProperties();
 		}
 
-		/// <summary>The fight applies hits; nothing is applied here yet.</summary>
-		protected void PostFighterHit() { }
+		/// <summary>Hands the final damage (to the other fighter) and heal (to this one) to the fight.</summary>
+		protected void PostFighterHit()
+		{
+			GSRobot fight = GetGameStateMgr().GetCurrentState() as GSRobot;
+			if (fight != null)
+			{
+				fight.OnFighterHit(isPlayer, ComputeFinalDamage(), ComputeFinalHeal(), infoAttack.interrupt);
+			}
+		}
 	}
 }

@@ -1,6 +1,14 @@
 namespace LORVINEX
 {
+	/// <summary>
+	/// A counter: hits when done; the fight interrupts the other side's attack (its data sets interrupt).
+	/// </summary>
 	public class RobotAttackCounter : RobotAttackBehaviour
 	{
+		public override void OnDone()
+		{
+			PostFighterHit();
+			base.OnDone();
+		}
 	}
 }

@@ -1,6 +1,14 @@
 namespace LORVINEX
 {
+	/// <summary>
+	/// A heal: heals its own fighter when done.
+	/// </summary>
 	public class RobotAttackHeal : RobotAttackBehaviour
 	{
+		public override void OnDone()
+		{
+			PostFighterHit();
+			base.OnDone();
+		}
 	}
 }

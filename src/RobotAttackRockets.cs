@@ -1,6 +1,14 @@
 namespace LORVINEX
 {
+	/// <summary>
+	/// Rockets: hit the target when done.
+	/// </summary>
 	public class RobotAttackRockets : RobotAttackBehaviour
 	{
+		public override void OnDone()
+		{
+			PostFighterHit();
+			base.OnDone();
+		}
 	}
 }

@@ -1,6 +1,14 @@
 namespace LORVINEX
 {
+	/// <summary>
+	/// A sword slash: hits the target when done.
+	/// </summary>
 	public class RobotAttackSword : RobotAttackBehaviour
 	{
+		public override void OnDone()
+		{
+			PostFighterHit();
+			base.OnDone();
+		}
 	}
 }

@@ -113,6 +113,12 @@ namespace LORVINEX
 		public virtual bool IsDying() { return false; }
 		protected virtual void SetStop() { }
 
+		/// <summary>Stops the runner at the end of a run (GSRun, after RunEndReached).</summary>
+		public void EndRun()
+		{
+			SetStop();
+		}
+
 		/// <summary>
 		/// Does not post RunPlayerStartRun: the subclasses call it from that notification's
 		/// handler.

@@ -1017,7 +1017,7 @@ namespace LORVINEX
 			
 			private void UpdateStop() 
 			{ 
-				if (!finishedRunning && 
+				if (!finishedRunning || 
 					Util.IsAnimationPlaying(goPlayerSprite, "Pose")) 
 				{
 					return;
@@ -1029,6 +1029,7 @@ namespace LORVINEX
 				int levelExp = GetUserDataMgr().GetInt("RunLevelTargetDistance", 0);
 				
 				GetUserDataMgr().AddInt("BufferedExperience", levelExp, false);
+				this.finishedRunning = false;
 			}
 			
 			private void UpdateFallPit()

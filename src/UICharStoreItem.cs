@@ -4,11 +4,12 @@ namespace LORVINEX
 {
 	/// <summary>
 	/// One item of the character store, by its store id. Selecting it deselects the others of its
-	/// group.
+	/// group; selectedMark shows while it is selected.
 	/// </summary>
 	public class UICharStoreItem : MonoBehaviour
 	{
 		public string iapID;
+		public GameObject selectedMark;
 		public bool selected;
 
 		public void SelectItem()
@@ -18,10 +19,19 @@ namespace LORVINEX
 			{
 				foreach (UICharStoreItem item in group.GetComponentsInChildren<UICharStoreItem>(true))
 				{
-					item.selected = false;
+					item.SetSelected(false);
 				}
 			}
-			selected = true;
+			SetSelected(true);
+		}
+
+		public void SetSelected(bool on)
+		{
+			selected = on;
+			if (selectedMark != null)
+			{
+				NGUITools.SetActive(selectedMark, on);
+			}
 		}
 	}
 }

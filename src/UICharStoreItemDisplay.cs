@@ -3,15 +3,17 @@ using UnityEngine;
 namespace LORVINEX
 {
 	/// <summary>
-	/// Shows the items under it, seen through the hero sprite camera.
+	/// Shows the items under it, seen through the hero sprite camera: InitDisplay fills it with its
+	/// items, OnHide empties it and clears the selection.
 	/// </summary>
 	public class UICharStoreItemDisplay : MonoBehaviour
 	{
-		private Camera displayCamera;
-
 		public void InitDisplay(Camera cam)
 		{
-			displayCamera = cam;
+			foreach (UICharStoreItem item in GetComponentsInChildren<UICharStoreItem>(true))
+			{
+				NGUITools.SetActive(item.gameObject, true);
+			}
 		}
 
 		public void InitFirstItem()
@@ -27,7 +29,8 @@ namespace LORVINEX
 		{
 			foreach (UICharStoreItem item in GetComponentsInChildren<UICharStoreItem>(true))
 			{
-				item.selected = false;
+				item.SetSelected(false);
+				NGUITools.SetActive(item.gameObject, false);
 			}
 		}
 	}

@@ -20,6 +20,11 @@ namespace LORVINEX
 		/// </summary>
 		public UIWidget[] tabGroups;
 
+		/// <summary>
+		/// The tabs' buttons, in the order of tabGroups; each calls OnTabBtn.
+		/// </summary>
+		public UIButton[] tabButtons;
+
 		protected List<TabData> tabs = new List<TabData>();
 		protected TabData currTab;
 		protected TabData prevTab;
@@ -69,6 +74,22 @@ namespace LORVINEX
 			if(td == null || td.group == null)
 				return;
 			NGUITools.SetActive(td.group.gameObject, active);
+		}
+
+		/// <summary>
+		/// A tab button's click: the clicked button's tab becomes the current one, its group alone
+		/// active, then OnTabChanged.
+		/// </summary>
+		public void OnTabBtn()
+		{
+			int i = tabButtons != null ? System.Array.IndexOf(tabButtons, UIButton.current) : -1;
+			if(i < 0 || i >= tabs.Count || tabs[i] == currTab)
+				return;
+			prevTab = currTab;
+			currTab = tabs[i];
+			ToggleTab(prevTab, false);
+			ToggleTab(currTab, true);
+			OnTabChanged();
 		}
 
 		public virtual void OnTabChanged(){}

@@ -242,6 +242,7 @@ namespace LORVINEX
         protected override void OnGainFocus()
         {
             base.OnGainFocus();
+            refreshCityButtons = true;
             // get rid of pressed color
             foreach (GameObject button in clonedButtonSet)
             {

@@ -32,9 +32,11 @@ namespace Tests
 			Environment.SetEnvironmentVariable("SWRVE_RESOURCES", path);
 		}
 
+		/// <summary>The boot scene up to the world map, its first-time tutorial marked done.</summary>
 		protected static void Boot()
 		{
 			Scene.Build();
+			GameMgr.GetUDM().SetInt("TutorialMapDone", 1);
 			for (int i = 0; i < 300 && Focus() != "UIWorldMap"; i++)
 				Commands.Run("frames 1");
 			Assert.Equal("UIWorldMap", Focus());

@@ -29,6 +29,7 @@ namespace Tests
 			server.Start();
 			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = "http://127.0.0.1:" + server.Port;
 			Scene.Build();
+			GameMgr.GetUDM().SetInt("TutorialMapDone", 1);
 			Until(() => Focus() == "UIWorldMap");
 		}
 

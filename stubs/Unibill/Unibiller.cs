@@ -28,22 +28,35 @@ public static class Unibiller
 	public static void initiatePurchase(PurchasableItem purchasable, string developerPayload = "")
 	{
 		Debug.Log("Unibiller: purchase of " + (purchasable != null ? purchasable.Id : "null") + " failed (no billing)");
-		if (onPurchaseFailed != null)
-			onPurchaseFailed(purchasable);
+		Raise(onPurchaseFailed, purchasable);
 	}
 
 	public static void restoreTransactions()
 	{
 		Debug.Log("Unibiller: nothing to restore");
-		if (onTransactionsRestored != null)
-			onTransactionsRestored(true);
+		Raise(onTransactionsRestored, true);
 	}
 
 	/// <summary>For tests only: reports a completed purchase of the item carrying the given receipt.</summary>
 	public static void CompletePurchaseForTest(string id, string receipt)
 	{
-		if (onPurchaseCompleteEvent != null)
-			onPurchaseCompleteEvent(new PurchaseEvent(GetPurchasableItemById(id), receipt));
+		Raise(onPurchaseCompleteEvent, new PurchaseEvent(GetPurchasableItemById(id), receipt));
+	}
+
+	/// <summary>
+	/// Calls each handler, skipping those of destroyed components: they would have removed
+	/// themselves in OnDisable, which a whole-scene reset does not send.
+	/// </summary>
+	static void Raise<T>(Action<T> handlers, T arg)
+	{
+		if (handlers == null)
+			return;
+		foreach (Action<T> h in handlers.GetInvocationList())
+		{
+			UnityEngine.Object o = h.Target as UnityEngine.Object;
+			if (ReferenceEquals(o, null) || o)
+				h(arg);
+		}
 	}
 
 	static List<PurchasableItem> Items()

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LORVINEX;
+using LorvinexHost;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The ground run's jobs, through the scene the host builds and its typed commands.</summary>
+	public class RunTests : FrameworkTestBase
+	{
+		readonly List<string> posted = new List<string>();
+
+		static UserDataMgr Udm => GameMgr.GetUDM();
+		static RunnerGround Runner => GameMgr.Instance.GetComponentsInChildren<RunnerGround>(true)[0];
+		static string State() => GameMgr.Instance.GetGameStateMgr().GetCurrentStateName();
+		static UIBase Ui(string name) => GameMgr.Instance.GetUIMgr().GetUI(name);
+		static string Show() => Commands.Run("show");
+
+		static string Focus()
+		{
+			UIBase ui = GameMgr.Instance.GetUIMgr().GetFocusUI();
+			return ui != null ? ui.name : null;
+		}
+
+		static void Until(Func<bool> done, int max = 600)
+		{
+			for (int i = 0; i < max && !done(); i++)
+			{
+				Commands.Run("frames 1");
+			}
+			Assert.True(done());
+		}
+
+		/// <summary>Runs frames until the screen has the focus and has finished showing.</summary>
+		static void Shown(string screen, int max = 600)
+		{
+			Until(() => Focus() == screen && !Ui(screen).IsShowing(), max);
+		}
+
+		static void Run(string command)
+		{
+			Assert.DoesNotContain("error", Commands.Run(command));
+		}
+
+		/// <summary>Starts the game on saved data (as userdata.json holds it), on the world map.</summary>
+		void Boot(string saved)
+		{
+			Directory.CreateDirectory(dataDir);
+			File.WriteAllText(Path.Combine(dataDir, "userdata.json"), "{\"TutorialMapDone\":1" + saved + "}");
+			Scene.Build();
+			Run("frames 30");
+		}
+
+		void Listen(params NotifyType[] types)
+		{
+			foreach (NotifyType t in types)
+			{
+				GameMgr.Instance.GetNotifyMgr().AddListener(t, n => posted.Add(t.ToString()));
+			}
+		}
+
+		int Count(NotifyType t) => posted.Count(p => p == t.ToString());
+
+		/// <summary>The level button of the world map, then a tap once the tap screen is up.</summary>
+		static void StartRun(int target)
+		{
+			Udm.SetInt("RunLevelTargetDistance", target);
+			Run("call \"UI Root/UIWorldMap\" OnLevelRunBtn");
+			Shown("UITapToStart");
+			Run("tap");
+			Run("frames 1");
+			Assert.True(Runner.IsRunStarted());
+		}
+
+		[Fact]
+		public void ARunStartsFromTheMapCountsMetersAndGeneratesAhead()
+		{
+			Boot("");
+			List<float> progress = new List<float>();
+			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.PreRunProgress, n => progress.Add((float)n.data["progress"]));
+			Listen(NotifyType.RunGroundOneMeter, NotifyType.RunPlayerStartRun);
+			StartRun(500);
+			Assert.Equal(1f, progress.Last());
+			Assert.Equal("run", State());
+			Assert.Equal(1, Count(NotifyType.RunPlayerStartRun));
+
+			Run("frames 60");
+			int meters = Udm.GetInt("RunPlayerDistance", 0);
+			Assert.InRange(meters, 15, 25);
+			Assert.Equal(meters, Count(NotifyType.RunGroundOneMeter));
+			Assert.Equal(meters, (int)Runner.transform.position.x);
+			Assert.Contains("RunPlayerDistance=\"" + meters + "m\"", Show());
+
+			Camera cam = Camera.main;
+			float right = cam.transform.position.x + cam.orthographicSize * UnityEngine.Screen.width / UnityEngine.Screen.height;
+			float ahead = Commands.FindPath("GameMgr/RunWorld/GroundGenerator").GetComponentsInChildren<DataSection>()
+				.Max(ds => ds.GetComponent<BoxCollider2D>().bounds.max.x);
+			Assert.True(ahead > right + 30f);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AJumpAndADoubleJumpLandBackToRunningAndAThirdPressDoesNothing()
+		{
+			Boot("");
+			StartRun(500);
+			Listen(NotifyType.RunPlayerFirstJump, NotifyType.RunPlayerDoubleJump);
+			Run("key Space");
+			Run("frames 3");
+			Run("key Space");
+			Run("frames 2");
+			Run("key Space");
+			Assert.Equal(new[] { "RunPlayerFirstJump", "RunPlayerDoubleJump" }, posted);
+
+			Until(() => Runner.IsGrounded(), 60);
+			// Held down, the key is pressed once: one more jump, not one a frame.
+			Input.SetKey(KeyCode.Space, true);
+			Run("frames 5");
+			Input.SetKey(KeyCode.Space, false);
+			Assert.Equal(2, Count(NotifyType.RunPlayerFirstJump));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ThePowerUpCheatShowsOnTheHudDrainsAndEnds()
+		{
+			Boot("");
+			StartRun(500);
+			Listen(NotifyType.PowerUpExpired);
+			Run("key P");
+			Assert.Contains("PowerUp=\"SWORD\" PowerUpBar=1.00", Show());
+
+			Run("frames 150");
+			UISlider bar = Commands.FindPath("UI Root/UINemesisHUD/PowerUpBar").GetComponent<UISlider>();
+			Assert.InRange(bar.value, 0.45f, 0.55f);
+			Run("frames 160");
+			Assert.DoesNotContain("SWORD", Show());
+			Assert.False(bar.gameObject.activeSelf);
+			Assert.Equal(1, Count(NotifyType.PowerUpExpired));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void APitKillsTheRunnerAndGemsReviveItAtARisingCostElseTheStoreOpens()
+		{
+			Boot(",\"TutorialRobotDone\":1,\"TutorialRunDone\":1,\"TotalGems\":10");
+			StartRun(500);
+			Listen(NotifyType.RunPitKillPlayer, NotifyType.RunPlayerStartRun);
+			Shown("UIRevive");
+			Assert.Equal(1, Count(NotifyType.RunPitKillPlayer));
+			Assert.InRange(Runner.transform.position.x, 158f, 162f);
+			Assert.Contains("CostLabel=\"5(g)\"", Show());
+			UILabel count = Commands.FindPath("UI Root/UIRevive/ReviveProgressBar/Count").GetComponent<UILabel>();
+			string before = count.text;
+			Run("frames 30");
+			Assert.Equal(int.Parse(before) - 1, int.Parse(count.text));
+
+			Run("click \"UI Root/UIRevive/OnRevive\"");
+			Assert.Equal(5, Udm.GetInt("TotalGems", 0));
+			Until(() => Count(NotifyType.RunPlayerStartRun) == 1, 120);
+			Assert.True(Runner.IsShielded());
+			Assert.True(Runner.transform.position.x > 161f);
+			Run("frames 170");
+			Assert.False(Runner.IsShielded());
+
+			Run("key D");
+			Shown("UIRevive");
+			Assert.Contains("CostLabel=\"7(g)\"", Show());
+			Run("click \"UI Root/UIRevive/OnRevive\"");
+			Shown("UIStoreCoins");
+			Assert.Equal(5, Udm.GetInt("TotalGems", 0));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void BeforeTheRobotTutorialADeathIsRevivedForFree()
+		{
+			Boot("");
+			StartRun(500);
+			Listen(NotifyType.RunPlayerDead, NotifyType.PlayerRevive, NotifyType.RunPlayerStartRun);
+			Run("key D");
+			Until(() => Count(NotifyType.RunPlayerStartRun) == 1, 120);
+			Assert.Equal(0, Count(NotifyType.RunPlayerDead));
+			Assert.Equal(1, Count(NotifyType.PlayerRevive));
+			Assert.False(Ui("UIRevive").gameObject.activeSelf);
+			// Before the run tutorial is done the revive shield lasts.
+			Run("frames 200");
+			Assert.True(Runner.IsShielded());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AnExpiredReviveShowsTheSummaryWhoseRetryRestartsAndMapLeaves()
+		{
+			Boot(",\"TutorialRobotDone\":1,\"RunReviveTutorialDone\":1");
+			StartRun(500);
+			Run("frames 30");
+			Run("key D");
+			Shown("UIRevive");
+			Run("key Escape");
+			Shown("UIStageSummary");
+			string shown = Show();
+			Assert.Contains("Experience=\"0xp\"", shown);
+			Assert.Contains("LoseLabel=\"YOU LOSE\"", shown);
+			Assert.Contains("LoseButtons/OnRetry LoseButtons/OnMap", shown);
+			Assert.False(Ui("UIRevive").gameObject.activeSelf);
+
+			Run("click \"UI Root/UIStageSummary/LoseButtons/OnRetry\"");
+			Shown("UITapToStart");
+			Assert.True(Runner.IsStop());
+			Assert.Equal(0, (int)Runner.transform.position.x);
+			Assert.Equal(0, Udm.GetInt("RunPlayerDistance", -1));
+			Run("tap");
+			Run("frames 30");
+			Assert.True(Runner.transform.position.x > 5f);
+
+			Run("key D");
+			Shown("UIRevive");
+			Run("key Escape");
+			Shown("UIStageSummary");
+			Run("click \"UI Root/UIStageSummary/LoseButtons/OnMap\"");
+			Shown("UIWorldMap");
+			Assert.Equal("worldmap", State());
+			Assert.False(Runner.gameObject.activeInHierarchy);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void PauseStopsTimeUntilContinueOrEscapeAndRetryOrQuitLeaveIt()
+		{
+			Boot("");
+			StartRun(500);
+			Run("click \"UI Root/UINemesisHUD/OnPause\"");
+			Assert.Equal(0f, Time.timeScale);
+			float x = Runner.transform.position.x;
+			Shown("UIPause");
+			Assert.Equal(x, Runner.transform.position.x);
+			Run("click \"UI Root/UIPause/OnContinue\"");
+			Assert.Equal(1f, Time.timeScale);
+
+			Run("click \"UI Root/UINemesisHUD/OnPause\"");
+			Shown("UIPause");
+			Run("key Escape");
+			Assert.Equal(1f, Time.timeScale);
+			Run("frames 10");
+			Assert.True(Runner.transform.position.x > x + 2f);
+
+			Run("click \"UI Root/UINemesisHUD/OnPause\"");
+			Shown("UIPause");
+			Run("click \"UI Root/UIPause/OnRetry\"");
+			Assert.Equal(1f, Time.timeScale);
+			Shown("UITapToStart");
+			Assert.True(Runner.IsStop());
+			Run("tap");
+			Run("click \"UI Root/UINemesisHUD/OnPause\"");
+			Shown("UIPause");
+			Run("click \"UI Root/UIPause/OnQuit\"");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal("worldmap", State());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheTargetDistanceEndsTheRunAsAWinButAnEndlessRunNeverEnds()
+		{
+			Boot("");
+			Listen(NotifyType.RunEndReached);
+			StartRun(60);
+			Shown("UIStageSummary", 300);
+			Assert.Equal(1, Count(NotifyType.RunEndReached));
+			Assert.Equal(60, Udm.GetInt("RunPlayerDistance", 0));
+			Assert.Equal(1, Udm.GetInt("TutorialRunDone", 0));
+			Assert.Equal(60, Udm.GetInt("BufferedExperience", 0));
+			string shown = Show();
+			Assert.Contains("Experience=\"60xp\"", shown);
+			Assert.Contains("WinLabel=\"YOU WIN\"", shown);
+			Assert.Contains("buttons: WinButtons/OnMap", shown);
+			Run("click \"UI Root/UIStageSummary/WinButtons/OnMap\"");
+			Shown("UIWorldMap");
+
+			StartRun(-1);
+			Assert.True(Udm.GetBool("RunIsEndlessMode", false));
+			Run("frames 300");
+			Assert.Equal(1, Count(NotifyType.RunEndReached));
+			Assert.True(Udm.GetInt("RunPlayerDistance", 0) > 100);
+			Assert.DoesNotContain(Commands.FindPath("GameMgr/RunWorld/GroundGenerator").GetComponentsInChildren<DataSection>(), ds => ds.terminalSection);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void DistanceIsReachedAtAPositiveTargetAndNeverInEndless()
+		{
+			Boot("");
+			GSRun run = (GSRun)GameMgr.Instance.GetGameStateMgr().GetGameState("run");
+			Udm.SetInt("RunLevelTargetDistance", 100);
+			Udm.SetInt("RunPlayerDistance", 99);
+			Assert.False(run.DistanceReached());
+			Udm.SetInt("RunPlayerDistance", 100);
+			Assert.True(run.DistanceReached());
+			Udm.SetBool("RunIsEndlessMode", true);
+			Assert.True(run.IsEndless());
+			Assert.False(run.DistanceReached());
+			Udm.SetBool("RunIsEndlessMode", false);
+			Udm.SetInt("RunLevelTargetDistance", -1);
+			Assert.True(run.IsEndless());
+			Assert.False(run.DistanceReached());
+		}
+
+		[Fact]
+		public void SpeedFollowsTheFarthestThresholdReachedAndDefaultsWithoutOne()
+		{
+			Boot("");
+			StartRun(500);
+			Runner.speedTarget = new List<RunnerController.DistanceSpeed> { new RunnerController.DistanceSpeed(0f, 8f), new RunnerController.DistanceSpeed(20f, 16f) };
+			Run("frames 2");
+			Assert.Equal(8f, Runner.speedCurrent);
+			Until(() => Runner.transform.position.x > 21f, 120);
+			Run("frames 1");
+			Assert.Equal(16f, Runner.speedCurrent);
+			Runner.speedTarget = new List<RunnerController.DistanceSpeed>();
+			Run("frames 1");
+			Assert.Equal(10f, Runner.speedCurrent);
+		}
+
+		[Fact]
+		public void GoalsCountTheirNotificationsCompleteOnTheHudPersistAndShowInTheChecklist()
+		{
+			Boot("");
+			StartRun(500);
+			for (int i = 0; i < 10; i++)
+			{
+				Until(() => Runner.IsGrounded(), 60);
+				Run("key Space");
+			}
+			Assert.Equal(10, Udm.GetInt("GoalJump10.Track.RunPlayerFirstJump", 0));
+			Until(() => Show().Contains("Text=\"Jump 10 times\""), 30);
+			Assert.Equal((int)AchievementState.Completed, Udm.GetInt("GoalJump10.State", 0));
+
+			// The saved goals come back with a new start; the checklist lists them.
+			Run("frames 1");
+			Engine.Reset();
+			Scene.Build();
+			Run("frames 30");
+			Run("click \"UI Root/UIWorldMap/OnPlayerLevelBtn\"");
+			Shown("UIChecklist");
+			string shown = Show();
+			Assert.Contains("Label=\"Jump 10 times\" Label=\"Double jump 5 times 0/5\" Label=\"Play 3 runs 1/3\"", shown);
+			Assert.True(Commands.FindPath("UI Root/UIChecklist/Goal0/Check").activeSelf);
+			Assert.False(Commands.FindPath("UI Root/UIChecklist/Goal1/Check").activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheSummaryRecordsTheHighScoreAndOpensADueDailyReward()
+		{
+			DateTime y = DateTime.Now.AddDays(-1);
+			Boot(",\"TutorialRobotDone\":1,\"RunReviveTutorialDone\":1,\"DailyRewardStartY\":" + y.Year + ",\"DailyRewardStartM\":" + y.Month +
+				",\"DailyRewardStartD\":" + y.Day + ",\"DailyRewardCount\":0");
+			StartRun(500);
+			Run("frames 45");
+			Run("key D");
+			Shown("UIRevive");
+			Run("key Escape");
+			Shown("UIDailyReward");
+			int meters = Udm.GetInt("RunPlayerDistance", 0);
+			Assert.True(meters > 10);
+			Assert.Equal(meters, Udm.GetInt("HighScoreDistance", 0));
+			Assert.Contains("Day=\"Day 1\"", Show());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

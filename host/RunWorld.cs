@@ -74,7 +74,9 @@ namespace LorvinexHost
 			Add<BoxCollider2D>(start).size = new Vector2(80f, 2f);
 
 			GameObject templates = Obj("Sections", world, false);
-			Floor(Section(templates, "SectionFlat00", RunnerPlane.Data, false, 1), "Ground", 0f, 40f);
+			GameObject flat = Section(templates, "SectionFlat00", RunnerPlane.Data, false, 1);
+			Floor(flat, "Ground", 0f, 40f);
+			Add<SectionTutorialText>(flat).text = string.Empty;
 			Floor(Section(templates, "SectionEnd00", RunnerPlane.Data, true, 0), "Ground", 0f, 40f);
 			Section(templates, "SectionSky00", RunnerPlane.Sky, false, 1);
 			PitSection(templates);
@@ -107,18 +109,21 @@ namespace LorvinexHost
 		}
 
 		/// <summary>A floor piece on the Ground layer, centred at x, with its top at y = 0.</summary>
-		static GameObject Floor(GameObject section, string name, float x, float width)
+		static void Floor(GameObject section, string name, float x, float width)
 		{
 			GameObject floor = Obj(name, section, true, x, -1f);
 			floor.layer = LayerMask.NameToLayer("Ground");
 			Add<BoxCollider2D>(floor).size = new Vector2(width, 2f);
-			return section;
 		}
 
-		/// <summary>"SectionPit00": a 3 m gap in the middle of the floor, a RoadPit trigger (Hazard layer) below it.</summary>
+		/// <summary>
+		/// "SectionPit00": a 3 m gap in the middle of the floor, a RoadPit trigger (Hazard layer) below
+		/// it, and a tutorial text for the HUD (which a flat section's empty text clears).
+		/// </summary>
 		static void PitSection(GameObject parent)
 		{
 			GameObject go = Section(parent, "SectionPit00", RunnerPlane.Data, false, 0);
+			Add<SectionTutorialText>(go).text = "Jump over the pit!";
 			Floor(go, "GroundL", -10.75f, 18.5f);
 			Floor(go, "GroundR", 10.75f, 18.5f);
 			GameObject pit = Trigger(go, "RoadPit", 0f, -2f, new Vector2(2.8f, 2f));

@@ -11,7 +11,7 @@ namespace LorvinexHost
 {
 	public static partial class Scene
 	{
-		/// <summary>Every screen the code shows, by object name (= the name UIMgr is asked for).</summary>
+		/// <summary>Every screen the code shows, by object name (= the name UIMgr is asked for), and UIStoreChar_old, which only `call "UI Root" ShowUI UIStoreChar_old` shows.</summary>
 		public static readonly string[] ScreenNames =
 		{
 			"UIWorldMap", "UIMainMenu", "UIKaijuAlert", "UIKaijuSelect", "UISettings", "UIHQ", "UIHQComics",

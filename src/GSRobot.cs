@@ -173,7 +173,8 @@ namespace LORVINEX
 			{
 				return;
 			}
-			if (Input.GetKeyDown(KeyCode.Escape))
+			// Escape also closes the pause (UIPause), which runs first: not while it is still up.
+			if (Input.GetKeyDown(KeyCode.Escape) && !GetUIMgr().GetUI("UIPause").gameObject.activeSelf)
 			{
 				GetUIMgr().ShowUI("UIPause");
 				GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.PauseGame, this);

@@ -10,7 +10,6 @@ namespace LORVINEX
 	{
 		public string iapID;
 		public GameObject selectedMark;
-		public bool selected;
 
 		public void SelectItem()
 		{
@@ -27,7 +26,6 @@ namespace LORVINEX
 
 		public void SetSelected(bool on)
 		{
-			selected = on;
 			if (selectedMark != null)
 			{
 				NGUITools.SetActive(selectedMark, on);

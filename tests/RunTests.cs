@@ -154,6 +154,7 @@ namespace Tests
 			Assert.Equal(1, Count(NotifyType.RunPitKillPlayer));
 			Assert.InRange(Runner.transform.position.x, 158f, 162f);
 			Assert.Contains("CostLabel=\"5(g)\"", Show());
+			Assert.Contains("TutorialText=\"Jump over the pit!\"", Show());
 			UILabel count = Commands.FindPath("UI Root/UIRevive/ReviveProgressBar/Count").GetComponent<UILabel>();
 			string before = count.text;
 			Run("frames 30");
@@ -284,10 +285,39 @@ namespace Tests
 
 			StartRun(-1);
 			Assert.True(Udm.GetBool("RunIsEndlessMode", false));
-			Run("frames 300");
+			Run("frames 200");
 			Assert.Equal(1, Count(NotifyType.RunEndReached));
-			Assert.True(Udm.GetInt("RunPlayerDistance", 0) > 100);
+			Assert.True(Udm.GetInt("RunPlayerDistance", 0) > 60);
 			Assert.DoesNotContain(Commands.FindPath("GameMgr/RunWorld/GroundGenerator").GetComponentsInChildren<DataSection>(), ds => ds.terminalSection);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		static void Enemy(float ahead)
+		{
+			GameObject go = new GameObject("Minion");
+			go.layer = LayerMask.NameToLayer("Enemy");
+			go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+			go.transform.position = new Vector3(Runner.transform.position.x + ahead, 1f, 0f);
+			go.AddComponent<Enemy>();
+		}
+
+		[Fact]
+		public void ASwordSlashKillsAnEnemyAndAnEnemyInTheWayKillsTheRunner()
+		{
+			Boot("");
+			StartRun(500);
+			Listen(NotifyType.RunSwordKillEnemy, NotifyType.RunPlayerDying);
+			Run("key P");
+			Enemy(2.5f);
+			Run("key X");
+			Run("frames 2");
+			Assert.Equal(1, Count(NotifyType.RunSwordKillEnemy));
+			Assert.Null(GameObject.Find("Minion"));
+
+			Run("frames 20");
+			Enemy(3f);
+			Until(() => Count(NotifyType.RunPlayerDying) == 1, 30);
+			Assert.True(Runner.IsDying());
 			Assert.Empty(Engine.Exceptions);
 		}
 

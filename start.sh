@@ -6,8 +6,8 @@ set -euo pipefail
 cd "$(dirname "$0")"
 PORT=8787
 
-dotnet build host/Host.csproj -nologo -v q
-dotnet build stubs/AltitudeServer -nologo -v q
+dotnet build host/Host.csproj -nologo -v q >&2
+dotnet build stubs/AltitudeServer -nologo -v q >&2
 
 LOG="${TMPDIR:-/tmp}/lorvinex-server.$$.log"
 dotnet run --no-build --project stubs/AltitudeServer -- "$PORT" >"$LOG" 2>&1 &

@@ -68,9 +68,9 @@ namespace LorvinexHost
 		static void BuildRobotAttacks(GameObject root)
 		{
 			Add<DataRobotMode>(root);
-			Attack(root, "_AttackSPunch1", RobotAttackType.Punch, RobotAttackColor.Red, 2f, 10, 0, 0.3f);
+			Attack(root, "_AttackSPunch1", RobotAttackType.Punch, RobotAttackColor.Red, 2f, 10, 0, 0.3f).dashForward = true;
 			Attack(root, "_AttackRocket1", RobotAttackType.Rocket, RobotAttackColor.Yellow, 4f, 18, 0, 0.5f);
-			Attack(root, "_AttackSword1", RobotAttackType.Sword, RobotAttackColor.Red, 3f, 14, 0, 0.4f);
+			Attack(root, "_AttackSword1", RobotAttackType.Sword, RobotAttackColor.Red, 3f, 14, 0, 0.4f).dashForward = true;
 			Attack(root, "_AttackHeal1", RobotAttackType.Heal, RobotAttackColor.Green, 6f, 0, 15, 0f).targetSelf = true;
 			Attack(root, "_AttackShield1", RobotAttackType.Shield, RobotAttackColor.Blue, 5f, 0, 0, 0.5f).targetSelf = true;
 			Attack(root, "_AttackCounter1", RobotAttackType.Counter, RobotAttackColor.Pink, 5f, 8, 0, 0f).interrupt = true;

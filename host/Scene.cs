@@ -532,6 +532,7 @@ namespace LorvinexHost
 				UIGoalsCheckItem item = Add<UIGoalsCheckItem>(row);
 				item.label = Label(row, "Label");
 				item.check = Sprite(row, "Check", "check", false);
+				Label(item.check.gameObject, "Check", "(done)");
 			}
 			Add<UILeaderboard>(go);
 		}

@@ -17,6 +17,7 @@ namespace LORVINEX
             if (this.state != AchievementState.Started)
                 return;
 
+            this.debugTargetValue = this.targetDistance;
             GameObject go = GameMgr.Instance.GetPlayerGO();
             if (go == null)
                 return;

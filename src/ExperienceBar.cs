@@ -9,8 +9,8 @@ namespace LORVINEX
 	{
 		public void Initialize()
 		{
-			UIProgressBar bar = GetComponentInChildren<UIProgressBar>();
-			if (bar != null)
+			// The summary empties the bar while it is still inactive.
+			foreach (UIProgressBar bar in GetComponentsInChildren<UIProgressBar>(true))
 			{
 				bar.value = 0f;
 			}

@@ -99,11 +99,6 @@ namespace LORVINEX
 			base.Exit();
 		}
 
-		public override GameObject GetPlayerGO()
-		{
-			return player.go;
-		}
-
 		/// <summary>
 		/// Full hit points (the robot's from DataConstants, the kaiju's from the fight), fresh
 		/// slots set up (so on cooldown), the revive count back to 1.
@@ -238,7 +233,6 @@ namespace LORVINEX
 			}
 			target.hp = System.Math.Max(0, target.hp - damage);
 			hitter.hp = System.Math.Min(hitter.maxHP, hitter.hp + heal);
-			UpdateHUD();
 
 			if (kaiju.hp == 0)
 			{
@@ -251,6 +245,7 @@ namespace LORVINEX
 				StopAttacks();
 				GetUIMgr().ShowUI("UIRevive");
 			}
+			UpdateHUD();
 		}
 
 		/// <summary>

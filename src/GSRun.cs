@@ -27,7 +27,6 @@ namespace LORVINEX
 
 		private GameObject world;
 		private RunnerGround runnerGround;
-		private RunnerSky runnerSky;
 		private GenerateSectionNew[] generators;
 		private GameObject playerGO;
 		private Vector3 runnerStart;
@@ -65,23 +64,7 @@ namespace LORVINEX
 				FindWorld();
 			}
 			world.SetActive(true);
-			playerGO = runnerGround.gameObject;
-			runnerPlane = RunnerPlane.Data;
-
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			nm.AddListener(NotifyType.RunGenerateFinished, OnGenerateFinished);
-			nm.AddListener(NotifyType.UITapToStart, OnTapToStart);
-			nm.AddListener(NotifyType.RunPlayerDead, OnPlayerDead);
-			nm.AddListener(NotifyType.PlayerRevive, OnPlayerRevive);
-			nm.AddListener(NotifyType.UIReviveExpired, OnReviveExpired);
-			nm.AddListener(NotifyType.PauseGame, OnPause);
-			nm.AddListener(NotifyType.UnpauseGame, OnUnpause);
-			nm.AddListener(NotifyType.UIPauseRetry, OnRetry);
-			nm.AddListener(NotifyType.UIPauseQuit, OnQuit);
-			nm.AddListener(NotifyType.UISummaryContinue, OnQuit);
-			nm.AddListener(NotifyType.RunTutorialText, OnTutorialText);
-			nm.AddListener(NotifyType.CurrentSectionChanged, OnSectionChanged);
-
+			SetListeners(true);
 			GetUIMgr().ShowUI("UINemesisHUD");
 			BeginRun();
 		}
@@ -135,20 +118,7 @@ namespace LORVINEX
 		public override void Exit()
 		{
 			Time.timeScale = 1f;
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			nm.RemoveListener(NotifyType.RunGenerateFinished, OnGenerateFinished);
-			nm.RemoveListener(NotifyType.UITapToStart, OnTapToStart);
-			nm.RemoveListener(NotifyType.RunPlayerDead, OnPlayerDead);
-			nm.RemoveListener(NotifyType.PlayerRevive, OnPlayerRevive);
-			nm.RemoveListener(NotifyType.UIReviveExpired, OnReviveExpired);
-			nm.RemoveListener(NotifyType.PauseGame, OnPause);
-			nm.RemoveListener(NotifyType.UnpauseGame, OnUnpause);
-			nm.RemoveListener(NotifyType.UIPauseRetry, OnRetry);
-			nm.RemoveListener(NotifyType.UIPauseQuit, OnQuit);
-			nm.RemoveListener(NotifyType.UISummaryContinue, OnQuit);
-			nm.RemoveListener(NotifyType.RunTutorialText, OnTutorialText);
-			nm.RemoveListener(NotifyType.CurrentSectionChanged, OnSectionChanged);
-
+			SetListeners(false);
 			foreach (string screen in RUN_SCREENS)
 			{
 				GetUIMgr().HideUI(screen);
@@ -162,6 +132,34 @@ namespace LORVINEX
 		public override GameObject GetPlayerGO()
 		{
 			return playerGO;
+		}
+
+		private void SetListeners(bool add)
+		{
+			NotifyType[] types =
+			{
+				NotifyType.RunGenerateFinished, NotifyType.UITapToStart, NotifyType.RunPlayerDead, NotifyType.PlayerRevive,
+				NotifyType.UIReviveExpired, NotifyType.PauseGame, NotifyType.UnpauseGame, NotifyType.UIPauseRetry,
+				NotifyType.UIPauseQuit, NotifyType.UISummaryContinue, NotifyType.RunTutorialText, NotifyType.CurrentSectionChanged,
+			};
+			NotifyCallback[] handlers =
+			{
+				OnGenerateFinished, OnTapToStart, OnPlayerDead, OnPlayerRevive,
+				OnReviveExpired, OnPause, OnUnpause, OnRetry,
+				OnQuit, OnQuit, OnTutorialText, OnSectionChanged,
+			};
+			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
+			for (int i = 0; i < types.Length; i++)
+			{
+				if (add)
+				{
+					nm.AddListener(types[i], handlers[i]);
+				}
+				else
+				{
+					nm.RemoveListener(types[i], handlers[i]);
+				}
+			}
 		}
 
 		/// <summary>
@@ -178,15 +176,14 @@ namespace LORVINEX
 				t = t.parent;
 			}
 			world = t.gameObject;
-			runnerSky = world.GetComponentsInChildren<RunnerSky>(true)[0];
 			generators = world.GetComponentsInChildren<GenerateSectionNew>(true);
 			goBase = world.GetComponentsInChildren<DataSection>(true)[0].transform.parent.gameObject;
 			runnerStart = runnerGround.transform.position;
 		}
 
 		/// <summary>
-		/// Puts the ground runner back at the start in Stop and generates the ground plane from the
-		/// level's run data; UITapToStart shows once the sections ahead are there.
+		/// A run begins on the ground: the ground runner back at the start in Stop, the ground plane
+		/// generated from the level's run data; UITapToStart shows once the sections ahead are there.
 		/// </summary>
 		private void BeginRun()
 		{
@@ -196,9 +193,12 @@ namespace LORVINEX
 			running = false;
 			reviving = false;
 			endTime = -1f;
+			playerGO = runnerGround.gameObject;
+			runnerPlane = RunnerPlane.Data;
 
 			UserDataMgr udm = GameMgr.GetUDM();
 			udm.SetInt("RunPlayerDistance", 0);
+			udm.SetInt("CurrentCoins", 0);
 			udm.SetInt("ReviveCountThisRun", 1);
 
 			runnerGround.transform.position = runnerStart;
@@ -287,6 +287,7 @@ namespace LORVINEX
 		private void OnRetry(Notify n)
 		{
 			GetUIMgr().HideUI("UITapToStart");
+			GetUIMgr().HideUI("UIRevive");
 			BeginRun();
 		}
 

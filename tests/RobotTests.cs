@@ -66,7 +66,11 @@ namespace Tests
 			FramesUntil("UIRobotHUD/Attack1", "1 _AttackSPunch1 ready");
 			Run("key Alpha1");
 			Assert.Equal("1 _AttackSPunch1 active", Label("UIRobotHUD/Attack1"));
+			Transform robot = Commands.FindPath("GameMgr/RobotWorld/PlayerRobot").transform;
+			Run("frames 12");
+			Assert.Equal(2f, robot.position.x, 3); // dashed to the kaiju's contact point
 			FramesUntil("UIRobotHUD/KaijuHP", "Crabzilla 50/60", 30);
+			Assert.Equal(-4f, robot.position.x, 3);
 			FramesUntil("UIRobotHUD/Attack1", "1 _AttackSPunch1 cooldown", 1);
 
 			FramesUntil("UIRobotHUD/Attack3", "3 _AttackHeal1 ready");

@@ -292,30 +292,38 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		static void Enemy(float ahead)
+		static void PlaceEnemy(float ahead, float width = 1f)
 		{
 			GameObject go = new GameObject("Minion");
 			go.layer = LayerMask.NameToLayer("Enemy");
-			go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+			go.AddComponent<BoxCollider2D>().size = new Vector2(width, 2f);
 			go.transform.position = new Vector3(Runner.transform.position.x + ahead, 1f, 0f);
 			go.AddComponent<Enemy>();
 		}
 
 		[Fact]
-		public void ASwordSlashKillsAnEnemyAndAnEnemyInTheWayKillsTheRunner()
+		public void AStompOrASwordSlashKillsAnEnemyAndAnEnemyInTheWayKillsTheRunner()
 		{
 			Boot("");
 			StartRun(500);
-			Listen(NotifyType.RunSwordKillEnemy, NotifyType.RunPlayerDying);
+			Listen(NotifyType.RunPlayerJumpOverEnemy, NotifyType.RunSwordKillEnemy, NotifyType.RunPlayerDying);
+			Run("key Space");
+			Until(() => Runner.rigidbody2D.velocity.y < 0f, 30);
+			PlaceEnemy(1.5f, 3f);
+			Until(() => Count(NotifyType.RunPlayerJumpOverEnemy) == 1, 30);
+			Run("frames 1");
+			Assert.Null(GameObject.Find("Minion"));
+
+			Until(() => Runner.IsGrounded(), 60);
 			Run("key P");
-			Enemy(2.5f);
+			PlaceEnemy(2.5f);
 			Run("key X");
 			Run("frames 2");
 			Assert.Equal(1, Count(NotifyType.RunSwordKillEnemy));
 			Assert.Null(GameObject.Find("Minion"));
 
 			Run("frames 20");
-			Enemy(3f);
+			PlaceEnemy(3f);
 			Until(() => Count(NotifyType.RunPlayerDying) == 1, 30);
 			Assert.True(Runner.IsDying());
 			Assert.Empty(Engine.Exceptions);
@@ -378,9 +386,7 @@ namespace Tests
 			Run("click \"UI Root/UIWorldMap/OnPlayerLevelBtn\"");
 			Shown("UIChecklist");
 			string shown = Show();
-			Assert.Contains("Label=\"Jump 10 times\" Label=\"Double jump 5 times 0/5\" Label=\"Play 3 runs 1/3\"", shown);
-			Assert.True(Commands.FindPath("UI Root/UIChecklist/Goal0/Check").activeSelf);
-			Assert.False(Commands.FindPath("UI Root/UIChecklist/Goal1/Check").activeSelf);
+			Assert.Contains("Label=\"Jump 10 times\" Check=\"(done)\" Label=\"Double jump 5 times 0/5\" Label=\"Play 3 runs 1/3\" Label=\"Run 300m in one run 0/300\"", shown);
 			Assert.Empty(Engine.Exceptions);
 		}
 

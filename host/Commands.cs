@@ -247,6 +247,10 @@ namespace LorvinexHost
 				}
 				foreach (UIProgressBar bar in t.GetComponentsInChildren<UIProgressBar>())
 				{
+					if (OffScreen(bar.transform))
+					{
+						continue; // parked out of the UI camera's view (the vehicle timer off the sky plane)
+					}
 					sb.Append(" " + bar.name + "=" + bar.value.ToString("0.00", CultureInfo.InvariantCulture));
 				}
 				List<string> buttons = new List<string>();
@@ -260,6 +264,17 @@ namespace LorvinexHost
 				}
 			}
 			return sb.ToString();
+		}
+
+		static bool OffScreen(Transform t)
+		{
+			Camera cam = UICamera.mainCamera;
+			if (cam == null)
+			{
+				return false;
+			}
+			Vector3 d = t.position - cam.transform.position;
+			return Math.Abs(d.y) > cam.orthographicSize || Math.Abs(d.x) > cam.orthographicSize * Screen.width / Screen.height;
 		}
 
 		/// <summary>"prefs KEY=value" per key: the int, float or string set under it, or (unset).</summary>

@@ -12,9 +12,10 @@ namespace LorvinexHost
 
 		/// <summary>
 		/// One run data set, "Run00" (the level index is the name's last two digits): a ground set
-		/// "Ground00" (flat sections from x = 20 to 140, the pit section from 140 to 180, then flat
-		/// sections on; end sections instead of flat ones once the next would reach the target) and
-		/// a sky set "Sky00" (flat sections), with no gaps between sections.
+		/// "Ground00" (flat sections from x = 20 to 140, the pit section from 140 to 180, flat ones to
+		/// 260, the vehicle item's section from 260 to 300, then flat sections on; end sections instead
+		/// of flat ones once the next would reach the target) and a sky set "Sky00" (its one section
+		/// over and over), with no gaps between sections.
 		/// </summary>
 		static void BuildRunData(GameObject root)
 		{
@@ -28,7 +29,7 @@ namespace LorvinexHost
 			holder.city = WorldCity.Beach;
 			holder.dataSet = new[]
 			{
-				SectionSet(run, "Ground00", RunnerPlane.Data, Part(100, ""), Part(0, "SectionPit00"), Part(1000000, "")),
+				SectionSet(run, "Ground00", RunnerPlane.Data, Part(100, ""), Part(0, "SectionPit00"), Part(80, ""), Part(0, "SectionVehicle00"), Part(1000000, "")),
 				SectionSet(run, "Sky00", RunnerPlane.Sky, Part(1000000, "")),
 			};
 			holder.repeatFirst = true;
@@ -78,8 +79,11 @@ namespace LorvinexHost
 			Floor(flat, "Ground", 0f, 40f);
 			Add<SectionTutorialText>(flat).text = string.Empty;
 			Floor(Section(templates, "SectionEnd00", RunnerPlane.Data, true, 0), "Ground", 0f, 40f);
-			Section(templates, "SectionSky00", RunnerPlane.Sky, false, 1);
 			PitSection(templates);
+			GameObject vehicle = Section(templates, "SectionVehicle00", RunnerPlane.Data, false, 0);
+			Floor(vehicle, "Ground", 0f, 40f);
+			Pickup(vehicle, "ItemVehicle", 0f, 1f, LayerMask.NameToLayer("PowerUp"));
+			SkySection(templates);
 
 			Generator(world, "GroundGenerator", RunnerPlane.Data, 0f);
 			Generator(world, "SkyGenerator", RunnerPlane.Sky, 6f);
@@ -131,6 +135,56 @@ namespace LorvinexHost
 			Add<RoadPit>(pit);
 		}
 
+		/// <summary>A pickup (a trigger) at x, y in the section; its Collectible is returned to be set.</summary>
+		static Collectible Pickup(GameObject section, string name, float x, float y, int layer)
+		{
+			GameObject go = Trigger(section, name, x, y, Vector2.one);
+			go.layer = layer;
+			return Add<Collectible>(go);
+		}
+
+		/// <summary>
+		/// "SectionSky00", on the sky generator 6 m up: three coins and the laser power-up (3 s) at the
+		/// height of a vehicle skimming the ground (y = 1), and a drone enemy at y = 6 (physics
+		/// material "Enemy" for the laser) whose gun fires "EnemyShot" to the left once a second.
+		/// </summary>
+		static void SkySection(GameObject parent)
+		{
+			GameObject go = Section(parent, "SectionSky00", RunnerPlane.Sky, false, 1);
+			int coin = LayerMask.NameToLayer("Coin");
+			for (int i = 0; i < 3; i++)
+			{
+				Pickup(go, "Coin", -14f + 2f * i, -5f, coin).coins = 1;
+			}
+			Pickup(go, "VMLaser", -6f, -5f, LayerMask.NameToLayer("PowerUp")).duration = 3f;
+
+			GameObject drone = Obj("Drone", go, true, 10f, 0f);
+			drone.layer = LayerMask.NameToLayer("Enemy");
+			Add<BoxCollider2D>(drone).sharedMaterial = new PhysicsMaterial2D("Enemy");
+			Add<Enemy>(drone);
+			GameObject shot = Shot(drone, "EnemyShot", Team.Enemy, 10f);
+			shot.GetComponent<Projectile>().direction = new Vector2(-1f, 0f);
+			ProjectileGenerator gun = Add<ProjectileGenerator>(Obj("Gun", drone, true, -1f, 0f));
+			gun.source = shot;
+			gun.initCount = 3;
+			gun.interval = 1f;
+		}
+
+		/// <summary>An inactive projectile template: a small trigger on the Projectile layer, without gravity.</summary>
+		static GameObject Shot(GameObject parent, string name, Team team, float speed)
+		{
+			GameObject shot = Obj(name, parent, false);
+			shot.layer = LayerMask.NameToLayer("Projectile");
+			Projectile p = Add<Projectile>(shot);
+			p.team = team;
+			p.speed = speed;
+			Add<Rigidbody2D>(shot).gravityScale = 0f;
+			BoxCollider2D box = Add<BoxCollider2D>(shot);
+			box.size = new Vector2(0.5f, 0.2f);
+			box.isTrigger = true;
+			return shot;
+		}
+
 		static void Generator(GameObject parent, string name, RunnerPlane plane, float y)
 		{
 			GenerateSectionNew gen = Add<GenerateSectionNew>(Obj(name, parent, true, 0f, y));
@@ -178,14 +232,14 @@ namespace LorvinexHost
 		/// <summary>
 		/// "Runner_Sky": the vehicle, 2 x 1 m on the Player layer (physics material "Player" for enemy
 		/// shots), with its sprite, the Explosion template, the laser (a projectile generator firing
-		/// "LaserShot") and shield power-ups, and its own main camera.
+		/// "LaserShot") and shield power-ups, and its own main camera. It falls (gravity x 4) unless
+		/// jump holds it up, and dashes.
 		/// </summary>
 		static void BuildVehicle(GameObject parent)
 		{
 			GameObject go = Obj("Runner_Sky", parent, false, 0f, 6f);
 			go.layer = LayerMask.NameToLayer("Player");
-			Rigidbody2D body = Add<Rigidbody2D>(go);
-			body.gravityScale = 0f;
+			Add<Rigidbody2D>(go).gravityScale = 4f;
 			BoxCollider2D box = Add<BoxCollider2D>(go);
 			box.size = new Vector2(2f, 1f);
 			box.sharedMaterial = new PhysicsMaterial2D("Player");
@@ -197,15 +251,7 @@ namespace LorvinexHost
 			Obj("TeleportFX", go, false);
 			Add<SpriteRenderer>(Obj("Explosion", go, false));
 
-			GameObject shot = Obj("LaserShot", go, false);
-			shot.layer = LayerMask.NameToLayer("Projectile");
-			Projectile p = Add<Projectile>(shot);
-			p.team = Team.Player;
-			p.speed = 30f;
-			Add<Rigidbody2D>(shot).gravityScale = 0f;
-			BoxCollider2D shotBox = Add<BoxCollider2D>(shot);
-			shotBox.size = new Vector2(0.5f, 0.2f);
-			shotBox.isTrigger = true;
+			GameObject shot = Shot(go, "LaserShot", Team.Player, 30f);
 
 			GameObject laser = Obj("VMLaser", go, false, 1f, 0f);
 			Add<PowerUpController>(laser);
@@ -217,6 +263,7 @@ namespace LorvinexHost
 			MainCamera(go);
 
 			RunnerSky rs = Add<RunnerSky>(go);
+			rs.dashEnabled = true;
 			Set(rs, "goPlayerSprite", sprite);
 			Set(rs, "goTeleportFX", Find(go, "TeleportFX"));
 		}

@@ -6,7 +6,8 @@ namespace LORVINEX
 	/// <summary>
 	/// An enemy of the run. Touching a runner kills it (unless shielded), except that a ground
 	/// runner landing on top stomps the enemy and bounces; on the vehicle the touch is also posted
-	/// as VehicleEnemyKillPlayer. A pit (RunPitKillEnemy) or OnDeath removes it.
+	/// as VehicleEnemyKillPlayer. A pit (RunPitKillEnemy), a laser hit (VehicleLaserHitEnemy) or OnDeath
+	/// removes it.
 	/// </summary>
 	public class Enemy : ALTBehaviour
 	{
@@ -15,6 +16,7 @@ namespace LORVINEX
 			if (GetNotifyMgr() != null)
 			{
 				GetNotifyMgr().AddListener(NotifyType.RunPitKillEnemy, OnPitKillEnemy);
+				GetNotifyMgr().AddListener(NotifyType.VehicleLaserHitEnemy, OnPitKillEnemy);
 			}
 		}
 
@@ -23,6 +25,7 @@ namespace LORVINEX
 			if (GetNotifyMgr() != null)
 			{
 				GetNotifyMgr().RemoveListener(NotifyType.RunPitKillEnemy, OnPitKillEnemy);
+				GetNotifyMgr().RemoveListener(NotifyType.VehicleLaserHitEnemy, OnPitKillEnemy);
 			}
 		}
 

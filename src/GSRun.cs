@@ -10,6 +10,9 @@ namespace LORVINEX
 	/// section generators; Enter activates it, Exit deactivates it. A run: the ground generators
 	/// start, RunGenerateFinished shows UITapToStart, the first tap (once released) posts
 	/// RunPlayerStartRun; a death shows UIRevive; the target distance ends the run as a win.
+	/// The vehicle item hands the run to the vehicle (SetRunnerPlane): the sky plane until the
+	/// vehicle is dead, by fuel (a win) or a crash. An endless run then goes on on the ground; a run
+	/// to a kaiju shows UIVehicleSummary, whose continue leads to the robot fight.
 	/// </summary>
 	public class GSRun : GameState
 	{
@@ -27,7 +30,10 @@ namespace LORVINEX
 
 		private GameObject world;
 		private RunnerGround runnerGround;
+		private RunnerSky runnerSky;
 		private GenerateSectionNew[] generators;
+		private GenerateSectionNew skyGenerator;
+		private GameObject runDataObject;
 		private GameObject playerGO;
 		private Vector3 runnerStart;
 
@@ -35,6 +41,10 @@ namespace LORVINEX
 		private bool tapped;
 		private bool running;
 		private bool reviving;
+		private bool retrying;
+		/// <summary>The vehicle was enabled and starts running on the next frame, after its Start.</summary>
+		private bool skyStarting;
+		private bool vehicleExpired;
 		/// <summary>Seconds since RunEndReached; negative before.</summary>
 		private float endTime;
 
@@ -73,6 +83,21 @@ namespace LORVINEX
 		{
 			base.Update();
 
+			// The retry restarts the run once every listener has had the retry (the vehicle first
+			// takes back its coins from CurrentCoins).
+			if (retrying)
+			{
+				retrying = false;
+				BeginRun();
+			}
+
+			if (skyStarting)
+			{
+				skyStarting = false;
+				PostPlayerChanged(RunnerPlane.Sky, runnerSky);
+				runnerSky.StartRun();
+			}
+
 			// The tap that starts the run is released first, so the runner does not take it as a jump.
 			if (tapped && Input.touchCount == 0 && !Input.anyKey)
 			{
@@ -94,7 +119,7 @@ namespace LORVINEX
 				StartRunner();
 			}
 
-			if (running && endTime < 0f && DistanceReached())
+			if (running && endTime < 0f && runnerPlane != RunnerPlane.Sky && DistanceReached())
 			{
 				endTime = 0f;
 				GameMgr.GetUDM().SetInt("TutorialRunDone", 1);
@@ -141,12 +166,14 @@ namespace LORVINEX
 				NotifyType.RunGenerateFinished, NotifyType.UITapToStart, NotifyType.RunPlayerDead, NotifyType.PlayerRevive,
 				NotifyType.UIReviveExpired, NotifyType.PauseGame, NotifyType.UnpauseGame, NotifyType.UIPauseRetry,
 				NotifyType.UIPauseQuit, NotifyType.UISummaryContinue, NotifyType.RunTutorialText, NotifyType.CurrentSectionChanged,
+				NotifyType.VehicleEndReached, NotifyType.VehiclePlayerDead, NotifyType.RunTogglePlane,
 			};
 			NotifyCallback[] handlers =
 			{
 				OnGenerateFinished, OnTapToStart, OnPlayerDead, OnPlayerRevive,
 				OnReviveExpired, OnPause, OnUnpause, OnRetry,
 				OnQuit, OnQuit, OnTutorialText, OnSectionChanged,
+				OnVehicleEndReached, OnVehiclePlayerDead, OnTogglePlane,
 			};
 			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
 			for (int i = 0; i < types.Length; i++)
@@ -170,6 +197,7 @@ namespace LORVINEX
 		{
 			Transform root = GameMgr.Instance.transform;
 			runnerGround = root.GetComponentsInChildren<RunnerGround>(true)[0];
+			runnerSky = root.GetComponentsInChildren<RunnerSky>(true)[0];
 			Transform t = runnerGround.transform;
 			while (t.parent != root)
 			{
@@ -177,6 +205,7 @@ namespace LORVINEX
 			}
 			world = t.gameObject;
 			generators = world.GetComponentsInChildren<GenerateSectionNew>(true);
+			skyGenerator = System.Array.Find(generators, g => g.runnerPlane == RunnerPlane.Sky);
 			goBase = world.GetComponentsInChildren<DataSection>(true)[0].transform.parent.gameObject;
 			runnerStart = runnerGround.transform.position;
 		}
@@ -192,9 +221,14 @@ namespace LORVINEX
 			tapped = false;
 			running = false;
 			reviving = false;
+			retrying = false;
 			endTime = -1f;
+			if (runnerPlane == RunnerPlane.Sky)
+			{
+				ToGround();
+			}
 			playerGO = runnerGround.gameObject;
-			runnerPlane = RunnerPlane.Data;
+			coinsFromSky = 0;
 
 			UserDataMgr udm = GameMgr.GetUDM();
 			udm.SetInt("RunPlayerDistance", 0);
@@ -206,18 +240,50 @@ namespace LORVINEX
 			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunEnter, this);
 			runnerGround.InitStartPos();
 
-			GameObject data = GetRunDataObject(udm.GetInt("RunCurrentLevel", 0)) ?? GetRunDataObject(0);
+			runDataObject = GetRunDataObject(udm.GetInt("RunCurrentLevel", 0)) ?? GetRunDataObject(0);
 			foreach (GenerateSectionNew gen in generators)
 			{
 				// The sky plane is generated when the vehicle takes over.
-				if (gen.runnerPlane == RunnerPlane.Sky)
+				if (gen != skyGenerator)
 				{
-					continue;
+					Generate(gen);
 				}
-				gen.Init();
-				gen.SetDataObject(data);
-				gen.StartGenerate();
 			}
+		}
+
+		private void Generate(GenerateSectionNew gen)
+		{
+			gen.Init();
+			gen.SetDataObject(runDataObject);
+			gen.StartGenerate();
+		}
+
+		/// <summary>
+		/// The vehicle hands back to the ground runner, put where the vehicle is, in Stop; the sky
+		/// plane stops and its sections go.
+		/// </summary>
+		private void ToGround()
+		{
+			runnerPlane = RunnerPlane.Data;
+			skyStarting = false;
+			playerGO = runnerGround.gameObject;
+			runnerGround.transform.position = new Vector3(runnerSky.transform.position.x, runnerStart.y, runnerStart.z);
+			runnerGround.rigidbody2D.velocity = Vector2.zero;
+			runnerSky.gameObject.SetActive(false);
+			runnerGround.gameObject.SetActive(true);
+			skyGenerator.Init();
+			Util.DeleteAllChildren(skyGenerator.gameObject, string.Empty);
+			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunEnter, this);
+			PostPlayerChanged(RunnerPlane.Data, runnerGround);
+		}
+
+		/// <summary>RunPlayerChanged {"runnerplane": (int) plane, "controller"}.</summary>
+		private void PostPlayerChanged(RunnerPlane plane, RunnerController controller)
+		{
+			Hashtable data = new Hashtable();
+			data.Add("runnerplane", (int)plane);
+			data.Add("controller", controller);
+			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RunPlayerChanged, this, data);
 		}
 
 		private RunnerController GetRunner()
@@ -288,7 +354,7 @@ namespace LORVINEX
 		{
 			GetUIMgr().HideUI("UITapToStart");
 			GetUIMgr().HideUI("UIRevive");
-			BeginRun();
+			retrying = true;
 		}
 
 		private void OnQuit(Notify n)
@@ -330,6 +396,41 @@ namespace LORVINEX
 			return !IsEndless() && target > 0 && udm.GetInt("RunPlayerDistance", 0) >= target;
 		}
 
+		/// <summary>
+		/// GSRun's listener precedes the vehicle's (added when the vehicle is enabled), so a vehicle
+		/// not yet dying here runs out of fuel rather than crashing.
+		/// </summary>
+		private void OnVehicleEndReached(Notify n)
+		{
+			vehicleExpired = !runnerSky.IsDying() && !runnerSky.IsDead();
+		}
+
+		/// <summary>
+		/// The vehicle section is over: an endless run goes on on the ground, with the vehicle's
+		/// coins and distance; a run to a kaiju shows the vehicle summary, won by fuel, lost by a crash.
+		/// </summary>
+		private void OnVehiclePlayerDead(Notify n)
+		{
+			if (IsEndless())
+			{
+				SetRunnerPlane(RunnerPlane.Data);
+				return;
+			}
+			Hashtable param = new Hashtable();
+			param.Add("iswin", vehicleExpired);
+			GetUIMgr().ShowUI("UIVehicleSummary", param);
+		}
+
+		/// <summary>The HUD's debug button: the other plane, once the run has started.</summary>
+		private void OnTogglePlane(Notify n)
+		{
+			if (running)
+			{
+				SetRunnerPlane(runnerPlane == RunnerPlane.Sky ? RunnerPlane.Data : RunnerPlane.Sky);
+			}
+		}
+
+		/// <summary>The coins the vehicle brought back to the ground this run.</summary>
 		public void AddCoinsFromSky(int coins)
 		{
 			coinsFromSky += coins;
@@ -345,9 +446,32 @@ namespace LORVINEX
 			doubleJumps++;
 		}
 
+		/// <summary>
+		/// Sky: the ground runner hands over to the vehicle at its position, the sky plane is
+		/// generated, and on the next frame RunPlayerChanged is posted and the vehicle starts.
+		/// Data: back to the ground runner, which runs on at once.
+		/// </summary>
 		public void SetRunnerPlane(RunnerPlane plane)
 		{
+			if (plane == runnerPlane)
+			{
+				return;
+			}
+			if (plane == RunnerPlane.Data)
+			{
+				ToGround();
+				StartRunner();
+				return;
+			}
 			runnerPlane = plane;
+			vehicleExpired = false;
+			runnerSky.transform.position = runnerGround.transform.position;
+			runnerSky.CopySpeedTargetsAndPositionsFrom(runnerGround);
+			runnerGround.gameObject.SetActive(false);
+			runnerSky.gameObject.SetActive(true);
+			playerGO = runnerSky.gameObject;
+			Generate(skyGenerator);
+			skyStarting = true;
 		}
 	}
 }

@@ -437,9 +437,12 @@ namespace LORVINEX
 			Analytics.EventAddData("section", sectionCurrent);
 		}
 
+		/// <summary>The current section's coin group (the one GenCoin group the generator kept), or "".</summary>
 		protected string GetCurrCoinPrefab()
 		{
-			return string.Empty;
+			List<GameObject> groups = new List<GameObject>();
+			Util.GetObjectsWithTag(sectionCurrentGo, "GenCoin", groups, false);
+			return groups.Count > 0 ? groups[0].name : string.Empty;
 		}
 
 		protected float GetCurrSectionDifficulty()

@@ -31,8 +31,9 @@ namespace UnityEngine
 		/// <summary>Starts the named state from its beginning; its normalizedTime grows 0 → 1 over 0.5 s (times speed).</summary>
 		public void Play(string stateName) { state = stateName; stateTime = 0; }
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-			new AnimatorStateInfo { state = state, normalizedTime = stateTime / StateLength };
+		/// <summary>No state (IsName always false) while the animator is disabled or its object inactive.</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => isEnabledFlag && gameObject.activeInHierarchy ?
+			new AnimatorStateInfo { state = state, normalizedTime = stateTime / StateLength } : default;
 
 		internal void Advance(float dt) { if (isEnabledFlag && gameObject.activeInHierarchy) stateTime += dt * speed; }
 	}

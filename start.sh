@@ -10,7 +10,7 @@ dotnet build host/Host.csproj -nologo -v q >&2
 dotnet build stubs/AltitudeServer -nologo -v q >&2
 
 LOG="${TMPDIR:-/tmp}/lorvinex-server.$$.log"
-dotnet run --no-build --project stubs/AltitudeServer -- "$PORT" >"$LOG" 2>&1 &
+dotnet run --no-build --project stubs/AltitudeServer -- "$PORT" ${MIN_VERSION:-} >"$LOG" 2>&1 &
 SERVER=$!
 trap 'kill "$SERVER" 2>/dev/null || true' EXIT
 

@@ -142,13 +142,14 @@ namespace LorvinexHost
 			{
 				return "call: error: no active object at " + string.Join(" ", w.GetRange(1, w.Count - 2));
 			}
-			if (!go.GetComponents<MonoBehaviour>().Any(b => HasMethod(b.GetType(), method)))
+			List<MethodInfo> methods = MethodsNamed(go, method);
+			if (methods.Count == 0)
 			{
 				return "call: error: nothing at " + path + " has " + method;
 			}
 			if (arg != null)
 			{
-				go.SendMessage(method, ArgFor(go, method, arg));
+				go.SendMessage(method, ArgFor(methods, arg));
 			}
 			else
 			{
@@ -157,39 +158,34 @@ namespace LorvinexHost
 			return "call " + path + " " + method + (arg != null ? " " + arg : "");
 		}
 
-		static bool HasMethod(Type t, string name)
+		/// <summary>The methods of this name (any access, inherited ones included) of the object's behaviours.</summary>
+		static List<MethodInfo> MethodsNamed(GameObject go, string name)
 		{
-			for (; t != null; t = t.BaseType)
-			{
-				if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == name))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		/// <summary>The argument as the type of the receiving method's one parameter (e.g. a phone number as a string).</summary>
-		static object ArgFor(GameObject go, string method, string s)
-		{
+			List<MethodInfo> found = new List<MethodInfo>();
 			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
 			{
 				for (Type t = b.GetType(); t != null; t = t.BaseType)
 				{
-					MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
-					if (m != null)
-					{
-						Type p = m.GetParameters()[0].ParameterType;
-						try
-						{
-							return p.IsEnum ? Enum.Parse(p, s, true) : p == typeof(object) ? ParseArg(s) : Convert.ChangeType(s, p, CultureInfo.InvariantCulture);
-						}
-						catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
-						{
-							return ParseArg(s); // the engine then reports the mismatch
-						}
-					}
+					found.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(m => m.Name == name));
+				}
+			}
+			return found;
+		}
+
+		/// <summary>The argument as the type of the receiving method's one parameter (e.g. a phone number as a string).</summary>
+		static object ArgFor(List<MethodInfo> methods, string s)
+		{
+			MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == 1);
+			if (m != null)
+			{
+				Type p = m.GetParameters()[0].ParameterType;
+				try
+				{
+					return p.IsEnum ? Enum.Parse(p, s, true) : p == typeof(object) ? ParseArg(s) : Convert.ChangeType(s, p, CultureInfo.InvariantCulture);
+				}
+				catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
+				{
+					return ParseArg(s); // the engine then reports the mismatch
 				}
 			}
 			return ParseArg(s);
@@ -218,9 +214,8 @@ namespace LorvinexHost
 		{
 			StringBuilder sb = new StringBuilder();
 			UIMgr uimgr = GameMgr.Instance != null ? GameMgr.Instance.GetUIMgr() : null;
-			object focus = uimgr != null ? uimgr.GetFocusUI() : null;
-			Component fc = focus as Component;
-			sb.Append("show focus " + (fc != null ? fc.name : focus != null ? focus.ToString() : "none"));
+			UIBase focus = uimgr != null ? uimgr.GetFocusUI() : null;
+			sb.Append("show focus " + (focus != null ? focus.name : "none"));
 			if (GameObject.Find("HeroSpriteCamera") != null)
 			{
 				sb.Append("\nshow HeroSpriteCamera on"); // the character store's hero view

@@ -11,8 +11,6 @@ namespace LORVINEX
 	{
 		private List<DataAchievement> achievements = new List<DataAchievement>();
 
-		public AchievementMgr() { }
-
 		public void Register(DataAchievement da)
 		{
 			if (da != null && !achievements.Contains(da))

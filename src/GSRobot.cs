@@ -38,8 +38,6 @@ namespace LORVINEX
 		private float chargeTime;
 		private float celebrateLeft = -1f;
 
-		public GSRobot() { }
-
 		/// <summary>Never null: empty until the fights are loaded.</summary>
 		public static DataRobotFight[] GetFights()
 		{
@@ -59,17 +57,7 @@ namespace LORVINEX
 			goBase.SetActive(true);
 			player.go = Util.Find(goBase, "PlayerRobot");
 			kaiju.go = Util.Find(goBase, "Kaiju");
-
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			nm.AddListener(NotifyType.PauseGame, OnPauseGame);
-			nm.AddListener(NotifyType.UnpauseGame, OnUnpauseGame);
-			nm.AddListener(NotifyType.ChargeAttack, OnChargeAttack);
-			nm.AddListener(NotifyType.PlayerRevive, OnPlayerRevive);
-			nm.AddListener(NotifyType.UIReviveExpired, OnReviveExpired);
-			nm.AddListener(NotifyType.UIPauseRetry, OnRetry);
-			nm.AddListener(NotifyType.UIPauseQuit, OnQuit);
-			nm.AddListener(NotifyType.UISummaryContinue, OnQuit);
-
+			SetListeners(true);
 			GetUIMgr().ShowUI("UIRobotHUD");
 			GameMgr.Instance.GetAudioMgr().SetBGMusic(fight.info.bgMusic);
 			StartFight();
@@ -82,21 +70,26 @@ namespace LORVINEX
 			charging = false;
 			celebrateLeft = -1f;
 			Time.timeScale = 1f;
-
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			nm.RemoveListener(NotifyType.PauseGame, OnPauseGame);
-			nm.RemoveListener(NotifyType.UnpauseGame, OnUnpauseGame);
-			nm.RemoveListener(NotifyType.ChargeAttack, OnChargeAttack);
-			nm.RemoveListener(NotifyType.PlayerRevive, OnPlayerRevive);
-			nm.RemoveListener(NotifyType.UIReviveExpired, OnReviveExpired);
-			nm.RemoveListener(NotifyType.UIPauseRetry, OnRetry);
-			nm.RemoveListener(NotifyType.UIPauseQuit, OnQuit);
-			nm.RemoveListener(NotifyType.UISummaryContinue, OnQuit);
-
+			SetListeners(false);
 			GetUIMgr().HideUI("UIRobotHUD");
 			GetUIMgr().HideUI("UIChargeAttack");
 			goBase.SetActive(false);
 			base.Exit();
+		}
+
+		void SetListeners(bool add)
+		{
+			NotifyType[] types =
+			{
+				NotifyType.PauseGame, NotifyType.UnpauseGame, NotifyType.ChargeAttack, NotifyType.PlayerRevive,
+				NotifyType.UIReviveExpired, NotifyType.UIPauseRetry, NotifyType.UIPauseQuit, NotifyType.UISummaryContinue,
+			};
+			NotifyCallback[] handlers =
+			{
+				OnPauseGame, OnUnpauseGame, OnChargeAttack, OnPlayerRevive,
+				OnReviveExpired, OnRetry, OnQuit, OnQuit,
+			};
+			SetListeners(add, types, handlers);
 		}
 
 		/// <summary>

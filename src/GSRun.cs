@@ -23,9 +23,6 @@ namespace LORVINEX
 		private const float END_SUMMARY = 1f;
 		private static readonly string[] RUN_SCREENS = { "UINemesisHUD", "UITapToStart", "UIRevive", "UIPause", "UIStageSummary", "UIPlayerDeathSummary" };
 
-		private int coinsFromSky;
-		private int jumps;
-		private int doubleJumps;
 		private RunnerPlane runnerPlane;
 
 		private GameObject world;
@@ -47,8 +44,6 @@ namespace LORVINEX
 		private bool vehicleExpired;
 		/// <summary>Seconds since RunEndReached; negative before.</summary>
 		private float endTime;
-
-		public GSRun() { }
 
 		public static GameObject GetRunDataObject(int index)
 		{
@@ -175,18 +170,7 @@ namespace LORVINEX
 				OnQuit, OnQuit, OnTutorialText, OnSectionChanged,
 				OnVehicleEndReached, OnVehiclePlayerDead, OnTogglePlane,
 			};
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			for (int i = 0; i < types.Length; i++)
-			{
-				if (add)
-				{
-					nm.AddListener(types[i], handlers[i]);
-				}
-				else
-				{
-					nm.RemoveListener(types[i], handlers[i]);
-				}
-			}
+			SetListeners(add, types, handlers);
 		}
 
 		/// <summary>
@@ -228,7 +212,6 @@ namespace LORVINEX
 				ToGround();
 			}
 			playerGO = runnerGround.gameObject;
-			coinsFromSky = 0;
 
 			UserDataMgr udm = GameMgr.GetUDM();
 			udm.SetInt("RunPlayerDistance", 0);
@@ -430,20 +413,17 @@ namespace LORVINEX
 			}
 		}
 
-		/// <summary>The coins the vehicle brought back to the ground this run.</summary>
+		/// <summary>The runners report these counts; nothing reads them, so they are not kept.</summary>
 		public void AddCoinsFromSky(int coins)
 		{
-			coinsFromSky += coins;
 		}
 
 		public void IncrementJump()
 		{
-			jumps++;
 		}
 
 		public void IncrementDoubleJump()
 		{
-			doubleJumps++;
 		}
 
 		/// <summary>

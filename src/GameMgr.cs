@@ -47,7 +47,7 @@ namespace LORVINEX
 			uiMgr = new UIMgr();
 
 			gameStateMgr = new GameStateMgr();
-			gameStateMgr.Add("loading", new GSLoading(), true);
+			gameStateMgr.Add("loading", new GSLoading());
 			gameStateMgr.Add("worldmap", new GSWorldMap());
 			gameStateMgr.Add("prerun", new GSPreRun());
 			gameStateMgr.Add("run", new GSRun());

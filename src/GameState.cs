@@ -15,8 +15,6 @@ namespace LORVINEX
 
 		protected float timeElapsed;
 
-		public GameState(){}
-
 		public UIMgr GetUIMgr()
 		{
 			return GameMgr.Instance.GetUIMgr();
@@ -25,6 +23,21 @@ namespace LORVINEX
 		public GameStateMgr GetGameStateMgr()
 		{
 			return GameMgr.Instance.GetGameStateMgr();
+		}
+
+		/// <summary>
+		/// Adds, or removes, each handler as a listener of the notification at the same index.
+		/// </summary>
+		protected void SetListeners(bool add, NotifyType[] types, NotifyCallback[] handlers)
+		{
+			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
+			for(int i = 0; i < types.Length; i++)
+			{
+				if(add)
+					nm.AddListener(types[i], handlers[i]);
+				else
+					nm.RemoveListener(types[i], handlers[i]);
+			}
 		}
 
 		public virtual void Enter()

@@ -15,16 +15,13 @@ namespace LORVINEX
 		private float levelUpTime;
 		private int lastLevel = -1;
 
-		public GameStateMgr(){}
-
-		public void Add(string name, GameState state, bool isDefault = false)
+		public void Add(string name, GameState state)
 		{
 			states.Add(name, state);
 			fsm.AddState(name,
 			             new FSMStateEventDg(this.StateEnter),
 			             new FSMStateEventDg(this.StateUpdate),
-			             new FSMStateEventDg(this.StateExit),
-			             isDefault);
+			             new FSMStateEventDg(this.StateExit));
 		}
 
 		public void SetState(string name)

@@ -9,8 +9,6 @@ namespace LORVINEX
 		private const string COIN_DOUBLER = "com.altitude.lorvinex.coindoubler";
 		private const string RUN_DISTANCE_MOD = "com.altitude.lorvinex.rundistancemod";
 
-		public InventoryMgr() { }
-
 		public void AddItem(string id)
 		{
 			GameMgr.GetUDM().SetInt(KEY_PREFIX + id, 1);

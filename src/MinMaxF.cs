@@ -8,8 +8,6 @@ namespace LORVINEX
 		public float min;
 		public float max;
 
-		public MinMaxF(){}
-
 		public MinMaxF(float min, float max)
 		{
 			this.min = min;

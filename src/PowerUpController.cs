@@ -7,11 +7,8 @@ namespace LORVINEX
 	/// </summary>
 	public class PowerUpController : MonoBehaviour
 	{
-		private float timeLeft;
-
 		public void UpdateTime(float t)
 		{
-			timeLeft = t;
 		}
 	}
 }

@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// A counter: hits when done; the fight interrupts the other side's attack (its data sets interrupt).
 	/// </summary>
-	public class RobotAttackCounter : RobotAttackBehaviour
+	public class RobotAttackCounter : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// A grenade: hits the target when done.
 	/// </summary>
-	public class RobotAttackGrenade : RobotAttackBehaviour
+	public class RobotAttackGrenade : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

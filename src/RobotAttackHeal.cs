@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// A heal: heals its own fighter when done.
 	/// </summary>
-	public class RobotAttackHeal : RobotAttackBehaviour
+	public class RobotAttackHeal : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// A punch: hits the target when done.
 	/// </summary>
-	public class RobotAttackPunch : RobotAttackBehaviour
+	public class RobotAttackPunch : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// Rockets: hit the target when done.
 	/// </summary>
-	public class RobotAttackRockets : RobotAttackBehaviour
+	public class RobotAttackRockets : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

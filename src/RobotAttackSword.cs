@@ -3,12 +3,7 @@ namespace LORVINEX
 	/// <summary>
 	/// A sword slash: hits the target when done.
 	/// </summary>
-	public class RobotAttackSword : RobotAttackBehaviour
+	public class RobotAttackSword : RobotAttackHit
 	{
-		public override void OnDone()
-		{
-			PostFighterHit();
-			base.OnDone();
-		}
 	}
 }

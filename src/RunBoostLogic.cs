@@ -9,11 +9,6 @@ namespace LORVINEX
 		public DataRunBoosts.Info info;
 		public bool used;
 
-		public RunBoostLogic(DataRunBoosts.Info info)
-		{
-			this.info = info;
-		}
-
 		/// <summary>
 		/// True for an unused Revive boost, which this uses up.
 		/// </summary>

@@ -20,8 +20,6 @@ namespace LORVINEX
 			public float distance;
 			public float speed;
 
-			public DistanceSpeed() { }
-
 			public DistanceSpeed(float distance, float speed)
 			{
 				this.distance = distance;

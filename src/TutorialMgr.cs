@@ -38,8 +38,6 @@ namespace LORVINEX
 		private bool listening;
 		private Queue<KeyValuePair<string, bool>> pending = new Queue<KeyValuePair<string, bool>>();
 
-		public TutorialMgr() { }
-
 		public bool TutorialEnabled(string name)
 		{
 			Tutorial t = Find(name);

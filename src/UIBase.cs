@@ -25,8 +25,6 @@ namespace LORVINEX
 		private bool hiding;
 		private float transitionLeft;
 
-		public UIBase(){}
-
 		public virtual void Start(){}
 
 		public virtual void Show(Hashtable param)

@@ -9,8 +9,7 @@ namespace LORVINEX
 
 		public void awardGems(int gems)
 		{
-			UserDataMgr udm = GameMgr.GetUDM();
-			udm.SetInt("TotalGems", udm.GetInt("TotalGems", 0) + gems);
+			GameMgr.GetUDM().AddInt("TotalGems", gems, false);
 			if(label != null)
 				label.text = "+" + gems + " gems";
 			Show(null);

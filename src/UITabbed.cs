@@ -29,8 +29,6 @@ namespace LORVINEX
 		protected TabData currTab;
 		protected TabData prevTab;
 
-		public UITabbed(){}
-
 		public override void Show(Hashtable param)
 		{
 			SetupTabs();

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using LORVINEX;
 using LorvinexHost;
 using UnityEngine;
@@ -10,20 +8,18 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The boot scene (or a bare engine) with its own data folder and, when given, its own Swrve resources file.</summary>
-	public abstract class MiscTestBase : FrameworkTestBase, IDisposable
+	public class ConfigTests : TestScene
 	{
 		readonly string oldSwrve = Environment.GetEnvironmentVariable("SWRVE_RESOURCES");
 
-		public new void Dispose()
+		public override void Dispose()
 		{
 			Environment.SetEnvironmentVariable("SWRVE_RESOURCES", oldSwrve);
-			Time.timeScale = 1f;
 			base.Dispose();
 		}
 
 		/// <summary>Serves json (or, when null, nothing) as the Swrve resources from the next boot on.</summary>
-		protected void SwrveFile(string json)
+		void SwrveFile(string json)
 		{
 			string path = Path.Combine(dataDir, "swrve.json");
 			Directory.CreateDirectory(dataDir);
@@ -32,39 +28,6 @@ namespace Tests
 			Environment.SetEnvironmentVariable("SWRVE_RESOURCES", path);
 		}
 
-		/// <summary>The boot scene up to the world map, its first-time tutorial marked done.</summary>
-		protected static void Boot()
-		{
-			Scene.Build();
-			GameMgr.GetUDM().SetInt("TutorialMapDone", 1);
-			for (int i = 0; i < 300 && Focus() != "UIWorldMap"; i++)
-				Commands.Run("frames 1");
-			Assert.Equal("UIWorldMap", Focus());
-		}
-
-		protected static string Focus()
-		{
-			UIBase ui = GameMgr.Instance != null ? GameMgr.Instance.GetUIMgr().GetFocusUI() : null;
-			return ui != null ? ui.name : null;
-		}
-
-		protected static string Log(Action a)
-		{
-			TextWriter old = Console.Error;
-			StringWriter sw = new StringWriter();
-			Console.SetError(sw);
-			try { a(); } finally { Console.SetError(old); }
-			return sw.ToString();
-		}
-
-		protected static object Private(object target, string method, params object[] args)
-		{
-			return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-		}
-	}
-
-	public class ConfigTests : MiscTestBase
-	{
 		static DataRunBoosts.Info RunBoost(DataRunBoosts.LogicType logic)
 		{
 			return new DataRunBoosts.Info { logic = logic, costGems = 1, costCoins = 2 };
@@ -82,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void TheSampleRemoteConfigReachesTheGame()
 		{
-			Boot();
+			BootToMap();
 			Assert.Equal(10, RunBoost(DataRunBoosts.LogicType.Revive).GetCostGems());
 			Assert.Equal(500, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
 			Assert.Equal(400, RobotBoost("RobotHealth").GetCostCoins());
@@ -112,7 +75,7 @@ namespace Tests
 		public void PricesTakeGemsThenCoinsAndFallBackWhenAbsentOrBad()
 		{
 			SwrveFile("{\"BoostPrices\": {\"Revive\": \"x, 7\", \"HeadStart\": \"4\", \"Shield\": \"6\\n70\"}}");
-			Boot();
+			BootToMap();
 			Assert.Equal(1, RunBoost(DataRunBoosts.LogicType.Revive).GetCostGems());
 			Assert.Equal(7, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
 			Assert.Equal(4, RunBoost(DataRunBoosts.LogicType.HeadStart).GetCostGems());
@@ -127,7 +90,7 @@ namespace Tests
 		public void WithoutResourcesEverythingKeepsItsDefault()
 		{
 			SwrveFile(null);
-			Boot();
+			BootToMap();
 			Assert.Equal(2, RunBoost(DataRunBoosts.LogicType.Revive).GetCostCoins());
 			Assert.Equal(2, RobotBoost("RobotHealth").GetCostCoins());
 			Assert.True(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
@@ -146,7 +109,7 @@ namespace Tests
 			SwrveFile("{\"MysteryBoxPercentages\": {" + extras + ", \"PercentageID0\": \"75, 1\", \"PercentageID1\": \"25, 2\"}," +
 				"\"CoinsPercentages\": {" + extras + ", \"ChanceValue0\": \"1, 10\", \"ChanceValue1\": \"3, 30\"}," +
 				"\"GemsPercentages\": {" + extras + ", \"ChanceValue0\": \"1, 2\"}}");
-			Boot();
+			BootToMap();
 			int coins = 0, thirty = 0;
 			for (int i = 0; i < 4000; i++)
 			{
@@ -164,7 +127,7 @@ namespace Tests
 		{
 			SwrveFile("{\"DataLevelRewards.3\": {\"1\": \"A,a,1,5\", \"02\": \"Big Bag\\nlots,1,900\", \"03\": \"Bad,b,x,1\"}," +
 				"\"SingleKaijuFight\": {\"IsEnabled\": \"0\"}}");
-			Boot();
+			BootToMap();
 			Assert.False(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
 
 			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
@@ -184,9 +147,9 @@ namespace Tests
 		[Fact]
 		public void AnalyticsEventsReachTheSwrveEventFile()
 		{
-			string log = Log(() =>
+			string log = CaptureLog(() =>
 			{
-				Boot();
+				BootToMap();
 				Commands.Run("frames 30");
 			});
 			Assert.Equal("YOUR_SWRVE_API_KEY", SwrveComponent.Instance.ApiKey);
@@ -208,9 +171,9 @@ namespace Tests
 		[Fact]
 		public void GooglePlayAnswersSignedOutAndSendsNothing()
 		{
-			Boot();
+			BootToMap();
 			bool? answer = null;
-			string log = Log(() =>
+			string log = CaptureLog(() =>
 			{
 				GPHelper.Init();
 				GPHelper.LogIn(ok => answer = ok);
@@ -219,8 +182,8 @@ namespace Tests
 			});
 			Assert.False(answer);
 			Assert.False(GPHelper.IsLoggedIn());
-			Assert.True(GameMgr.GetUDM().HasKey("GooglePlayIsLoggedIn"));
-			Assert.False(GameMgr.GetUDM().GetBool("GooglePlayIsLoggedIn", true));
+			Assert.True(Udm.HasKey("GooglePlayIsLoggedIn"));
+			Assert.False(Udm.GetBool("GooglePlayIsLoggedIn", true));
 			Assert.False(FBHelper.IsLoggedIn());
 			Assert.DoesNotContain("ReportScore", log);
 

@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using ALTMiniJSON;
 using LORVINEX;
 using UnityEngine;
@@ -9,26 +7,6 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Each test gets an empty engine and its own persistent-data folder.</summary>
-	public abstract class FrameworkTestBase : IDisposable
-	{
-		readonly string oldPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-		protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "lorvinex-fw-" + Guid.NewGuid().ToString("N"));
-
-		protected FrameworkTestBase()
-		{
-			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataDir);
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", oldPath);
-			if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
-		}
-	}
-
 	public class NotifyMgrTests
 	{
 		[Fact]
@@ -75,7 +53,7 @@ namespace Tests
 		}
 	}
 
-	public class UserDataMgrTests : FrameworkTestBase
+	public class UserDataMgrTests : TestScene
 	{
 		[Fact]
 		public void MissingKeysReadAsTheDefaultGivenElseZeroEmptyFalse()
@@ -259,7 +237,7 @@ namespace Tests
 		protected override void OnLoseFocus() { log.Add("lose"); }
 	}
 
-	public class UIMgrTests : FrameworkTestBase
+	public class UIMgrTests : TestScene
 	{
 		LogScreen a, b;
 		UIMgr ui;
@@ -275,7 +253,7 @@ namespace Tests
 			boot.SetActive(true);
 			Engine.Frame(1 / 30f);
 			Assert.Empty(Engine.Exceptions);
-			Assert.Equal("worldmap", GameMgr.Instance.GetGameStateMgr().GetCurrentStateName());
+			Assert.Equal("worldmap", State());
 			ui = GameMgr.Instance.GetUIMgr();
 		}
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using LORVINEX;
 using LorvinexHost;
 using UnityEngine;
@@ -14,7 +13,7 @@ namespace Tests
 	/// The boot scene at the world map, its platform calls going to a server stand-in started on a free port
 	/// (AltitudePlatformConfig points at it before AltitudePlatformMgr wakes).
 	/// </summary>
-	public abstract class PlatformTestBase : FrameworkTestBase, IDisposable
+	public abstract class PlatformTestBase : TestScene
 	{
 		protected const string Id = "9171234567";
 		readonly StringWriter serverText = new StringWriter();
@@ -28,12 +27,10 @@ namespace Tests
 			server = new AltitudeServer.Server(0, minVersion, 5, serverLog);
 			server.Start();
 			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = "http://127.0.0.1:" + server.Port;
-			Scene.Build();
-			GameMgr.GetUDM().SetInt("TutorialMapDone", 1);
-			Until(() => Focus() == "UIWorldMap");
+			BootToMap(900);
 		}
 
-		public new void Dispose()
+		public override void Dispose()
 		{
 			server.Stop();
 			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = oldURL;
@@ -41,23 +38,11 @@ namespace Tests
 		}
 
 		protected static AltitudePlatformMgr Apm => AltitudePlatformMgr.Instance;
-		protected static UserDataMgr Udm => GameMgr.GetUDM();
 		/// <summary>The server's lines so far (the synchronized writer locks on itself).</summary>
 		protected string ServerLog { get { lock (serverLog) return serverText.ToString(); } }
 
-		protected static string Focus()
-		{
-			UIBase ui = GameMgr.Instance != null ? GameMgr.Instance.GetUIMgr().GetFocusUI() : null;
-			return ui != null ? ui.name : null;
-		}
-
 		/// <summary>Runs frames until done (at most 30 game seconds; platform calls poll every 3).</summary>
-		protected static void Until(Func<bool> done)
-		{
-			for (int i = 0; i < 900 && !done(); i++)
-				Commands.Run("frames 1");
-			Assert.True(done());
-		}
+		protected static void Until(Func<bool> done) => Until(done, 900);
 
 		/// <summary>Types the call, then runs frames until its request has been answered.</summary>
 		protected static void Call(string method, string arg = Id)
@@ -72,15 +57,6 @@ namespace Tests
 			string line = null;
 			Until(() => (line = ServerLog.Split('\n').LastOrDefault(l => l.Contains(" " + path))) != null);
 			return line.Trim();
-		}
-
-		protected static string CaptureLog(Action a)
-		{
-			TextWriter old = Console.Error;
-			StringWriter sw = new StringWriter();
-			Console.SetError(sw);
-			try { a(); } finally { Console.SetError(old); }
-			return sw.ToString();
 		}
 	}
 
@@ -213,7 +189,7 @@ namespace Tests
 			Commands.Run("call GameMgr showConsole");
 			Commands.Run("frames 10");
 			Assert.Equal("UIConsoleWindow", Focus());
-			string shown = Commands.Run("show");
+			string shown = Show();
 			Assert.Contains("Access Token retrieved", shown);
 			Assert.Contains("connecting to: /lantevia/register", shown);
 		}
@@ -228,10 +204,7 @@ namespace Tests
 			Assert.Equal(PlatformNotification.NotificationType.Unknown, PlatformNotification.GetNotificationType("promo"));
 		}
 
-		static object Parse(string method, string json)
-		{
-			return typeof(AltitudePlatformMgr).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Apm, new object[] { json });
-		}
+		static object Parse(string method, string json) => Private(Apm, method, json);
 
 		[Fact]
 		public void SubscriptionIsAssumedUnlessTheFlagsSayOtherwise()
@@ -262,7 +235,7 @@ namespace Tests
 		}
 	}
 
-	public class PlatformBarTests : FrameworkTestBase
+	public class PlatformBarTests : TestScene
 	{
 		/// <summary>A bar state that records its calls; with a scene name it looks for the loaded root each update.</summary>
 		class RecordingState : PlatformBarState

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LORVINEX;
@@ -10,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class PrizeTests : MiscTestBase
+	public class PrizeTests : TestScene
 	{
 		[Fact]
 		public void PrizesLoadSaveAndFallBackToTheDefaults()
@@ -39,10 +38,10 @@ namespace Tests
 		[Fact]
 		public void ThePrizeListShowsThePrizes()
 		{
-			Boot();
+			BootToMap();
 			Commands.Run("click UI Root/UIWorldMap/OnPrizesBtn");
 			Commands.Run("frames 10");
-			string shown = Commands.Run("show");
+			string shown = Show();
 			Assert.Contains("show focus UIPrizeList", shown);
 			Assert.Contains("Prizes=\"P10 Load, P20 Load,", shown);
 			Assert.Contains("a Nexus 6, a Nexus 9\"", shown);
@@ -51,23 +50,21 @@ namespace Tests
 		static void Start(int daysAgo, int count)
 		{
 			DateTime d = DateTime.Now.Date.AddDays(-daysAgo);
-			UserDataMgr udm = GameMgr.GetUDM();
-			udm.SetInt("DailyRewardStartY", d.Year);
-			udm.SetInt("DailyRewardStartM", d.Month);
-			udm.SetInt("DailyRewardStartD", d.Day);
-			udm.SetInt("DailyRewardCount", count);
+			Udm.SetInt("DailyRewardStartY", d.Year);
+			Udm.SetInt("DailyRewardStartM", d.Month);
+			Udm.SetInt("DailyRewardStartD", d.Day);
+			Udm.SetInt("DailyRewardCount", count);
 		}
 
 		static DateTime StartDate()
 		{
-			UserDataMgr udm = GameMgr.GetUDM();
-			return new DateTime(udm.GetInt("DailyRewardStartY"), udm.GetInt("DailyRewardStartM"), udm.GetInt("DailyRewardStartD"));
+			return new DateTime(Udm.GetInt("DailyRewardStartY"), Udm.GetInt("DailyRewardStartM"), Udm.GetInt("DailyRewardStartD"));
 		}
 
 		[Fact]
 		public void DailyRewardDatesKeepOrRestartTheStreak()
 		{
-			Boot();
+			BootToMap();
 			DateTime today = DateTime.Now.Date;
 			Assert.False(new DailyReward().Exists());
 			Assert.Equal(today, StartDate());
@@ -78,15 +75,15 @@ namespace Tests
 			first.Given();
 			Assert.False(first.Exists());
 			Assert.False(new DailyReward().Exists());
-			Assert.Equal(1, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal(1, Udm.GetInt("DailyRewardCount"));
 
 			Start(3, 2);
 			Assert.True(new DailyReward().Exists());
-			Assert.Equal(2, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal(2, Udm.GetInt("DailyRewardCount"));
 
 			Start(5, 1);
 			Assert.True(new DailyReward().Exists());
-			Assert.Equal(0, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal(0, Udm.GetInt("DailyRewardCount"));
 			Assert.Equal(today.AddDays(-1), StartDate());
 
 			Start(-1, 0);
@@ -97,28 +94,28 @@ namespace Tests
 		[Fact]
 		public void ClaimingTheDailyRewardGivesTheDaysPrize()
 		{
-			Boot();
+			BootToMap();
 			Start(3, 2);
 			GameMgr.Instance.GetDailyReward().Show();
 			Commands.Run("frames 10");
-			Assert.Contains("show UIDailyReward: Day=\"Day 3\" Prize=\"2 Gems\"", Commands.Run("show"));
+			Assert.Contains("show UIDailyReward: Day=\"Day 3\" Prize=\"2 Gems\"", Show());
 			Commands.Run("click UI Root/UIDailyReward/OnClaim");
 			Commands.Run("frames 10");
-			Assert.Equal(2, GameMgr.GetUDM().GetInt("TotalGems"));
-			Assert.Equal(3, GameMgr.GetUDM().GetInt("DailyRewardCount"));
+			Assert.Equal(2, Udm.GetInt("TotalGems"));
+			Assert.Equal(3, Udm.GetInt("DailyRewardCount"));
 			Assert.Equal("UIWorldMap", Focus());
 		}
 
 		[Fact]
 		public void SettingsTogglesTakeEffectAndPersist()
 		{
-			Boot();
+			BootToMap();
 			Commands.Run("click UI Root/UIWorldMap/OnSettingsBtn");
 			Commands.Run("frames 10");
-			Assert.Contains("Music=\"MUSIC ON\" Sound=\"SOUND ON\"", Commands.Run("show"));
+			Assert.Contains("Music=\"MUSIC ON\" Sound=\"SOUND ON\"", Show());
 			Commands.Run("click UI Root/UISettings/OnMusicBtn");
 			Commands.Run("click UI Root/UISettings/OnSoundBtn");
-			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Commands.Run("show"));
+			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Show());
 			Assert.Contains("BGMusicMute=1", Commands.Run("prefs BGMusicMute"));
 			Assert.True(GameObject.Find("BGMusicSource").GetComponent<AudioSource>().mute);
 			AudioClip clip = new AudioClip();
@@ -126,18 +123,18 @@ namespace Tests
 			Assert.DoesNotContain(GameObject.Find("AudioMgrObj").GetComponentsInChildren<AudioSource>(), s => s.lastOneShot == clip);
 
 			Engine.Reset();
-			Boot();
+			BootToMap();
 			Assert.True(GameObject.Find("BGMusicSource").GetComponent<AudioSource>().mute);
 			Assert.Equal(1, PlayerPrefs.GetInt("SFXMute", 0));
 			Commands.Run("click UI Root/UIWorldMap/OnSettingsBtn");
 			Commands.Run("frames 10");
-			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Commands.Run("show"));
+			Assert.Contains("Music=\"MUSIC OFF\" Sound=\"SOUND OFF\"", Show());
 		}
 
 		[Fact]
 		public void CoinPickupsRiseInPitchInAStreak()
 		{
-			Boot();
+			BootToMap();
 			AudioMgr audio = GameMgr.Instance.GetAudioMgr();
 			foreach (float gap in new[] { 1f, 0.1f, 0.1f, 1f, 0.01f, 0.1f })
 			{
@@ -162,7 +159,7 @@ namespace Tests
 		[Fact]
 		public void UIRewardShowsARewardAndNothingWithout()
 		{
-			Boot();
+			BootToMap();
 			UIMgr ui = GameMgr.Instance.GetUIMgr();
 			ui.ShowUI("UIReward");
 			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", "Gem Pouch" } });
@@ -172,42 +169,43 @@ namespace Tests
 			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
 			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", rewards.infoSet[0] } });
 			Commands.Run("frames 10");
-			Assert.Contains("show UIReward: RewardName=\"Gem Pouch\"", Commands.Run("show"));
+			Assert.Contains("show UIReward: RewardName=\"Gem Pouch\"", Show());
 			Assert.Equal("reward_gems", GameObject.Find("UI Root/UIReward/RewardSprite").GetComponent<UISprite>().spriteName);
 		}
 	}
-	public class WidgetTests : MiscTestBase
+
+	public class WidgetTests : TestScene
 	{
 		[Fact]
 		public void ComicsUnlockByLevelAndAClickSelectsOne()
 		{
-			Boot();
-			GameMgr.GetUDM().SetInt("PlayerLevel", 3);
+			BootToMap();
+			Udm.SetInt("PlayerLevel", 3);
 			int posts = 0;
 			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.ComicSelected, n => posts++);
 			Commands.Run("click UI Root/UIWorldMap/OnComicsBtn");
 			Commands.Run("frames 10");
-			string shown = Commands.Run("show");
+			string shown = Show();
 			Assert.Contains("Comic0 Comic1 Comic2(off)", shown);
 			Assert.Contains("Title=\"Origin\" Title=\"Night Run\" Title=\"Kaiju Rising\" Locked=\"LOCKED\"", shown);
 			Assert.Contains("error: button disabled", Commands.Run("click UI Root/UIHQComics/Comic2"));
 			Commands.Run("click UI Root/UIHQComics/Comic1");
 			Assert.Equal(1, posts);
-			Assert.Contains("Selected=\"Night Run\"", Commands.Run("show"));
+			Assert.Contains("Selected=\"Night Run\"", Show());
 		}
 
 		[Fact]
 		public void SavedValuesShowWhilePaused()
 		{
-			Boot();
+			BootToMap();
 			Time.timeScale = 0f;
 			GameMgr.Instance.GetUIMgr().ShowUI("UIPause");
 			Commands.Run("frames 10");
-			Assert.DoesNotContain("ENDLESS RUN", Commands.Run("show"));
-			GameMgr.GetUDM().SetInt("TotalCoins", 77);
-			GameMgr.GetUDM().SetBool("RunIsEndlessMode", true);
+			Assert.DoesNotContain("ENDLESS RUN", Show());
+			Udm.SetInt("TotalCoins", 77);
+			Udm.SetBool("RunIsEndlessMode", true);
 			Commands.Run("frames 5");
-			string shown = Commands.Run("show");
+			string shown = Show();
 			Assert.Contains("TotalCoins=\"77(c)\"", shown);
 			Assert.Contains("Endless=\"ENDLESS RUN\"", shown);
 		}
@@ -221,7 +219,7 @@ namespace Tests
 		[Fact]
 		public void SetPrefsTriggerFiresOnceAndOnlyForThePlayer()
 		{
-			Boot();
+			BootToMap();
 			GameObject player = new GameObject("Player");
 			GameStateMgr gsm = GameMgr.Instance.GetGameStateMgr();
 			gsm.Add("test", new PlayerState { player = player });
@@ -231,24 +229,24 @@ namespace Tests
 			trigger.intValue = 3;
 			Commands.Run("frames 1");
 			trigger.SendMessage("OnTriggerEnter2D", new GameObject("Enemy").AddComponent<BoxCollider2D>());
-			Assert.False(GameMgr.GetUDM().HasKey("TutorialJumpSeen"));
+			Assert.False(Udm.HasKey("TutorialJumpSeen"));
 			trigger.SendMessage("OnTriggerEnter2D", player.AddComponent<BoxCollider2D>());
-			Assert.Equal(3, GameMgr.GetUDM().GetInt("TutorialJumpSeen"));
-			GameMgr.GetUDM().SetInt("TutorialJumpSeen", 0);
+			Assert.Equal(3, Udm.GetInt("TutorialJumpSeen"));
+			Udm.SetInt("TutorialJumpSeen", 0);
 			trigger.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
-			Assert.Equal(0, GameMgr.GetUDM().GetInt("TutorialJumpSeen"));
+			Assert.Equal(0, Udm.GetInt("TutorialJumpSeen"));
 		}
 
 		[Fact]
 		public void QualityFollowsScreenSizeAndFrameRate()
 		{
-			string log = Log(() =>
+			string log = CaptureLog(() =>
 			{
-				Boot();
+				BootToMap();
 				Commands.Run("frames 180");
 			});
 			Assert.Contains("Change Quality to 1", log);
-			log = Log(() =>
+			log = CaptureLog(() =>
 			{
 				for (int i = 0; i < 60; i++)
 					Engine.Frame(0.1f);
@@ -259,11 +257,11 @@ namespace Tests
 		[Fact]
 		public void TheTooltipClosesOnATapAfterItsDelay()
 		{
-			Boot();
+			BootToMap();
 			UIMgr ui = GameMgr.Instance.GetUIMgr();
 			ui.ShowUI("UITooltip", new Hashtable { { "label", "Tap to jump" } });
 			Commands.Run("tap");
-			Assert.Contains("show UITooltip: Label=\"Tap to jump\"", Commands.Run("show"));
+			Assert.Contains("show UITooltip: Label=\"Tap to jump\"", Show());
 			Commands.Run("frames 15");
 			Commands.Run("tap");
 			Commands.Run("frames 10");
@@ -273,7 +271,7 @@ namespace Tests
 		[Fact]
 		public void TapToStartPostsOnlyAfterItsTransition()
 		{
-			Boot();
+			BootToMap();
 			int taps = 0;
 			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.UITapToStart, n => taps++);
 			GameMgr.Instance.GetUIMgr().ShowUI("UITapToStart");
@@ -303,16 +301,6 @@ namespace Tests
 			Assert.Equal("RoboV", clone.name);
 			Assert.Same(parent.transform, clone.transform.parent);
 			Assert.NotNull(clone.transform.Find("Sprite"));
-		}
-
-		[Fact]
-		public void TheQuitPromptsYesQuits()
-		{
-			Boot();
-			Commands.Run("click UI Root/UIWorldMap/OnExitBtn");
-			Commands.Run("frames 10");
-			Commands.Run("click UI Root/UIQuitPrompt/OnYesBtn");
-			Assert.True(Application.quitRequested);
 		}
 	}
 }

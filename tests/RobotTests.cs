@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using LORVINEX;
 using LorvinexHost;
 using UnityEngine;
@@ -8,12 +7,8 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Robot fights ("prerobot" → "robot"), through the boot scene the host builds and its commands.</summary>
-	public class RobotTests : FrameworkTestBase
+	public class RobotTests : TestScene
 	{
-		static UserDataMgr Udm => GameMgr.GetUDM();
-		static string State() => GameMgr.Instance.GetGameStateMgr().GetCurrentStateName();
-		static string Run(string cmd) => Commands.Run(cmd);
-
 		/// <summary>The text of a label under the UI root ("UIRobotHUD/KaijuHP").</summary>
 		static string Label(string path) => Commands.FindPath("UI Root/" + path).GetComponent<UILabel>().text;
 
@@ -23,15 +18,12 @@ namespace Tests
 		/// </summary>
 		void Fight(int level, string saved = "")
 		{
-			Directory.CreateDirectory(dataDir);
-			File.WriteAllText(Path.Combine(dataDir, "userdata.json"), "{\"TutorialMapDone\":1,\"RobotCurrentLevel\":" + level + saved + "}");
-			Scene.Build();
-			Run("frames 30");
+			Boot(",\"RobotCurrentLevel\":" + level + saved);
 			Hashtable win = new Hashtable();
 			win.Add("iswin", true);
 			GameMgr.Instance.GetUIMgr().ShowUI("UIVehicleSummary", win);
 			Run("frames 10");
-			Assert.Equal("click UI Root/UIVehicleSummary/OnContinue", Run("click UI Root/UIVehicleSummary/OnContinue"));
+			Click("UI Root/UIVehicleSummary/OnContinue");
 			Assert.Equal("robot", State());
 		}
 
@@ -129,19 +121,9 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		static string Focus()
-		{
-			UIBase ui = GameMgr.Instance.GetUIMgr().GetFocusUI();
-			return ui != null ? ui.name : null;
-		}
-
 		static void FramesUntilFocus(string screen, int n = 900)
 		{
-			for (int i = 0; i < n && Focus() != screen; i++)
-			{
-				Run("frames 1");
-			}
-			Assert.Equal(screen, Focus());
+			Until(() => Focus() == screen, n);
 			Run("frames 10");
 		}
 

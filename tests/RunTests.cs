@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LORVINEX;
 using LorvinexHost;
@@ -10,60 +9,10 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The ground run's jobs, through the scene the host builds and its typed commands.</summary>
-	public class RunTests : FrameworkTestBase
+	public class RunTests : TestScene
 	{
-		readonly List<string> posted = new List<string>();
-
-		static UserDataMgr Udm => GameMgr.GetUDM();
 		static RunnerGround Runner => GameMgr.Instance.GetComponentsInChildren<RunnerGround>(true)[0];
-		static string State() => GameMgr.Instance.GetGameStateMgr().GetCurrentStateName();
 		static UIBase Ui(string name) => GameMgr.Instance.GetUIMgr().GetUI(name);
-		static string Show() => Commands.Run("show");
-
-		static string Focus()
-		{
-			UIBase ui = GameMgr.Instance.GetUIMgr().GetFocusUI();
-			return ui != null ? ui.name : null;
-		}
-
-		static void Until(Func<bool> done, int max = 600)
-		{
-			for (int i = 0; i < max && !done(); i++)
-			{
-				Commands.Run("frames 1");
-			}
-			Assert.True(done());
-		}
-
-		/// <summary>Runs frames until the screen has the focus and has finished showing.</summary>
-		static void Shown(string screen, int max = 600)
-		{
-			Until(() => Focus() == screen && !Ui(screen).IsShowing(), max);
-		}
-
-		static void Run(string command)
-		{
-			Assert.DoesNotContain("error", Commands.Run(command));
-		}
-
-		/// <summary>Starts the game on saved data (as userdata.json holds it), on the world map.</summary>
-		void Boot(string saved)
-		{
-			Directory.CreateDirectory(dataDir);
-			File.WriteAllText(Path.Combine(dataDir, "userdata.json"), "{\"TutorialMapDone\":1" + saved + "}");
-			Scene.Build();
-			Run("frames 30");
-		}
-
-		void Listen(params NotifyType[] types)
-		{
-			foreach (NotifyType t in types)
-			{
-				GameMgr.Instance.GetNotifyMgr().AddListener(t, n => posted.Add(t.ToString()));
-			}
-		}
-
-		int Count(NotifyType t) => posted.Count(p => p == t.ToString());
 
 		/// <summary>The level button of the world map, then a tap once the tap screen is up.</summary>
 		static void StartRun(int target)
@@ -79,12 +28,10 @@ namespace Tests
 		[Fact]
 		public void ARunStartsFromTheMapCountsMetersAndGeneratesAhead()
 		{
-			Boot("");
-			List<float> progress = new List<float>();
-			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.PreRunProgress, n => progress.Add((float)n.data["progress"]));
-			Listen(NotifyType.RunGroundOneMeter, NotifyType.RunPlayerStartRun);
+			Boot();
+			Listen(NotifyType.PreRunProgress, NotifyType.RunGroundOneMeter, NotifyType.RunPlayerStartRun);
 			StartRun(500);
-			Assert.Equal(1f, progress.Last());
+			Assert.Equal(1f, (float)posted.Last(n => n.type == NotifyType.PreRunProgress).data["progress"]);
 			Assert.Equal("run", State());
 			Assert.Equal(1, Count(NotifyType.RunPlayerStartRun));
 
@@ -106,7 +53,7 @@ namespace Tests
 		[Fact]
 		public void AJumpAndADoubleJumpLandBackToRunningAndAThirdPressDoesNothing()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Listen(NotifyType.RunPlayerFirstJump, NotifyType.RunPlayerDoubleJump);
 			Run("key Space");
@@ -114,7 +61,7 @@ namespace Tests
 			Run("key Space");
 			Run("frames 2");
 			Run("key Space");
-			Assert.Equal(new[] { "RunPlayerFirstJump", "RunPlayerDoubleJump" }, posted);
+			Assert.Equal(new[] { NotifyType.RunPlayerFirstJump, NotifyType.RunPlayerDoubleJump }, posted.Select(n => n.type));
 
 			Until(() => Runner.IsGrounded(), 60);
 			// Held down, the key is pressed once: one more jump, not one a frame.
@@ -128,7 +75,7 @@ namespace Tests
 		[Fact]
 		public void ThePowerUpCheatShowsOnTheHudDrainsAndEnds()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Listen(NotifyType.PowerUpExpired);
 			Run("key P");
@@ -180,7 +127,7 @@ namespace Tests
 		[Fact]
 		public void BeforeTheRobotTutorialADeathIsRevivedForFree()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Listen(NotifyType.RunPlayerDead, NotifyType.PlayerRevive, NotifyType.RunPlayerStartRun);
 			Run("key D");
@@ -233,7 +180,7 @@ namespace Tests
 		[Fact]
 		public void PauseStopsTimeUntilContinueOrEscapeAndRetryOrQuitLeaveIt()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Run("click \"UI Root/UINemesisHUD/OnPause\"");
 			Assert.Equal(0f, Time.timeScale);
@@ -268,7 +215,7 @@ namespace Tests
 		[Fact]
 		public void TheTargetDistanceEndsTheRunAsAWinButAnEndlessRunNeverEnds()
 		{
-			Boot("");
+			Boot();
 			Listen(NotifyType.RunEndReached);
 			StartRun(60);
 			Shown("UIStageSummary", 300);
@@ -304,7 +251,7 @@ namespace Tests
 		[Fact]
 		public void AStompOrASwordSlashKillsAnEnemyAndAnEnemyInTheWayKillsTheRunner()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Listen(NotifyType.RunPlayerJumpOverEnemy, NotifyType.RunSwordKillEnemy, NotifyType.RunPlayerDying);
 			Run("key Space");
@@ -332,7 +279,7 @@ namespace Tests
 		[Fact]
 		public void DistanceIsReachedAtAPositiveTargetAndNeverInEndless()
 		{
-			Boot("");
+			Boot();
 			GSRun run = (GSRun)GameMgr.Instance.GetGameStateMgr().GetGameState("run");
 			Udm.SetInt("RunLevelTargetDistance", 100);
 			Udm.SetInt("RunPlayerDistance", 99);
@@ -351,7 +298,7 @@ namespace Tests
 		[Fact]
 		public void SpeedFollowsTheFarthestThresholdReachedAndDefaultsWithoutOne()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			Runner.speedTarget = new List<RunnerController.DistanceSpeed> { new RunnerController.DistanceSpeed(0f, 8f), new RunnerController.DistanceSpeed(20f, 16f) };
 			Run("frames 2");
@@ -367,7 +314,7 @@ namespace Tests
 		[Fact]
 		public void GoalsCountTheirNotificationsCompleteOnTheHudPersistAndShowInTheChecklist()
 		{
-			Boot("");
+			Boot();
 			StartRun(500);
 			for (int i = 0; i < 10; i++)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LORVINEX;
@@ -11,45 +10,16 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The vehicle (sky) section of a run, through the scene the host builds and its commands.</summary>
-	public class SkyTests : FrameworkTestBase
+	public class SkyTests : TestScene
 	{
-		readonly List<Notify> posted = new List<Notify>();
-
-		static UserDataMgr Udm => GameMgr.GetUDM();
 		static RunnerSky Sky => GameMgr.Instance.GetComponentsInChildren<RunnerSky>(true)[0];
 		static RunnerGround Ground => GameMgr.Instance.GetComponentsInChildren<RunnerGround>(true)[0];
-		static string Show() => Commands.Run("show");
 		static int Coins(string key) => Udm.GetInt(key, 0);
-
-		static void Run(string command)
-		{
-			Assert.DoesNotContain("error", Commands.Run(command));
-		}
-
-		static void Until(Func<bool> done, int max = 600)
-		{
-			for (int i = 0; i < max && !done(); i++)
-			{
-				Commands.Run("frames 1");
-			}
-			Assert.True(done());
-		}
-
-		static void Shown(string screen, int max = 600)
-		{
-			UIMgr ui = GameMgr.Instance.GetUIMgr();
-			Until(() => ui.GetFocusUI() == ui.GetUI(screen) && !ui.GetUI(screen).IsShowing(), max);
-		}
-
-		int Count(NotifyType t) => posted.Count(n => n.type == t);
 
 		/// <summary>Boots on saved data, starts the first kaiju's run (or an endless run) from the map, taps, and records every notification.</summary>
 		void Start(bool endless, string saved = "")
 		{
-			Directory.CreateDirectory(dataDir);
-			File.WriteAllText(Path.Combine(dataDir, "userdata.json"), "{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1" + saved + "}");
-			Scene.Build();
-			Run("frames 30");
+			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1" + saved);
 			if (endless)
 			{
 				Run("click UI Root/UIWorldMap/RunButton(Clone)/Unlocked");
@@ -62,10 +32,7 @@ namespace Tests
 			}
 			Shown("UITapToStart");
 			Run("tap");
-			foreach (NotifyType t in Enum.GetValues(typeof(NotifyType)))
-			{
-				GameMgr.Instance.GetNotifyMgr().AddListener(t, n => posted.Add(n));
-			}
+			Listen((NotifyType[])Enum.GetValues(typeof(NotifyType)));
 		}
 
 		/// <summary>Collects the vehicle item (as its pickup posts it) and waits for the vehicle to start.</summary>
@@ -106,7 +73,7 @@ namespace Tests
 
 			Run("click UI Root/UIVehicleSummary/OnContinue");
 			Shown("UIRobotHUD");
-			Assert.Equal("robot", GameMgr.Instance.GetGameStateMgr().GetCurrentStateName());
+			Assert.Equal("robot", State());
 			Assert.Empty(Engine.Exceptions);
 		}
 

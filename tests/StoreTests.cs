@@ -13,16 +13,14 @@ namespace Tests
 	{
 		const string Coins = "\"UI Root/UIStoreCoins\"";
 		const string Doubler = "com.altitude.lorvinex.coindoubler";
-		readonly List<string> posted = new List<string>();
 
 		public StoreTests()
 		{
-			NotifyMgr nm = GameMgr.Instance.GetNotifyMgr();
-			foreach (NotifyType t in new[] { NotifyType.PurchaseFail, NotifyType.PurchaseSuccess, NotifyType.StoreBuySuccess, NotifyType.UIHideFinished })
-			{
-				nm.AddListener(t, n => posted.Add(t == NotifyType.UIHideFinished ? "hidden " + n.data["name"] : t.ToString()));
-			}
+			Listen(NotifyType.PurchaseFail, NotifyType.PurchaseSuccess, NotifyType.StoreBuySuccess, NotifyType.UIHideFinished);
 		}
+
+		/// <summary>The notifications so far, a hidden screen as "hidden " and its name.</summary>
+		IEnumerable<string> Posted => posted.Select(n => n.type == NotifyType.UIHideFinished ? "hidden " + n.data["name"] : n.type.ToString());
 
 		static GameObject Ui(string name) => Commands.FindPath("UI Root/" + name);
 
@@ -31,8 +29,8 @@ namespace Tests
 		/// <summary>Clicks a button, then runs frames until the focused screen has finished showing.</summary>
 		static void Open(string click, string screen)
 		{
-			Assert.Equal("click " + click, Commands.Run("click " + click));
-			Until(() => Focus() == screen && !Ui(screen).GetComponent<UIBase>().IsShowing());
+			Click(click);
+			Shown(screen, 900);
 		}
 
 		static UIStoreCoins OpenCoinStore()
@@ -64,7 +62,7 @@ namespace Tests
 			OpenCoinStore();
 			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.gems1");
 			Commands.Run("frames 10");
-			Assert.Equal(new[] { "PurchaseFail", "hidden UIStoreBlocker" }, posted);
+			Assert.Equal(new[] { "PurchaseFail", "hidden UIStoreBlocker" }, Posted);
 			Assert.Equal("UIStoreCoins", Focus());
 			Assert.Equal(0, Udm.GetInt("TotalGems", 0));
 			Assert.Contains("store.purchase.fail", File.ReadAllText(Path.Combine(Application.persistentDataPath, "swrve_events.log")));
@@ -75,29 +73,24 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ConvertingGemsSpendsThemAndCountsTheCoinsUp()
-		{
-			Udm.SetInt("TotalGems", 25);
-			OpenCoinStore();
-			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.convert1");
-			Assert.Equal(new[] { "StoreBuySuccess" }, posted);
-			Assert.Equal(15, Udm.GetInt("TotalGems", 0));
-			Assert.InRange(Udm.GetInt("TotalCoins", 0), 1, 999);
-			Commands.Run("frames 20");
-			Assert.Equal(1000, Udm.GetInt("TotalCoins", 0));
-			Assert.Contains("TotalCoins=\"1000(c)\"", Commands.Run("show"));
-		}
-
-		[Fact]
-		public void ConversionWithoutEnoughGemsChangesNothing()
+		public void ConvertingGemsSpendsThemAndCountsTheCoinsUpAndWithoutEnoughGemsChangesNothing()
 		{
 			Udm.SetInt("TotalGems", 9);
 			OpenCoinStore();
 			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.convert1");
 			Commands.Run("frames 20");
-			Assert.Empty(posted);
+			Assert.Empty(Posted);
 			Assert.Equal(9, Udm.GetInt("TotalGems", 0));
 			Assert.Equal(0, Udm.GetInt("TotalCoins", 0));
+
+			Udm.SetInt("TotalGems", 25);
+			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.convert1");
+			Assert.Equal(new[] { "StoreBuySuccess" }, Posted);
+			Assert.Equal(15, Udm.GetInt("TotalGems", 0));
+			Assert.InRange(Udm.GetInt("TotalCoins", 0), 1, 999);
+			Commands.Run("frames 20");
+			Assert.Equal(1000, Udm.GetInt("TotalCoins", 0));
+			Assert.Contains("TotalCoins=\"1000(c)\"", Show());
 		}
 
 		[Fact]
@@ -107,7 +100,7 @@ namespace Tests
 			Commands.Run("click UI Root/UIStoreCoins/OnRestore");
 			Assert.True(Ui("UIStoreBlocker").GetComponent<UIBase>().IsHiding());
 			Commands.Run("frames 10");
-			Assert.Equal(new[] { "hidden UIStoreBlocker" }, posted);
+			Assert.Equal(new[] { "hidden UIStoreBlocker" }, Posted);
 			Assert.Equal("UIStoreCoins", Focus());
 		}
 
@@ -116,10 +109,10 @@ namespace Tests
 		{
 			OpenCoinStore();
 			Unibiller.CompletePurchaseForTest("com.altitude.lorvinex.gems1", "{\"json\":\"{}\",\"signature\":\"sig\"}");
-			Until(() => posted.Contains("PurchaseFail"));
+			Until(() => Posted.Contains("PurchaseFail"));
 			Assert.EndsWith("-> 200", Served("/iap/purchase/verify/"));
 			Assert.Equal(0, Udm.GetInt("TotalGems", 0));
-			Assert.DoesNotContain("PurchaseSuccess", posted);
+			Assert.DoesNotContain("PurchaseSuccess", Posted);
 			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "transactions.log")));
 		}
 

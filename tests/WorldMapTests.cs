@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using LORVINEX;
 using LorvinexHost;
@@ -8,32 +7,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Loading and the world map's jobs, through the boot scene the host builds and its commands.</summary>
-	public class WorldMapTests : FrameworkTestBase
+	public class WorldMapTests : TestScene
 	{
-		static UserDataMgr Udm => GameMgr.GetUDM();
 		static UIWorldMap Map => GameObject.Find("UI Root/UIWorldMap").GetComponent<UIWorldMap>();
-
-		static string Focus()
-		{
-			UIBase ui = GameMgr.Instance.GetUIMgr().GetFocusUI();
-			return ui != null ? ui.name : null;
-		}
-
-		static string State() => GameMgr.Instance.GetGameStateMgr().GetCurrentStateName();
-
-		/// <summary>Starts the game on saved data (JSON, as userdata.json holds it) and runs a second of frames.</summary>
-		void Boot(string saved = "{\"TutorialMapDone\":1}")
-		{
-			Directory.CreateDirectory(dataDir);
-			File.WriteAllText(Path.Combine(dataDir, "userdata.json"), saved);
-			Scene.Build();
-			Commands.Run("frames 30");
-		}
-
-		static void Click(string path)
-		{
-			Assert.Equal("click " + path, Commands.Run("click " + path));
-		}
 
 		/// <summary>A click as the host delivers it, answered by the game state right after (before any frame runs).</summary>
 		static string ClickState(string path)
@@ -56,14 +32,15 @@ namespace Tests
 			Assert.Equal("Run00", GSRun.GetRunDataObject(0).name);
 			Assert.Null(GSRun.GetRunDataObject(1));
 			Assert.Equal(new[] { "Crabzilla", "Sandworm", "Frostbite" }, GSRobot.GetFights().Select(f => f.kaijuName));
+			Assert.Contains("show UIWorldMap:", Show());
 			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
 		public void CityButtonsArePlacedAndLabelledFromTheFightsAndPlayerLevel()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1,\"PlayerLevel\":2}");
-			string shown = Commands.Run("show");
+			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1,\"PlayerLevel\":2");
+			string shown = Show();
 			// Crabzilla (level 1, beaten) replays, Sandworm fights, Frostbite stays hidden; the cleared Beach gets its run button.
 			Assert.Contains("FightLabel=\"Replay\" FightLabel=\"FIGHT\" FightLabel=\"Replay\"", shown);
 			Assert.Contains("KaijuButton(Clone)/Unlocked KaijuButton(Clone)[1]/Unlocked RunButton(Clone)/Unlocked", shown);
@@ -77,13 +54,13 @@ namespace Tests
 		[Fact]
 		public void AnOpenKaijuButtonSetsTheRunAndItsFightStartsThePreRun()
 		{
-			Boot("{\"TutorialMapDone\":1,\"Inventory.com.altitude.lorvinex.rundistancemod\":1}");
+			Boot(",\"Inventory.com.altitude.lorvinex.rundistancemod\":1");
 			Click("UI Root/UIWorldMap/KaijuButton(Clone)/Unlocked");
 			Assert.Contains("prefs RobotCurrentLevel=0\nprefs RunCurrentLevel=0\nprefs RunLevelTargetDistance=300",
 				Commands.Run("prefs RobotCurrentLevel RunCurrentLevel RunLevelTargetDistance"));
 			Commands.Run("frames 10");
 			Assert.Equal("UIKaijuSelect", Focus());
-			Assert.Contains("Label=\"Crabzilla FIGHT\"", Commands.Run("show"));
+			Assert.Contains("Label=\"Crabzilla FIGHT\"", Show());
 			Assert.Equal("prerun", ClickState("UI Root/UIKaijuSelect/OnFightBtn"));
 			Assert.Equal("Crabzilla", Udm.GetCurrKaijuTarget());
 		}
@@ -97,14 +74,14 @@ namespace Tests
 			UIButton.current = null;
 			Commands.Run("frames 10");
 			Assert.Equal("UIKaijuSelect", Focus());
-			Assert.Contains("Label=\"LOCKED\"", Commands.Run("show"));
+			Assert.Contains("Label=\"LOCKED\"", Show());
 			Assert.Equal("worldmap", ClickState("UI Root/UIKaijuSelect/OnFightBtn"));
 		}
 
 		[Fact]
 		public void TheEndlessButtonOfAClearedCityStartsAnEndlessPreRun()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1}");
+			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1");
 			Assert.Equal("prerun", ClickState("UI Root/UIWorldMap/RunButton(Clone)/Unlocked"));
 			Assert.Equal(0, Udm.GetInt("RunCurrentLevel", 9));
 			Assert.Equal(-1, Udm.GetInt("RunLevelTargetDistance"));
@@ -113,26 +90,26 @@ namespace Tests
 		[Fact]
 		public void TheRunLevelPanelShowsTheRunAndCloses()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1,\"HighScoreCoins\":120,\"HighScoreDistance\":640}");
+			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1,\"HighScoreCoins\":120,\"HighScoreDistance\":640");
 			Click("UI Root/UIWorldMap/RunButton(Clone)/LevelButton");
-			string shown = Commands.Run("show");
+			string shown = Show();
 			Assert.Contains("RunLevelLabel=\"Downtown Dash\" RunLevelDesc=\"Run through the city to the kaiju\" HighScoreCoins=\"120(c)\" HighScoreDistance=\"640m\"", shown);
 			Assert.Contains("LevelGroup/LevelUnlocked/OnLevelRunBtn", shown);
 			Assert.Contains("OnStoreBtn(off)", shown);
 			Click("UI Root/UIWorldMap/LevelGroup/OnLevelXBtn");
 			Assert.False(Map.levelGroup.activeSelf);
-			Assert.Contains("OnStoreBtn OnComicsBtn", Commands.Run("show"));
+			Assert.Contains("OnStoreBtn OnComicsBtn", Show());
 
 			GSRun.GetRunDataObject(0).GetComponent<DataProcHolder>().playerLevel = 5;
 			Click("UI Root/UIWorldMap/RunButton(Clone)/LevelButton");
-			Assert.Contains("LockedRunLevelLabel=\"LEVEL 5\"", Commands.Run("show"));
+			Assert.Contains("LockedRunLevelLabel=\"LEVEL 5\"", Show());
 			Assert.False(Map.levelUnlockedGroup.activeSelf);
 		}
 
 		[Fact]
 		public void TheRunLevelPanelsRunButtonStartsThePreRun()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1}");
+			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1");
 			Click("UI Root/UIWorldMap/RunButton(Clone)/LevelButton");
 			Assert.Equal("prerun", ClickState("UI Root/UIWorldMap/LevelGroup/LevelUnlocked/OnLevelRunBtn"));
 			Assert.Equal(0, Udm.GetInt("CurrentEpisode", 9));
@@ -172,9 +149,10 @@ namespace Tests
 		[Fact]
 		public void TheMapTutorialShowsItsStepsWithTheOverlayFocus()
 		{
-			Boot("{}");
+			Scene.Build();
+			Run("frames 30");
 			Assert.Equal("UITutorial", Focus());
-			Assert.Contains("show UITutorial: Label1=\"Kaiju are attacking the world's cities!\"", Commands.Run("show"));
+			Assert.Contains("show UITutorial: Label1=\"Kaiju are attacking the world's cities!\"", Show());
 			Click("UI Root/UITutorial/MapTutorial/OnCancel");
 			Commands.Run("frames 10");
 			// The second step raises the goals button above the overlay.
@@ -192,7 +170,7 @@ namespace Tests
 		[Fact]
 		public void TheStoreTutorialStartsAtItsLevelOnce()
 		{
-			Boot("{\"TutorialMapDone\":1,\"PlayerLevel\":3}");
+			Boot(",\"PlayerLevel\":3");
 			Assert.Equal("UITutorial", Focus());
 			Assert.True(Commands.FindPath("UI Root/UITutorial/StoreTutorial").activeSelf);
 			Assert.NotNull(Commands.FindPath("UI Root/UITutorial/OnStoreBtn"));
@@ -205,9 +183,9 @@ namespace Tests
 		[Fact]
 		public void TheEndlessTutorialStartsWhenACityIsCleared()
 		{
-			Boot("{\"TutorialMapDone\":1,\"CurrentFightLevel\":1}");
+			Boot(",\"CurrentFightLevel\":1");
 			Assert.Equal("UITutorial", Focus());
-			Assert.Contains("Label1=\"You saved this city!\"", Commands.Run("show"));
+			Assert.Contains("Label1=\"You saved this city!\"", Show());
 			Click("UI Root/UITutorial/EndlessTutorial/OnCancel");
 			Commands.Run("frames 10");
 			Assert.Equal(1, Udm.GetInt("TutorialEndlessDone"));
@@ -216,7 +194,7 @@ namespace Tests
 		[Fact]
 		public void TheRatingPromptShowsAndRatingOpensTheStore()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"PlayCountRun\":5}");
+			Boot(",\"TutorialEndlessDone\":1,\"PlayCountRun\":5");
 			Assert.Equal("UIRatingPrompt1", Focus());
 			Click("UI Root/UIRatingPrompt1/OnLoveBtn");
 			Commands.Run("frames 10");
@@ -232,7 +210,7 @@ namespace Tests
 		[Fact]
 		public void RatingFeedbackIsRecordedAndDismissesThePrompt()
 		{
-			Boot("{\"TutorialMapDone\":1,\"TutorialEndlessDone\":1,\"PlayCountRun\":5}");
+			Boot(",\"TutorialEndlessDone\":1,\"PlayCountRun\":5");
 			Click("UI Root/UIRatingPrompt1/OnFeedbackBtn");
 			Assert.Equal("http://feedback.example/form", Application.lastOpenedURL);
 			Assert.Equal(1, Udm.GetInt("RateFeedback"));
@@ -265,13 +243,13 @@ namespace Tests
 			Commands.Run("frames 30");
 			Assert.Equal(1, GSRun.GetRunDataCount());
 			Assert.Equal("worldmap", State());
-			Assert.Contains("KaijuButton(Clone)/Unlocked", Commands.Run("show"));
+			Assert.Contains("KaijuButton(Clone)/Unlocked", Show());
 		}
 
 		[Fact]
 		public void RegistrationShowsTheGatesOrCallsTheHeartbeat()
 		{
-			Boot("{\"TutorialMapDone\":1,\"LanteviaRegGateHit\":1}");
+			Boot(",\"LanteviaRegGateHit\":1");
 			Commands.Run("call UI Root/UIWorldMap CheckShowRegistration");
 			Assert.Equal("UIGateRegistration_Lantevia", Focus());
 			Udm.SetString("UserMIN", "9171234567");

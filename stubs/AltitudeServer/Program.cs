@@ -1,4 +1,4 @@
-// Stand-in for the game's platform server: the console start, `AltitudeServer <port> [--min-version X] [--award-gems N]`.
+// Stand-in for the game's platform server: the console start, `AltitudeServer <port> [min-version]`.
 using System;
 using System.Threading;
 
@@ -8,32 +8,16 @@ namespace AltitudeServer
 	{
 		public static int Main(string[] args)
 		{
-			int port = -1;
-			string minVersion = "1.0";
-			int awardGems = 5;
-			for (int i = 0; i < args.Length; i++)
+			int port;
+			if (args.Length < 1 || args.Length > 2 || !int.TryParse(args[0], out port) || port < 0 || port > 65535)
 			{
-				if (args[i] == "--min-version" && i + 1 < args.Length)
-					minVersion = args[++i];
-				else if (args[i] == "--award-gems" && i + 1 < args.Length && int.TryParse(args[i + 1], out awardGems))
-					i++;
-				else if (port < 0 && int.TryParse(args[i], out int p) && p >= 0 && p <= 65535)
-					port = p;
-				else
-				{
-					Console.Error.WriteLine("usage: AltitudeServer <port> [--min-version X] [--award-gems N]   (port 0 picks a free one)");
-					return 2;
-				}
-			}
-			if (port < 0)
-			{
-				Console.Error.WriteLine("usage: AltitudeServer <port> [--min-version X] [--award-gems N]   (port 0 picks a free one)");
+				Console.Error.WriteLine("usage: AltitudeServer <port> [min-version]   (port 0 picks a free one; min-version 1.0 by default)");
 				return 2;
 			}
 
-			var server = new Server(port, minVersion, awardGems);
+			var server = args.Length == 2 ? new Server(port, args[1]) : new Server(port);
 			server.Start();
-			Console.WriteLine("AltitudeServer listening on http://127.0.0.1:" + server.Port + " (min version " + minVersion + ", award gems " + awardGems + ")");
+			Console.WriteLine("AltitudeServer listening on http://127.0.0.1:" + server.Port);
 
 			// Runs until the process is ended (Ctrl+C or a signal).
 			Thread.Sleep(Timeout.Infinite);

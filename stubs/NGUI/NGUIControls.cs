@@ -19,15 +19,13 @@ public class UISlider : UIProgressBar
 
 public class UIToggle : MonoBehaviour
 {
-	public bool value;
 }
 
-/// <summary>Lays its active children out in cells, left to right, maxPerLine to a row (0 = one row).</summary>
+/// <summary>Lays its active children out in one row, cellWidth apart.</summary>
 public class UIGrid : MonoBehaviour
 {
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public int maxPerLine;
 
 	bool mReposition;
 
@@ -45,9 +43,7 @@ public class UIGrid : MonoBehaviour
 		{
 			if (!child.gameObject.activeSelf)
 				continue;
-			int col = maxPerLine > 0 ? i % maxPerLine : i;
-			int row = maxPerLine > 0 ? i / maxPerLine : 0;
-			child.localPosition = new Vector3(col * cellWidth, -row * cellHeight, 0f);
+			child.localPosition = new Vector3(i * cellWidth, 0f, 0f);
 			i++;
 		}
 	}
@@ -89,15 +85,12 @@ public static class NGUITools
 			go.SetActive(state);
 	}
 
-	/// <summary>A copy of prefab (or a new empty object) as a child of parent, at its origin.</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab = null)
+	/// <summary>A copy of prefab as a child of parent, at its origin.</summary>
+	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : new GameObject("GameObject");
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-			go.layer = parent.layer;
-		}
+		GameObject go = (GameObject)Object.Instantiate(prefab);
+		go.transform.parent = parent.transform;
+		go.layer = parent.layer;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localScale = new Vector3(1f, 1f, 1f);
 		return go;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
+	public enum Method { Linear, EaseInOut }
 	public enum Style { Once, PingPong }
 
 	public Method method = Method.Linear;
@@ -20,8 +20,6 @@ public abstract class UITweener : MonoBehaviour
 	bool started;
 
 	public void PlayForward() { Play(true); }
-
-	public void PlayReverse() { Play(false); }
 
 	public void Play(bool forward)
 	{
@@ -71,9 +69,7 @@ public abstract class UITweener : MonoBehaviour
 	void Sample()
 	{
 		float f = factor;
-		if (method == Method.EaseIn) f = f * f;
-		else if (method == Method.EaseOut) f = 1f - (1f - f) * (1f - f);
-		else if (method == Method.EaseInOut) f = f * f * (3f - 2f * f);
+		if (method == Method.EaseInOut) f = f * f * (3f - 2f * f);
 		OnUpdate(f);
 	}
 

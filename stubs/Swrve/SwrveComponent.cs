@@ -41,9 +41,9 @@ public class SwrveSDK
 		ResourceManager = new SwrveResourceManager();
 	}
 
-	public void NamedEvent(string name, Dictionary<string, string> payload = null)
+	public void NamedEvent(string name, Dictionary<string, string> payload)
 	{
-		Write(name, payload ?? new Dictionary<string, string>());
+		Write(name, payload);
 	}
 
 	public void Purchase(string item, string currency, int cost, int quantity)
@@ -61,7 +61,7 @@ public class SwrveSDK
 
 	public void UserUpdate(Dictionary<string, string> attributes)
 	{
-		Write("user", attributes ?? new Dictionary<string, string>());
+		Write("user", attributes);
 	}
 
 	static void Write(string name, Dictionary<string, string> payload)

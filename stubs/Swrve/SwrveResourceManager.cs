@@ -1,7 +1,6 @@
 // Stand-in for the Swrve SDK's resource manager: user resources (remote config) read from a JSON file.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -45,21 +44,5 @@ namespace Swrve.ResourceManager
 	public class SwrveResource
 	{
 		public Dictionary<string, string> Attributes = new Dictionary<string, string>();
-
-		/// <summary>The attribute converted to T (int, float, string, bool), or def when missing or unreadable.</summary>
-		public T GetAttribute<T>(string attributeName, T def)
-		{
-			string s;
-			if (!Attributes.TryGetValue(attributeName, out s))
-				return def;
-			try
-			{
-				return (T)Convert.ChangeType(s, typeof(T), CultureInfo.InvariantCulture);
-			}
-			catch (Exception)
-			{
-				return def;
-			}
-		}
 	}
 }

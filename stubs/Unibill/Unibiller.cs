@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Items come from Resources/UnibillInventory.json beside the app: a JSON list of
-/// { "Id", "name", "description", "localizedPriceString", "PurchaseType" } (optionally also
+/// { "Id", "name", "localizedPriceString", "PurchaseType" } (optionally also
 /// "isoCurrencySymbol" and "priceInLocalCurrency"). A missing file means no items.
 /// </summary>
 public static class Unibiller
@@ -76,13 +76,12 @@ public static class Unibiller
 	}
 }
 
-public enum PurchaseType { Consumable, NonConsumable, Subscription }
+public enum PurchaseType { Consumable, NonConsumable }
 
 public class PurchasableItem
 {
 	public string Id { get; private set; }
 	public string name { get; private set; }
-	public string description { get; private set; }
 	public string localizedPriceString { get; private set; }
 	public PurchaseType PurchaseType { get; private set; }
 	public string isoCurrencySymbol { get; private set; }
@@ -92,7 +91,6 @@ public class PurchasableItem
 	{
 		Id = Text(e, "Id");
 		name = Text(e, "name");
-		description = Text(e, "description");
 		localizedPriceString = Text(e, "localizedPriceString");
 		PurchaseType = (PurchaseType)Enum.Parse(typeof(PurchaseType), Text(e, "PurchaseType") ?? "Consumable");
 		isoCurrencySymbol = Text(e, "isoCurrencySymbol") ?? "";

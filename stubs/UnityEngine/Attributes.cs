@@ -12,41 +12,32 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class TooltipAttribute : Attribute
 	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class SpaceAttribute : Attribute
 	{
-		public readonly float height;
-		public SpaceAttribute(float height) { this.height = height; }
+		public SpaceAttribute(float height) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class MultilineAttribute : Attribute
 	{
-		public readonly int lines;
-		public MultilineAttribute(int lines) { this.lines = lines; }
+		public MultilineAttribute(int lines) { }
 	}
 
-	public class UnityException : Exception
-	{
-		public UnityException() { }
-		public UnityException(string message) : base(message) { }
-	}
+	public class UnityException : Exception { }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
 
 		public GameObject gameObject => hostGO;
 		public Transform transform => hostGO?.transform;
-		public string tag { get => hostGO.tag; set => hostGO.tag = value; }
-		public bool CompareTag(string tag) => hostGO.CompareTag(tag);
 
 		internal override string GetObjName() => hostGO != null ? hostGO.objName : objName;
 		internal override void SetObjName(string value) { if (hostGO != null) hostGO.objName = value; else objName = value; }
@@ -28,7 +26,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => hostGO.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => hostGO.GetComponentInParent<T>();
 
-		public void SendMessage(string methodName) { hostGO.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { hostGO.SendMessage(methodName, value); }
 
 		/// <summary>Called on the shallow copy Instantiate makes, before its fields are remapped.</summary>
@@ -74,7 +71,7 @@ namespace UnityEngine
 			var m = Engine.FindMethod(GetType(), methodName, hasValue);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be didStart!");
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
 			var args = m.GetParameters().Length == 0 ? null : new[] { value };

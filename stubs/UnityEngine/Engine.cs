@@ -336,7 +336,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (owner.wasDestroyed || !owner.hostGO.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be didStart because the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			var c = new Coroutine { owner = owner, routine = routine, method = method };

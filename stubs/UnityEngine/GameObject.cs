@@ -12,8 +12,7 @@ namespace UnityEngine
 		readonly Transform tf;
 		string tagName = "Untagged";
 
-		public GameObject(string name) : this(name, true) { }
-		internal GameObject(string name, bool unused)
+		public GameObject(string name)
 		{
 			objName = name ?? "";
 			tf = new Transform { hostGO = this };

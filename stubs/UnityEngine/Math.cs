@@ -51,7 +51,6 @@ namespace UnityEngine
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);

@@ -42,23 +42,14 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject hostGO) return Cloner.Clone(hostGO, null);
-			if (original is Component c)
-			{
-				var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Cloner.Clone(c.gameObject, map);
-				return (Object)map[c];
-			}
-			var copy = original.ShallowCopy();
-			copy.objName = original.objName + "(Clone)";
-			return copy;
+			return Cloner.Clone((GameObject)original);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			var copy = Instantiate(original);
-			Transform t = copy is GameObject g ? g.transform : copy is Component c ? c.transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
+			var copy = (GameObject)Instantiate(original);
+			copy.transform.position = position;
+			copy.transform.rotation = rotation;
 			return copy;
 		}
 
@@ -71,19 +62,16 @@ namespace UnityEngine
 		}
 	}
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-	}
+	public class ScriptableObject : Object { }
 
 	/// <summary>Instantiate: copies a GameObject tree and its components' fields, remapping references inside the tree.</summary>
 	static class Cloner
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		internal static GameObject Clone(GameObject original, Dictionary<object, object> map)
+		internal static GameObject Clone(GameObject original)
 		{
-			map ??= new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var comps = new List<Component>();
 			GameObject root = CopyTree(original, null, map, comps);
 			root.objName = original.objName + "(Clone)";
@@ -96,7 +84,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map, List<Component> comps)
 		{
-			var hostGO = new GameObject(src.objName, false);
+			var hostGO = new GameObject(src.objName);
 			hostGO.activeSelfFlag = src.activeSelfFlag;
 			hostGO.tag = src.tag;
 			hostGO.layer = src.layer;

@@ -15,8 +15,6 @@ namespace UnityEngine
 			names[13] = "PowerUp"; names[14] = "Coin";
 		}
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
 	}
 
 	public sealed class Rigidbody2D : Component
@@ -80,7 +78,6 @@ namespace UnityEngine
 
 	public sealed class PhysicsMaterial2D : Object
 	{
-		public PhysicsMaterial2D() { }
 		public PhysicsMaterial2D(string name) { this.name = name; }
 	}
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 		/// <summary>For a ScriptableObject type: a new T filled from Resources/&lt;path&gt;.json beside the program; a GameObject: the prefab registered under path; else null.</summary>
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-		public static Object Load(string path, Type type)
+		static Object Load(string path, Type type)
 		{
 			if (type == typeof(GameObject)) return Engine.prefabs.TryGetValue(path, out var prefab) ? prefab : null;
 			if (!typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract) return null;
@@ -53,7 +53,7 @@ namespace UnityEngine
 			if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
 			if (t == typeof(bool)) return v.ValueKind == JsonValueKind.True || (v.ValueKind == JsonValueKind.Number && v.GetDouble() != 0);
 			if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
-			if (t.IsPrimitive || t == typeof(decimal))
+			if (t.IsPrimitive)
 			{
 				double d = v.ValueKind == JsonValueKind.String ? double.Parse(v.GetString(), System.Globalization.CultureInfo.InvariantCulture) : v.GetDouble();
 				return System.Convert.ChangeType(d, t);

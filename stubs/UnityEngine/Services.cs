@@ -26,19 +26,15 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		RightShift = 303, LeftShift, RightControl, LeftControl,
-		Mouse0 = 323, Mouse1, Mouse2,
+		C = 99, D = 100, P = 112, X = 120,
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary }
 
 	public struct Touch
 	{
-		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
@@ -67,7 +63,6 @@ namespace UnityEngine
 			var prev = touches;
 			touches = heldTouches.Select((p, i) => new Touch
 			{
-				fingerId = i,
 				position = p,
 				phase = i >= prev.Length ? TouchPhase.Began : prev[i].position == p ? TouchPhase.Stationary : TouchPhase.Moved,
 			}).ToArray();
@@ -81,7 +76,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => now.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => now.Contains(key) && !before.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => !now.Contains(key) && before.Contains(key);
 		/// <summary>Any key held, or any finger down.</summary>
 		public static bool anyKey => now.Count > 0 || touches.Length > 0;
 		public static int touchCount => touches.Length;
@@ -135,8 +129,7 @@ namespace UnityEngine
 
 	public sealed class QualitySettings
 	{
-		static int level;
-		public static void SetQualityLevel(int index) { level = index; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public sealed class SystemInfo

@@ -37,9 +37,9 @@ namespace UnityEngine
 			new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
 		/// <summary>Setting the parent keeps the world position, rotation and scale.</summary>
-		public Transform parent { get => parentT; set => SetParent(value, true); }
+		public Transform parent { get => parentT; set => SetParent(value); }
 
-		void SetParent(Transform newParent, bool worldPositionStays)
+		void SetParent(Transform newParent)
 		{
 			if (newParent == parentT || wasDestroyed) return;
 			for (var p = newParent; p != null; p = p.parentT)
@@ -49,12 +49,9 @@ namespace UnityEngine
 			parentT?.children.Remove(this);
 			parentT = newParent == null || newParent.wasDestroyed ? null : newParent;
 			parentT?.children.Add(this);
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				localScl = parentT == null ? scl : Div(scl, parentT.lossyScale);
-			}
+			position = pos;
+			rotation = rot;
+			localScl = parentT == null ? scl : Div(scl, parentT.lossyScale);
 			Engine.SyncTree(gameObject);
 		}
 

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	/// <summary>An HTTP request didStart at construction; yield it in a coroutine to wait until isDone.</summary>
+	/// <summary>An HTTP request started at construction; yield it in a coroutine to wait until isDone.</summary>
 	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };

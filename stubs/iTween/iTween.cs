@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeOutCubic, easeInOutQuad }
+	public enum EaseType { easeInOutQuad }
 
 	enum Kind { Move, Value, Audio }
 
@@ -17,11 +17,10 @@ public class iTween : MonoBehaviour
 	Hashtable args;
 	float clock, delay, time;
 	bool started, done;
-	bool isLocal, ignoreTimeScale;
 	Vector3 fromPos, toPos;
 	float fromValue, toValue;
 	AudioSource source;
-	float fromVolume, toVolume, fromPitch, toPitch;
+	float fromVolume, toVolume;
 
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, Kind.Move, args); }
 
@@ -41,8 +40,6 @@ public class iTween : MonoBehaviour
 		t.args = lower;
 		t.delay = t.Float("delay", 0f);
 		t.time = t.Float("time", 1f);
-		t.isLocal = lower["islocal"] is bool l && l;
-		t.ignoreTimeScale = lower["ignoretimescale"] is bool i && i;
 	}
 
 	float Float(string key, float def)
@@ -65,9 +62,8 @@ public class iTween : MonoBehaviour
 
 		if (kind == Kind.Move)
 		{
-			fromPos = isLocal ? transform.localPosition : transform.position;
-			toPos = args["position"] is Vector3 p ? p : fromPos;
-			toPos = new Vector3(Float("x", toPos.x), Float("y", toPos.y), Float("z", toPos.z));
+			fromPos = transform.position;
+			toPos = (Vector3)args["position"];
 			if (args["speed"] != null)
 			{
 				float speed = Float("speed", 1f);
@@ -81,15 +77,11 @@ public class iTween : MonoBehaviour
 		}
 		else
 		{
-			source = args["audiosource"] as AudioSource;
-			if (source == null)
-				source = GetComponent<AudioSource>();
+			source = GetComponent<AudioSource>();
 			if (source != null)
 			{
 				fromVolume = source.volume;
-				fromPitch = source.pitch;
 				toVolume = Float("volume", fromVolume);
-				toPitch = Float("pitch", fromPitch);
 			}
 		}
 	}
@@ -98,7 +90,7 @@ public class iTween : MonoBehaviour
 	{
 		if (done)
 			return;
-		clock += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		clock += Time.deltaTime;
 		if (clock < delay)
 			return;
 		if (!started)
@@ -110,11 +102,7 @@ public class iTween : MonoBehaviour
 		float f = time > 0f ? Mathf.Clamp((clock - delay) / time, 0f, 1f) : 1f;
 		if (kind == Kind.Move)
 		{
-			Vector3 p = new Vector3(fromPos.x + (toPos.x - fromPos.x) * f, fromPos.y + (toPos.y - fromPos.y) * f, fromPos.z + (toPos.z - fromPos.z) * f);
-			if (isLocal)
-				transform.localPosition = p;
-			else
-				transform.position = p;
+			transform.position = new Vector3(fromPos.x + (toPos.x - fromPos.x) * f, fromPos.y + (toPos.y - fromPos.y) * f, fromPos.z + (toPos.z - fromPos.z) * f);
 			Send("onupdate", null);
 		}
 		else if (kind == Kind.Value)
@@ -124,17 +112,14 @@ public class iTween : MonoBehaviour
 		else
 		{
 			if (source != null)
-			{
 				source.volume = fromVolume + (toVolume - fromVolume) * f;
-				source.pitch = fromPitch + (toPitch - fromPitch) * f;
-			}
 			Send("onupdate", null);
 		}
 
 		if (f >= 1f)
 		{
 			done = true;
-			Send("oncomplete", args["oncompleteparams"]);
+			Send("oncomplete", null);
 			Destroy(this);
 		}
 	}
@@ -144,12 +129,9 @@ public class iTween : MonoBehaviour
 		string method = args[key] as string;
 		if (string.IsNullOrEmpty(method))
 			return;
-		GameObject target = args[key + "target"] as GameObject;
-		if (target == null)
-			target = gameObject;
 		if (value == null)
-			target.SendMessage(method);
+			gameObject.SendMessage(method);
 		else
-			target.SendMessage(method, value);
+			gameObject.SendMessage(method, value);
 	}
 }

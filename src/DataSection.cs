@@ -55,7 +55,6 @@ namespace LORVINEX
 			lastUsedX = float.MinValue;
 		}
 
-		/// <summary>Counts d more units as run since the last use.</summary>
 		public void AddLastUsedDistance(float d)
 		{
 			lastUsedX -= d;

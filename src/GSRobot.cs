@@ -17,7 +17,6 @@ namespace LORVINEX
 	{
 		public static DataRobotFight[] fights;
 
-		/// <summary>One side of the fight.</summary>
 		class Fighter
 		{
 			public GameObject go;
@@ -44,7 +43,6 @@ namespace LORVINEX
 			return fights ?? new DataRobotFight[0];
 		}
 
-		/// <summary>The fight the next "robot" state plays.</summary>
 		public void SetFight(DataRobotFight f)
 		{
 			fight = f;

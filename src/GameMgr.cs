@@ -78,9 +78,6 @@ namespace LORVINEX
 			udm.Save();
 		}
 
-		/// <summary>
-		/// The current state's player object (the active runner during a run), or null.
-		/// </summary>
 		public GameObject GetPlayerGO()
 		{
 			GameState state = gameStateMgr.GetCurrentState();

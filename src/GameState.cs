@@ -8,9 +8,6 @@ namespace LORVINEX
 	/// </summary>
 	public class GameState
 	{
-		/// <summary>
-		/// The root object of the state's world, if it has one.
-		/// </summary>
 		public GameObject goBase{get;set;}
 
 		protected float timeElapsed;
@@ -52,9 +49,6 @@ namespace LORVINEX
 
 		public virtual void Exit(){}
 
-		/// <summary>
-		/// The player's object in this state (GameMgr.GetPlayerGO), or null.
-		/// </summary>
 		public virtual GameObject GetPlayerGO()
 		{
 			return null;

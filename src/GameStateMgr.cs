@@ -87,9 +87,6 @@ namespace LORVINEX
 			return fsm.GetCurrentState();
 		}
 
-		/// <summary>
-		/// Seconds played this session.
-		/// </summary>
 		public float GetTotalPlayingTime()
 		{
 			return totalPlayingTime;

@@ -15,7 +15,6 @@ namespace LORVINEX
 		private Vector3 center = new Vector3(0.5f, 0.5f, 0f);
 		private WorldCity focus;
 
-		/// <summary>Focuses the city of the current run data.</summary>
 		public void FocusRunCity()
 		{
 			GameObject go = GSRun.GetRunDataObject(GameMgr.GetUDM().GetInt("RunCurrentLevel", 0));

@@ -1,8 +1,5 @@
 namespace LORVINEX
 {
-	/// <summary>
-	/// A punch: hits the target when done.
-	/// </summary>
 	public class RobotAttackPunch : RobotAttackHit
 	{
 	}

@@ -1,8 +1,5 @@
 namespace LORVINEX
 {
-	/// <summary>
-	/// A sword slash: hits the target when done.
-	/// </summary>
 	public class RobotAttackSword : RobotAttackHit
 	{
 	}

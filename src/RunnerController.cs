@@ -111,7 +111,6 @@ namespace LORVINEX
 		public virtual bool IsDying() { return false; }
 		protected virtual void SetStop() { }
 
-		/// <summary>Stops the runner at the end of a run (GSRun, after RunEndReached).</summary>
 		public void EndRun()
 		{
 			SetStop();
@@ -273,7 +272,6 @@ namespace LORVINEX
 		#endregion Distance and speed
 
 		#region Boosts
-		/// <summary>The boosts not yet used, for the HUD.</summary>
 		public List<DataRunBoosts.Info> GetBoosts()
 		{
 			List<DataRunBoosts.Info> list = new List<DataRunBoosts.Info>();

@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace LORVINEX
 {
-	/// <summary>
-	/// A tab's group of character store items.
-	/// </summary>
 	public class UICharStoreItemGroup : MonoBehaviour
 	{
 		public UICharStoreItem GetItemInGroup(string iapID)

@@ -66,9 +66,6 @@ namespace LORVINEX
 			return ui;
 		}
 
-		/// <summary>
-		/// The screen on top of the focus stack, or null.
-		/// </summary>
 		public UIBase GetFocusUI()
 		{
 			focusStack.RemoveAll(ui => ui == null);

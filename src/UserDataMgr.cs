@@ -22,9 +22,6 @@ namespace LORVINEX
 		private SortedDictionary<string, object> values = new SortedDictionary<string, object>(StringComparer.Ordinal);
 		private bool dirty;
 
-		/// <summary>
-		/// Loads the saved file, if any.
-		/// </summary>
 		public UserDataMgr()
 		{
 			string path = GetPath();

@@ -117,9 +117,6 @@ namespace LORVINEX
 			return a != null && a.GetBool(param);
 		}
 
-		/// <summary>
-		/// Destroys every child of go except those named except.
-		/// </summary>
 		public static void DeleteAllChildren(GameObject go, string except)
 		{
 			if(go == null)

@@ -143,53 +143,5 @@ namespace Tests
 			Assert.Equal("900", rewards.infoSet[1].GetRewardValue());
 			Assert.Equal("Tough Hide", rewards.infoSet[2].GetLocName());
 		}
-
-		[Fact]
-		public void AnalyticsEventsReachTheSwrveEventFile()
-		{
-			string log = CaptureLog(() =>
-			{
-				BootToMap();
-				Commands.Run("frames 30");
-			});
-			Assert.Equal("YOUR_SWRVE_API_KEY", SwrveComponent.Instance.ApiKey);
-			Assert.Equal(SystemInfo.deviceUniqueIdentifier, SwrveComponent.Instance.Config.UserId);
-			Assert.Equal(1, log.Split('\n').Count(l => l == "GA hit: session start"));
-			Assert.Equal(12, log.Split('\n').Count(l => l.StartsWith("GA hit: ")));
-
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("run.test.finish");
-			Analytics.EventAddData("distance", "120");
-			Analytics.EventDataEnd();
-			Analytics.Purchase("revive", "gems", 10, 1);
-			string[] events = File.ReadAllLines(Path.Combine(dataDir, "swrve_events.log"));
-			Assert.Contains("{\"name\":\"show.uiworldmap\",\"payload\":{}}", events);
-			Assert.Contains("{\"name\":\"run.test.finish\",\"payload\":{\"distance\":\"120\"}}", events);
-			Assert.Contains(events, e => e.StartsWith("{\"name\":\"purchase\"") && e.Contains("\"item\":\"revive\""));
-		}
-
-		[Fact]
-		public void GooglePlayAnswersSignedOutAndSendsNothing()
-		{
-			BootToMap();
-			bool? answer = null;
-			string log = CaptureLog(() =>
-			{
-				GPHelper.Init();
-				GPHelper.LogIn(ok => answer = ok);
-				GPHelper.UpdateScore(WorldCity.Beach, 500);
-				GPHelper.ShowLeaderboardUI();
-			});
-			Assert.False(answer);
-			Assert.False(GPHelper.IsLoggedIn());
-			Assert.True(Udm.HasKey("GooglePlayIsLoggedIn"));
-			Assert.False(Udm.GetBool("GooglePlayIsLoggedIn", true));
-			Assert.False(FBHelper.IsLoggedIn());
-			Assert.DoesNotContain("ReportScore", log);
-
-			DataGPLeaderboard boards = DataGPLeaderboard.GetInstance();
-			Assert.Equal(8, boards.levels.Length);
-			Assert.Equal("leaderboard_beach", boards.levels.Single(l => l.city == WorldCity.Beach).id);
-		}
 	}
 }

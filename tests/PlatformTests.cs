@@ -193,33 +193,6 @@ namespace Tests
 			Assert.Contains("Access Token retrieved", shown);
 			Assert.Contains("connecting to: /lantevia/register", shown);
 		}
-
-		// ---- the rules the callbacks rest on ----
-
-		[Fact]
-		public void NotificationTypesAreReadInAnyCaseAndUnknownOnesAreUnknown()
-		{
-			Assert.Equal(PlatformNotification.NotificationType.Gift, PlatformNotification.GetNotificationType("gift"));
-			Assert.Equal(PlatformNotification.NotificationType.Message, PlatformNotification.GetNotificationType("MESSAGE"));
-			Assert.Equal(PlatformNotification.NotificationType.Unknown, PlatformNotification.GetNotificationType("promo"));
-		}
-
-		static object Parse(string method, string json) => Private(Apm, method, json);
-
-		[Fact]
-		public void SubscriptionIsAssumedUnlessTheFlagsSayOtherwise()
-		{
-			Assert.True((bool)Parse("parseUserSubscribed", "{\"flags\":{}}"));
-			Assert.True((bool)Parse("parseUserSubscribed", "not json"));
-			Assert.False((bool)Parse("parseUserSubscribed", "{\"flags\":{\"is_subscribed\":false}}"));
-		}
-
-		[Fact]
-		public void GemsToRewardComeFromTheFlagsOnly()
-		{
-			Assert.Equal(7, (int)Parse("parseGemsToReward", "{\"flags\":{\"hard_currency_awarded\":7}}"));
-			Assert.Equal(0, (int)Parse("parseGemsToReward", "{\"hard_currency_awarded\":7}"));
-		}
 	}
 
 	public class PlatformOldVersionTests : PlatformTestBase

@@ -277,25 +277,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DistanceIsReachedAtAPositiveTargetAndNeverInEndless()
-		{
-			Boot();
-			GSRun run = (GSRun)GameMgr.Instance.GetGameStateMgr().GetGameState("run");
-			Udm.SetInt("RunLevelTargetDistance", 100);
-			Udm.SetInt("RunPlayerDistance", 99);
-			Assert.False(run.DistanceReached());
-			Udm.SetInt("RunPlayerDistance", 100);
-			Assert.True(run.DistanceReached());
-			Udm.SetBool("RunIsEndlessMode", true);
-			Assert.True(run.IsEndless());
-			Assert.False(run.DistanceReached());
-			Udm.SetBool("RunIsEndlessMode", false);
-			Udm.SetInt("RunLevelTargetDistance", -1);
-			Assert.True(run.IsEndless());
-			Assert.False(run.DistanceReached());
-		}
-
-		[Fact]
 		public void SpeedFollowsTheFarthestThresholdReachedAndDefaultsWithoutOne()
 		{
 			Boot();

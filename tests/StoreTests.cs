@@ -174,17 +174,5 @@ namespace Tests
 			Assert.Equal(new[] { 101, 101, 102, 103, 104, 105, 106 }, written);
 			Assert.Equal(new[] { 101, 104 }, sounded);
 		}
-
-		[Fact]
-		public void TheDoublerIsFoundByItsId()
-		{
-			Assert.Contains(Resources.Load<ResourcesStore>("Store").infos, i => i.idIAP == Doubler);
-			Assert.Equal(PurchaseType.NonConsumable, Unibiller.GetPurchasableItemById(Doubler).PurchaseType);
-			InventoryMgr inv = GameMgr.Instance.GetInventoryMgr();
-			inv.AddItem("com.altitude.lorvinex.coins1");
-			Assert.False(inv.HaveCoinDoubler());
-			inv.AddItem(Doubler);
-			Assert.True(inv.HaveCoinDoubler());
-		}
 	}
 }

@@ -80,9 +80,10 @@ namespace LorvinexHost
 			Add<SectionTutorialText>(flat).text = string.Empty;
 			Floor(Section(templates, "SectionEnd00", RunnerPlane.Data, true, 0), "Ground", 0f, 40f);
 			PitSection(templates);
+			// The vehicle item floats above a running runner's head: only a jump takes it.
 			GameObject vehicle = Section(templates, "SectionVehicle00", RunnerPlane.Data, false, 0);
 			Floor(vehicle, "Ground", 0f, 40f);
-			Pickup(vehicle, "ItemVehicle", 0f, 1f, LayerMask.NameToLayer("PowerUp"));
+			Pickup(vehicle, "ItemVehicle", 0f, 3f, LayerMask.NameToLayer("PowerUp"));
 			SkySection(templates);
 
 			Generator(world, "GroundGenerator", RunnerPlane.Data, 0f);

@@ -502,15 +502,35 @@ namespace LorvinexHost
 			root.SetActive(true);
 		}
 
-		/// <summary>The goals of every level: three tracked notifications and a run distance.</summary>
+		/// <summary>
+		/// The goals by level, each level's under its DataAchievementLevel: level 0's three tracked
+		/// notifications and a run distance; level 1's double jumps and a count of runs played.
+		/// </summary>
 		static void BuildAchievements(GameObject root)
 		{
-			Goal(root, "GoalJump10", "Jump 10 times", NotifyType.RunPlayerFirstJump, 10);
-			Goal(root, "GoalDoubleJump5", "Double jump 5 times", NotifyType.RunPlayerDoubleJump, 5);
-			Goal(root, "GoalRuns3", "Play 3 runs", NotifyType.RunPlayCountUpdate, 3);
-			DataAchievementRunDistance far = Add<DataAchievementRunDistance>(Obj("GoalDistance300", root));
+			GameObject level0 = Level(root, 0);
+			Goal(level0, "GoalJump10", "Jump 10 times", NotifyType.RunPlayerFirstJump, 10);
+			Goal(level0, "GoalDoubleJump5", "Double jump 5 times", NotifyType.RunPlayerDoubleJump, 5);
+			Goal(level0, "GoalRuns3", "Play 3 runs", NotifyType.RunPlayCountUpdate, 3);
+			DataAchievementRunDistance far = Add<DataAchievementRunDistance>(Obj("GoalDistance300", level0));
 			Set(far, "description", "Run 300m in one run");
 			far.targetDistance = 300;
+
+			GameObject level1 = Level(root, 1);
+			Goal(level1, "GoalDoubleJump10", "Double jump 10 times", NotifyType.RunPlayerDoubleJump, 10);
+			DataAchievementPrefs runs = Add<DataAchievementPrefs>(Obj("GoalRunCount3", level1));
+			Set(runs, "description", "Reach {0} runs played");
+			runs.prefsName = "PlayCountRun";
+			runs.compare = DataAchievementPrefs.Compare.GreaterThanEqual;
+			runs.targetValue = 3;
+		}
+
+		/// <summary>The holder of one level's goals; its Start runs before theirs.</summary>
+		static GameObject Level(GameObject root, int level)
+		{
+			GameObject go = Obj("Level" + level, root);
+			Add<DataAchievementLevel>(go).playerLevel = level;
+			return go;
 		}
 
 		static void Goal(GameObject root, string name, string desc, NotifyType notify, int count)

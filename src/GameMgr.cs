@@ -21,6 +21,7 @@ namespace LORVINEX
 		private InventoryMgr inventoryMgr;
 		private DailyReward dailyReward;
 		private DataConstants dataConstants;
+		private DataLevelRewards dataLevelRewards;
 
 		public static GameMgr Instance
 		{
@@ -43,6 +44,7 @@ namespace LORVINEX
 			instance = this;
 			udm = new UserDataMgr();
 			dataConstants = Resources.Load<DataConstants>("DataConstants");
+			dataLevelRewards = Resources.Load<DataLevelRewards>("LevelRewards");
 			notifyMgr = new NotifyMgr();
 			uiMgr = new UIMgr();
 
@@ -60,6 +62,15 @@ namespace LORVINEX
 			achievementMgr = new AchievementMgr();
 			inventoryMgr = new InventoryMgr();
 			dailyReward = new DailyReward();
+
+			try
+			{
+				dataLevelRewards.UpdateSwrveDataLevelRewards();
+			}
+			catch (System.Exception ex)
+			{
+				Debug.LogError("Something went wrong trying to get level rewards from Swrve :" + ex.ToString());
+			}
 		}
 
 		void Start()
@@ -130,6 +141,11 @@ namespace LORVINEX
 		public DataConstants GetDataConstants()
 		{
 			return dataConstants;
+		}
+
+		public DataLevelRewards GetDataLevelRewards()
+		{
+			return dataLevelRewards;
 		}
 
 		public ScreenshotTaker GetScreenshotTaker()

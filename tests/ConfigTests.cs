@@ -61,8 +61,7 @@ namespace Tests
 			Assert.Equal(new[] { 0f, 1000f }, rg.speedTarget.Select(d => d.distance));
 			Assert.Equal(new[] { 10f, 12f }, rg.speedTarget.Select(d => d.speed));
 
-			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
-			rewards.UpdateSwrveDataLevelRewards();
+			DataLevelRewards rewards = GameMgr.Instance.GetDataLevelRewards();
 			Assert.Equal("Starter Gems", rewards.infoSet[0].GetLocName());
 			Assert.Equal(DataLevelRewards.RewardType.RobotHP, rewards.infoSet[2].GetRewardType());
 			Assert.Equal("50", rewards.infoSet[2].GetRewardValue());
@@ -130,7 +129,7 @@ namespace Tests
 			BootToMap();
 			Assert.False(GameObject.Find("UIWorldMap").GetComponent<UIWorldMap>().IsSingleFightEnabled());
 
-			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
+			DataLevelRewards rewards = GameMgr.Instance.GetDataLevelRewards();
 			Assert.Equal(new[] { 2, 4, 6 }, rewards.infoSet.Select(i => i.GetLevelReq()));
 			Assert.Null(rewards.infoSet[0].prevReward);
 			Assert.Same(rewards.infoSet[1], rewards.infoSet[0].nextReward);

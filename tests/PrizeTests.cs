@@ -155,23 +155,6 @@ namespace Tests
 		{
 			return GameObject.Find("coinSource" + i).GetComponent<AudioSource>();
 		}
-
-		[Fact]
-		public void UIRewardShowsARewardAndNothingWithout()
-		{
-			BootToMap();
-			UIMgr ui = GameMgr.Instance.GetUIMgr();
-			ui.ShowUI("UIReward");
-			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", "Gem Pouch" } });
-			Commands.Run("frames 10");
-			Assert.False(ui.IsUIActive("UIReward"));
-
-			DataLevelRewards rewards = Resources.Load<DataLevelRewards>("LevelRewards");
-			ui.ShowUI("UIReward", new Hashtable { { "rewardinfo", rewards.infoSet[0] } });
-			Commands.Run("frames 10");
-			Assert.Contains("show UIReward: RewardName=\"Gem Pouch\"", Show());
-			Assert.Equal("reward_gems", GameObject.Find("UI Root/UIReward/RewardSprite").GetComponent<UISprite>().spriteName);
-		}
 	}
 
 	public class WidgetTests : TestScene

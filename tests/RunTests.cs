@@ -222,7 +222,7 @@ namespace Tests
 			Assert.Equal(1, Count(NotifyType.RunEndReached));
 			Assert.Equal(60, Udm.GetInt("RunPlayerDistance", 0));
 			Assert.Equal(1, Udm.GetInt("TutorialRunDone", 0));
-			Assert.Equal(60, Udm.GetInt("BufferedExperience", 0));
+			Assert.Equal(60, Udm.GetInt("PlayerExperience", 0));
 			string shown = Show();
 			Assert.Contains("Experience=\"60xp\"", shown);
 			Assert.Contains("WinLabel=\"YOU WIN\"", shown);
@@ -236,6 +236,39 @@ namespace Tests
 			Assert.Equal(1, Count(NotifyType.RunEndReached));
 			Assert.True(Udm.GetInt("RunPlayerDistance", 0) > 60);
 			Assert.DoesNotContain(Commands.FindPath("GameMgr/RunWorld/GroundGenerator").GetComponentsInChildren<DataSection>(), ds => ds.terminalSection);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void WonRunsExperienceRaisesTheLevelAlongTheCurveWithCoinsRewardAndTheNextGoals()
+		{
+			Boot(",\"PlayerExperience\":750");
+			Listen(NotifyType.PlayerLevelUp);
+			StartRun(60);
+			Shown("UIStageSummary", 300);
+			Assert.Equal(1, Udm.GetInt("PlayerLevel", 0));
+			Assert.Equal(1, Count(NotifyType.PlayerLevelUp));
+			Assert.Equal(200, Udm.GetInt("TotalCoins", 0));
+			Assert.Equal(0, Udm.GetInt("RunsSinceLevelUp", -1));
+			Assert.Contains("XPBar=0.01", Show());
+			Assert.False(Ui("UIReward").gameObject.activeSelf);
+			Run("click \"UI Root/UIStageSummary/WinButtons/OnMap\"");
+			Shown("UIWorldMap");
+			Run("click \"UI Root/UIWorldMap/OnPlayerLevelBtn\"");
+			Shown("UIChecklist");
+			Assert.Contains("show UIChecklist: Label=\"Double jump 10 times 0/10\" Label=\"Reach 4 runs played 1/4\"\n", Show());
+			Run("click \"UI Root/UIChecklist/OnCancel\"");
+
+			// 955 to level 2, then 1120 to level 3: one run crosses both, and level 2 has a reward.
+			Udm.SetInt("PlayerExperience", 2020);
+			StartRun(60);
+			Shown("UIStageSummary", 300);
+			Assert.Equal(3, Udm.GetInt("PlayerLevel", 0));
+			Assert.Equal(3, Count(NotifyType.PlayerLevelUp));
+			Assert.Equal(1200, Udm.GetInt("TotalCoins", 0));
+			Assert.Equal(5, Udm.GetInt("PlayerExperience", 0));
+			Assert.Contains("show UIReward: RewardName=\"Starter Gems\"", Show());
+			Assert.Equal("reward_gems", Commands.FindPath("UI Root/UIReward/RewardSprite").GetComponent<UISprite>().spriteName);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -61,7 +61,10 @@ namespace Tests
 		public void TheKaijuRunsVehicleItemLeadsThroughAWonVehicleSummaryToTheRobotFight()
 		{
 			Start(false);
-			Until(() => Sky.gameObject.activeSelf, 1200);
+			// The vehicle item floats above the runner's head at x = 320: a jump just before takes it.
+			Until(() => Ground.transform.position.x > 317f, 1200);
+			Run("key Space");
+			Until(() => Sky.gameObject.activeSelf, 30);
 			Assert.False(Ground.gameObject.activeSelf);
 			Run("frames 30");
 			Assert.Contains("VehicleTimer=0.9", Show());

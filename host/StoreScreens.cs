@@ -1,6 +1,6 @@
 // The store screens' parts: the character store (item groups behind tab buttons, the hero camera), the
-// coin store (packs from Resources/Store.json, the doubler's groups, restore behind the blocker) and
-// the old five-panel store; and the scene's binding that opens a screen by name.
+// coin store (pack buttons from Resources/Store.json, the doubler's groups, restore behind the blocker) and
+// the old five-panel store; and the scene's bindings that open a screen by name and buy a pack.
 using System.Collections.Generic;
 using LORVINEX;
 using UnityEngine;
@@ -23,6 +23,18 @@ namespace LorvinexHost
 		public void ShowUI(string name)
 		{
 			GameMgr.Instance.GetUIMgr().ShowUI(name);
+		}
+	}
+
+	/// <summary>The scene's binding of a coin store pack's click to UIStoreCoins.OnBuy with the pack's id.</summary>
+	public class BuyPack : MonoBehaviour
+	{
+		public UIStoreCoins store;
+		public string id;
+
+		public void Buy()
+		{
+			store.OnBuy(id);
 		}
 	}
 
@@ -63,7 +75,7 @@ namespace LorvinexHost
 			HandlerButtons(sc, go, true);
 		}
 
-		/// <summary>A label per pack of Resources/Store.json (named by its id) in its tab; buy with call ... OnBuy ID.</summary>
+		/// <summary>A button per pack of Resources/Store.json (named by its id, labelled with its price) in its tab.</summary>
 		static void StoreCoins(UIStoreCoins co)
 		{
 			GameObject go = co.gameObject;
@@ -78,7 +90,11 @@ namespace LorvinexHost
 				}
 				string text = info.type == ResourcesStore.Type.Convert ? info.numGems + "(g) > " + info.numCoins + "(c)"
 					: info.type == ResourcesStore.Type.Gems ? info.numGems + "(g)" : info.numCoins + "(c)";
-				Label(co.tabGroups[info.type == ResourcesStore.Type.IAP_Coins ? 0 : 1].gameObject, info.idIAP, text);
+				UILabel pack = Label(co.tabGroups[info.type == ResourcesStore.Type.IAP_Coins ? 0 : 1].gameObject, info.idIAP, text);
+				BuyPack buy = Add<BuyPack>(pack.gameObject);
+				buy.store = co;
+				buy.id = info.idIAP;
+				Add<UIButton>(pack.gameObject).onClick.Add(new EventDelegate(buy, "Buy"));
 			}
 			co.coinsDisplay = Widget(go, "CoinsDisplay");
 			PrefsLabel(go, "TotalCoins", "", "(c)");

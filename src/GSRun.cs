@@ -307,9 +307,14 @@ namespace LORVINEX
 			}
 		}
 
+		/// <summary>The revive offer; the first time, with its tutorial (UIRevive's skip waits for it).</summary>
 		private void OnPlayerDead(Notify n)
 		{
 			GetUIMgr().ShowUI("UIRevive");
+			if (GameMgr.GetUDM().GetInt("RunReviveTutorialDone", 0) == 0)
+			{
+				GameMgr.Instance.GetTutorialMgr().StartTutorial("_DataRunReviveTutorial", true);
+			}
 		}
 
 		private void OnPlayerRevive(Notify n)

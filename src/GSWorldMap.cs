@@ -1,7 +1,8 @@
 namespace LORVINEX
 {
 	/// <summary>
-	/// "worldmap": the world map screen is shown while in this state.
+	/// "worldmap": the world map screen is shown while in this state; each entry checks whether the
+	/// player must meet the registration or subscription gate.
 	/// </summary>
 	public class GSWorldMap : GameState
 	{
@@ -9,6 +10,11 @@ namespace LORVINEX
 		{
 			base.Enter();
 			GetUIMgr().ShowUI("UIWorldMap");
+			UIWorldMap map = GetUIMgr().GetUI("UIWorldMap") as UIWorldMap;
+			if (map != null)
+			{
+				map.CheckShowRegistration();
+			}
 		}
 
 		public override void Exit()

@@ -3,8 +3,8 @@ using System.Collections;
 namespace LORVINEX
 {
 	/// <summary>
-	/// Music and sound on/off. Each button flips its setting through AudioMgr, which applies and
-	/// saves it; the UIOnOff beside it shows the current state.
+	/// Music and sound on/off, and the user-data reset. Each on/off button flips its setting through
+	/// AudioMgr, which applies and saves it; the UIOnOff beside it shows the current state.
 	/// </summary>
 	public class UISettings : UIBase
 	{
@@ -33,6 +33,13 @@ namespace LORVINEX
 				return;
 			audio.SetEnableSfx(!audio.IsSfxEnabled());
 			Refresh();
+		}
+
+		/// <summary>Clears the user data; the world map goes back to loading once it regains focus.</summary>
+		public void OnResetBtn()
+		{
+			GetUserDataMgr().LoadFromJSON("{}", true);
+			GetNotifyMgr().PostNotify(NotifyType.PlayerPrefsReset, this);
 		}
 
 		private void Refresh()

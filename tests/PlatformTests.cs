@@ -10,8 +10,8 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The boot scene at the world map, its platform calls going to a server stand-in started on a free port
-	/// (AltitudePlatformConfig points at it before AltitudePlatformMgr wakes).
+	/// The boot scene on saved data, its platform calls going to a server stand-in started on a free port
+	/// (AltitudePlatformConfig points at it before AltitudePlatformMgr wakes), once the start's calls are answered.
 	/// </summary>
 	public abstract class PlatformTestBase : TestScene
 	{
@@ -19,21 +19,20 @@ namespace Tests
 		readonly StringWriter serverText = new StringWriter();
 		readonly TextWriter serverLog;
 		readonly AltitudeServer.Server server;
-		readonly string oldURL = AltitudePlatformConfig.Instance.stagingDetails.altitudeURL;
 
-		protected PlatformTestBase(string minVersion = "1.0")
+		protected PlatformTestBase(string minVersion = "1.0", string saved = "")
 		{
 			serverLog = TextWriter.Synchronized(serverText);
 			server = new AltitudeServer.Server(0, minVersion, 5, serverLog);
 			server.Start();
 			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = "http://127.0.0.1:" + server.Port;
-			BootToMap(900);
+			Boot(saved);
+			Until(() => !Apm.hasPendingRequests());
 		}
 
 		public override void Dispose()
 		{
 			server.Stop();
-			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = oldURL;
 			base.Dispose();
 		}
 
@@ -78,16 +77,24 @@ namespace Tests
 			Assert.EndsWith("-> 200", line);
 		}
 
-		[Fact]
-		public void ACompatibleVersionSendsTheTransactionLog()
-		{
-			Transactions.Add(new Transactions.Entry { eventCode = "iap", description = "gems.pack", delta = 10, balance = 10, itemCode = "gem" });
-			string logFile = Path.Combine(Application.persistentDataPath, "transactions.log");
-			Assert.True(File.Exists(logFile));
+		int IconDownloads => ServerLog.Split('\n').Count(l => l.Contains("/media/"));
 
-			Call("ApiCheckVersion", "");
-			Until(() => !File.Exists(logFile));
+		[Fact]
+		public void TheStartDownloadsThePrizeIconsOnceAndACompatibleVersionSendsTheTransactionLog()
+		{
+			string data = Application.persistentDataPath;
+			Until(() => File.Exists(Path.Combine(data, "UI_MB_n9.png")));
+			Assert.Equal(13, Directory.GetFiles(data, "UI_MB_*.png").Length);
+			Assert.Equal(13, IconDownloads);
+
+			// A second start, with a transaction logged since.
+			Transactions.Add(new Transactions.Entry { eventCode = "iap", description = "gems.pack", delta = 10, balance = 10, itemCode = "gem" });
+			Engine.Reset();
+			Scene.Build();
+			Commands.Run("frames 30");
+			Assert.False(File.Exists(Path.Combine(data, "transactions.log")));
 			Assert.EndsWith("-> 201", Served("/log/audit"));
+			Assert.Equal(13, IconDownloads);
 			Assert.Null(Application.lastOpenedURL);
 		}
 
@@ -155,22 +162,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheRewardAnswerIsReadAndIconsAreDownloadedOnce()
+		public void TheRewardAnswerIsRead()
 		{
 			Call("apiRetrieveLanteviaReward");
 			Assert.False(Apm.isRealPrize);
 			Assert.Equal("lorvinex-" + Id + "-1", Apm.prizeCode);
-
-			string icons = Application.persistentDataPath;
-			Commands.Run("call GameMgr RetrieveAssets");
-			Until(() => File.Exists(Path.Combine(icons, "UI_MB_n9.png")));
-			Assert.Equal(13, Directory.GetFiles(icons, "UI_MB_*.png").Length);
-			int downloads = ServerLog.Split('\n').Count(l => l.Contains("/media/"));
-			Assert.Equal(13, downloads);
-
-			Commands.Run("call GameMgr RetrieveAssets");
-			Commands.Run("frames 30");
-			Assert.Equal(downloads, ServerLog.Split('\n').Count(l => l.Contains("/media/")));
 		}
 
 		[Fact]
@@ -227,11 +223,23 @@ namespace Tests
 		public PlatformOldVersionTests() : base("99.0") { }
 
 		[Fact]
-		public void AnIncompatibleVersionOpensTheStoreAndQuits()
+		public void AnIncompatibleVersionOpensTheStoreAndQuitsAtTheStart()
 		{
-			Call("ApiCheckVersion", "");
 			Assert.StartsWith("market://details?id=", Application.lastOpenedURL);
 			Assert.True(Application.quitRequested);
+		}
+	}
+
+	public class PlatformGateTests : PlatformTestBase
+	{
+		public PlatformGateTests() : base("1.0", ",\"PlayerLevel\":4,\"TutorialStoreDone\":1") { }
+
+		[Fact]
+		public void AtLevel4TheMapsHeartbeatShowsAnUnsubscribedPlayerWithoutANumberTheRegistrationGate()
+		{
+			Assert.EndsWith("-> 200", Served("/game/heartbeat"));
+			Assert.Equal(1, Udm.GetInt("LanteviaRegGateHit", 0));
+			Assert.Equal("UIGateRegistration_Lantevia", Focus());
 		}
 	}
 

@@ -94,7 +94,7 @@ namespace Tests
 		[Fact]
 		public void APitKillsTheRunnerAndGemsReviveItAtARisingCostElseTheStoreOpens()
 		{
-			Boot(",\"TutorialRobotDone\":1,\"TutorialRunDone\":1,\"TotalGems\":10");
+			Boot(",\"TutorialRobotDone\":1,\"TutorialRunDone\":1,\"RunReviveTutorialDone\":1,\"TotalGems\":10");
 			StartRun(500);
 			Listen(NotifyType.RunPitKillPlayer, NotifyType.RunPlayerStartRun);
 			Shown("UIRevive");
@@ -131,6 +131,10 @@ namespace Tests
 			StartRun(500);
 			Listen(NotifyType.RunPlayerDead, NotifyType.PlayerRevive, NotifyType.RunPlayerStartRun);
 			Run("key D");
+			Shown("UITutorial");
+			Assert.Contains("Label1=\"You are back, with a shield!\"", Show());
+			Assert.Equal(0f, Time.timeScale);
+			Run("click \"UI Root/UITutorial/PermaShieldTutorial/OnCancel\"");
 			Until(() => Count(NotifyType.RunPlayerStartRun) == 1, 120);
 			Assert.Equal(0, Count(NotifyType.RunPlayerDead));
 			Assert.Equal(1, Count(NotifyType.PlayerRevive));
@@ -139,6 +143,23 @@ namespace Tests
 			Run("frames 200");
 			Assert.True(Runner.IsShielded());
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheFirstReviveScreenShowsTheReviveTutorialAndOnlyAfterItDoesSkipEndTheCountdown()
+		{
+			Boot(",\"TutorialRobotDone\":1");
+			StartRun(500);
+			Run("key D");
+			Shown("UITutorial");
+			Assert.Contains("Label1=\"You fell! Spend gems to revive and run on.\"", Show());
+			Assert.Equal(0f, Time.timeScale);
+			Run("key Escape");
+			Run("click \"UI Root/UITutorial/ReviveTutorial/OnCancel\"");
+			Until(() => Udm.GetInt("RunReviveTutorialDone", 0) == 1);
+			Assert.Equal("UIRevive", Focus());
+			Run("key Escape");
+			Shown("UIStageSummary");
 		}
 
 		[Fact]

@@ -19,7 +19,7 @@ namespace Tests
 		/// <summary>Boots on saved data, starts the first kaiju's run (or an endless run) from the map, taps, and records every notification.</summary>
 		void Start(bool endless, string saved = "")
 		{
-			Boot(",\"TutorialEndlessDone\":1,\"CurrentFightLevel\":1" + saved);
+			Boot(",\"TutorialEndlessDone\":1,\"TutorialPermaShield\":1,\"CurrentFightLevel\":1" + saved);
 			if (endless)
 			{
 				Run("click UI Root/UIWorldMap/RunButton(Clone)/Unlocked");

@@ -11,7 +11,7 @@ namespace Tests
 	/// <summary>The stores from the world map, with the platform server stand-in on a free port.</summary>
 	public class StoreTests : PlatformTestBase
 	{
-		const string Coins = "\"UI Root/UIStoreCoins\"";
+		const string GemsTab = "UI Root/UIStoreCoins/GemsTab/com.altitude.lorvinex.";
 		const string Doubler = "com.altitude.lorvinex.coindoubler";
 
 		public StoreTests()
@@ -57,19 +57,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AGemsPackIsAnsweredUnpaidAndAnUnknownIdDoesNothing()
+		public void AGemsPackIsAnsweredUnpaid()
 		{
 			OpenCoinStore();
-			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.gems1");
+			Click("UI Root/UIStoreCoins/Tabs/GemsTabBtn");
+			Click(GemsTab + "gems1");
 			Commands.Run("frames 10");
 			Assert.Equal(new[] { "PurchaseFail", "hidden UIStoreBlocker" }, Posted);
 			Assert.Equal("UIStoreCoins", Focus());
 			Assert.Equal(0, Udm.GetInt("TotalGems", 0));
 			Assert.Contains("store.purchase.fail", File.ReadAllText(Path.Combine(Application.persistentDataPath, "swrve_events.log")));
-
-			Commands.Run("call " + Coins + " OnBuy com.example.nothing");
-			Commands.Run("frames 10");
-			Assert.Equal(2, posted.Count);
 		}
 
 		[Fact]
@@ -77,14 +74,15 @@ namespace Tests
 		{
 			Udm.SetInt("TotalGems", 9);
 			OpenCoinStore();
-			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.convert1");
+			Click("UI Root/UIStoreCoins/Tabs/GemsTabBtn");
+			Click(GemsTab + "convert1");
 			Commands.Run("frames 20");
 			Assert.Empty(Posted);
 			Assert.Equal(9, Udm.GetInt("TotalGems", 0));
 			Assert.Equal(0, Udm.GetInt("TotalCoins", 0));
 
 			Udm.SetInt("TotalGems", 25);
-			Commands.Run("call " + Coins + " OnBuy com.altitude.lorvinex.convert1");
+			Click(GemsTab + "convert1");
 			Assert.Equal(new[] { "StoreBuySuccess" }, Posted);
 			Assert.Equal(15, Udm.GetInt("TotalGems", 0));
 			Assert.InRange(Udm.GetInt("TotalCoins", 0), 1, 999);

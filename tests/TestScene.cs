@@ -24,6 +24,8 @@ namespace Tests
 		{
 			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataDir);
 			Engine.Reset();
+			// The start's platform calls go to a port nothing listens on (PlatformTestBase starts a server).
+			AltitudePlatformConfig.Instance.stagingDetails.altitudeURL = "http://127.0.0.1:1";
 		}
 
 		public virtual void Dispose()
@@ -83,11 +85,11 @@ namespace Tests
 		}
 
 		/// <summary>The boot scene on nothing saved, up to the world map, its first-time tutorial marked done.</summary>
-		protected static void BootToMap(int max = 300)
+		protected static void BootToMap()
 		{
 			Scene.Build();
 			Udm.SetInt("TutorialMapDone", 1);
-			Until(() => Focus() == "UIWorldMap", max);
+			Until(() => Focus() == "UIWorldMap", 300);
 		}
 
 		/// <summary>Records every notification of the given types in posted.</summary>

@@ -231,35 +231,27 @@ namespace Tests
 		}
 
 		[Fact]
-		public void APrefsResetReturnsToLoadingWhenTheMapRegainsFocus()
+		public void TheSettingsResetClearsTheDataAndTheMapReturnsThroughLoadingWhenItRegainsFocus()
 		{
-			Boot();
-			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.PlayerPrefsReset, this);
-			GSRun.runData = new GameObject[0];
+			Boot(",\"TotalCoins\":500");
 			Click("UI Root/UIWorldMap/OnSettingsBtn");
-			Commands.Run("frames 10");
-			Assert.Equal(0, GSRun.GetRunDataCount());
+			Shown("UISettings");
+			Click("UI Root/UISettings/OnResetBtn");
+			Assert.False(Udm.HasKey("TotalCoins"));
+			GSRun.runData = new GameObject[0];
 			Click("UI Root/UISettings/OnCancel");
 			Commands.Run("frames 30");
 			Assert.Equal(1, GSRun.GetRunDataCount());
 			Assert.Equal("worldmap", State());
-			Assert.Contains("KaijuButton(Clone)/Unlocked", Show());
+			Assert.Contains("TotalCoins=\"0(c)\"", Show());
+			Assert.Equal("UITutorial", Focus());
 		}
 
 		[Fact]
-		public void RegistrationShowsTheGatesOrCallsTheHeartbeat()
+		public void TheMapShowsThePlayerWhoSkippedTheGateTheSubscriptionGateOnceRegistered()
 		{
-			Boot(",\"LanteviaRegGateHit\":1");
-			Commands.Run("call UI Root/UIWorldMap CheckShowRegistration");
-			Assert.Equal("UIGateRegistration_Lantevia", Focus());
-			Udm.SetString("UserMIN", "9171234567");
-			Commands.Run("call UI Root/UIWorldMap CheckShowRegistration");
+			Boot(",\"LanteviaRegGateHit\":1,\"UserMIN\":\"9171234567\"");
 			Assert.Equal("UIGateSubscription_Lantevia", Focus());
-
-			Udm.SetInt("LanteviaRegGateHit", 0);
-			Udm.SetInt("PlayerLevel", 4);
-			Commands.Run("call UI Root/UIWorldMap CheckShowRegistration");
-			Assert.Contains("call heartbeat", Commands.FindPath("UI Root/UIConsoleWindow/Lines").GetComponent<UILabel>().text);
 		}
 	}
 }

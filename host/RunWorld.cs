@@ -12,10 +12,13 @@ namespace LorvinexHost
 
 		/// <summary>
 		/// One run data set, "Run00" (the level index is the name's last two digits): a ground set
-		/// "Ground00" (flat sections from x = 20 to 140, the pit section from 140 to 180, flat ones to
-		/// 260, the vehicle item's section from 260 to 300, then flat sections on; end sections instead
-		/// of flat ones once the next would reach the target) and a sky set "Sky00" (its one section
-		/// over and over), with no gaps between sections.
+		/// "Ground00" and a sky set "Sky00" (its one section over and over), with no gaps between
+		/// sections. On the ground, from x = 20, 40 m each: two flat sections, a power-up section (the
+		/// sword at 120), the pit section (the pit at 160), the enemy section (a minion from 200), a
+		/// second power-up section (its sword gone: 240 is within minPowerUpSpace of 120), the coin
+		/// section (coins from 272 to 288), the vehicle item's section (the item at 320), then flat
+		/// sections on; end sections instead once the next would reach the target. An auto part picks
+		/// among the sections whose difficulty is in its window: flat ones (0) or power-up ones (2).
 		/// </summary>
 		static void BuildRunData(GameObject root)
 		{
@@ -29,7 +32,8 @@ namespace LorvinexHost
 			holder.city = WorldCity.Beach;
 			holder.dataSet = new[]
 			{
-				SectionSet(run, "Ground00", RunnerPlane.Data, Part(100, ""), Part(0, "SectionPit00"), Part(80, ""), Part(0, "SectionVehicle00"), Part(1000000, "")),
+				SectionSet(run, "Ground00", RunnerPlane.Data, Part(40, ""), Part(0, "", 2f), Part(0, "SectionPit00"), Part(0, "SectionEnemy00"),
+					Part(0, "", 2f), Part(0, "SectionCoins00"), Part(0, "SectionVehicle00"), Part(1000000, "")),
 				SectionSet(run, "Sky00", RunnerPlane.Sky, Part(1000000, "")),
 			};
 			holder.repeatFirst = true;
@@ -44,8 +48,11 @@ namespace LorvinexHost
 			return go;
 		}
 
-		/// <summary>An auto part of the given length, or (with obstacle names) the named sections in order.</summary>
-		static InfoProcPart Part(int length, string obstacleNames)
+		/// <summary>
+		/// An auto part that picks sections until it is longer than length, from the difficulty window
+		/// [difficulty, difficulty + 1], or (with obstacle names) the named sections in order.
+		/// </summary>
+		static InfoProcPart Part(int length, string obstacleNames, float difficulty = 0f)
 		{
 			InfoProcPart part = new InfoProcPart();
 			part.length = length;
@@ -53,7 +60,7 @@ namespace LorvinexHost
 			part.random = false;
 			part.obstacleNames = obstacleNames;
 			part.space = new MinMaxF(0, 0);
-			part.diffMinMax = new MinMaxF(0, 1);
+			part.diffMinMax = new MinMaxF(difficulty, difficulty + 1f);
 			return part;
 		}
 
@@ -75,11 +82,12 @@ namespace LorvinexHost
 			Add<BoxCollider2D>(start).size = new Vector2(80f, 2f);
 
 			GameObject templates = Obj("Sections", world, false);
-			GameObject flat = Section(templates, "SectionFlat00", RunnerPlane.Data, false, 1);
-			Floor(flat, "Ground", 0f, 40f);
-			Add<SectionTutorialText>(flat).text = string.Empty;
+			GroundSection(templates, "SectionFlat00", 1).alwaysUsed = false;
+			PowerUpSection(templates);
 			Floor(Section(templates, "SectionEnd00", RunnerPlane.Data, true, 0), "Ground", 0f, 40f);
 			PitSection(templates);
+			EnemySection(templates);
+			CoinSection(templates);
 			GameObject vehicle = Section(templates, "SectionVehicle00", RunnerPlane.Data, false, 0);
 			Floor(vehicle, "Ground", 0f, 40f);
 			Pickup(vehicle, "ItemVehicle", 0f, 1f, LayerMask.NameToLayer("PowerUp"));
@@ -96,7 +104,8 @@ namespace LorvinexHost
 
 		/// <summary>
 		/// A 40 m section: a trigger box on the section root gives its length. Frequency 0 keeps it
-		/// out of the random picks (the end section, and the pit, which a part names).
+		/// out of the random picks (the end section, and those a part names) as long as a section
+		/// with a frequency comes first among the templates.
 		/// </summary>
 		static GameObject Section(GameObject parent, string name, RunnerPlane plane, bool terminal, int frequency)
 		{
@@ -120,9 +129,19 @@ namespace LorvinexHost
 			Add<BoxCollider2D>(floor).size = new Vector2(width, 2f);
 		}
 
+		/// <summary>A ground section with a floor across it and an empty tutorial text, which clears the pit's.</summary>
+		static DataSection GroundSection(GameObject parent, string name, int frequency)
+		{
+			GameObject go = Section(parent, name, RunnerPlane.Data, false, frequency);
+			Floor(go, "Ground", 0f, 40f);
+			Add<SectionTutorialText>(go).text = string.Empty;
+			return go.GetComponent<DataSection>();
+		}
+
 		/// <summary>
 		/// "SectionPit00": a 3 m gap in the middle of the floor, a RoadPit trigger (Hazard layer) below
-		/// it, and a tutorial text for the HUD (which a flat section's empty text clears).
+		/// it, a tutorial text for the HUD (which the next section's empty text clears), and past the
+		/// gap a SetPrefsTrigger that marks the run tutorial done (a revive's shield then lasts 5 s).
 		/// </summary>
 		static void PitSection(GameObject parent)
 		{
@@ -133,6 +152,47 @@ namespace LorvinexHost
 			GameObject pit = Trigger(go, "RoadPit", 0f, -2f, new Vector2(2.8f, 2f));
 			pit.layer = LayerMask.NameToLayer("Hazard");
 			Add<RoadPit>(pit);
+			SetPrefsTrigger done = Add<SetPrefsTrigger>(Trigger(go, "TutorialDone", 15f, 1f, new Vector2(1f, 4f)));
+			done.prefsName = "TutorialRunDone";
+			done.intValue = 1;
+		}
+
+		/// <summary>
+		/// "SectionPowerUp00", picked by difficulty 2: a SpawnPrefab in the middle that places the sword
+		/// pickup (tagged GenPowerUp, 10 s), which the generator removes again when it comes within
+		/// minPowerUpSpace of the last one kept.
+		/// </summary>
+		static void PowerUpSection(GameObject parent)
+		{
+			DataSection ds = GroundSection(parent, "SectionPowerUp00", 1);
+			ds.alwaysUsed = false;
+			ds.difficultyLow = 2f;
+			ds.difficultyHigh = 2f;
+			Collectible sword = Pickup(parent, "Sword", 0f, 0f, LayerMask.NameToLayer("PowerUp"));
+			sword.duration = 10f;
+			sword.gameObject.tag = "GenPowerUp";
+			Add<SpawnPrefab>(Obj("PowerUp", ds.gameObject, true, 0f, 1f)).source = sword.gameObject;
+		}
+
+		/// <summary>"SectionEnemy00": a minion (1 m, Enemy layer) that walks to the left at 2 m/s (its body's velocity, which each copy keeps).</summary>
+		static void EnemySection(GameObject parent)
+		{
+			GameObject minion = Obj("Minion", GroundSection(parent, "SectionEnemy00", 0).gameObject, true, 0f, 0.5f);
+			minion.layer = LayerMask.NameToLayer("Enemy");
+			Add<BoxCollider2D>(minion);
+			Add<Rigidbody2D>(minion).velocity = new Vector2(-2f, 0f);
+			Add<Enemy>(minion);
+		}
+
+		/// <summary>"SectionCoins00": one GenCoin group of five coins at the runner's height, which the generator shows.</summary>
+		static void CoinSection(GameObject parent)
+		{
+			GameObject group = Obj("Coins", GroundSection(parent, "SectionCoins00", 0).gameObject, false);
+			group.tag = "GenCoin";
+			for (int i = 0; i < 5; i++)
+			{
+				Pickup(group, "Coin", -8f + 4f * i, 1f, LayerMask.NameToLayer("Coin")).coins = 1;
+			}
 		}
 
 		/// <summary>A pickup (a trigger) at x, y in the section; its Collectible is returned to be set.</summary>

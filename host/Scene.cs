@@ -356,6 +356,7 @@ namespace LorvinexHost
 			hud.labelTutorialText = Label(go, "TutorialText");
 			hud.labelTutorialText.gameObject.SetActive(false);
 			PrefsLabel(go, "RunPlayerDistance", "", "m");
+			PrefsLabel(go, "CurrentCoins", "", "(c)");
 
 			// One icon per power-up, named after it.
 			hud.powerUpParent = Widget(go, "PowerUps", false);
@@ -447,6 +448,7 @@ namespace LorvinexHost
 			ss.screenshot = Add<UITexture>(Obj("Screenshot", go));
 			ss.lblShareScreenshot = Obj("ShareScreenshot", go);
 			ss.spriteSuccessSprite = Sprite(go, "ShareSuccess", "", false).gameObject;
+			PrefsLabel(go, "CurrentCoins", "", "(c)");
 		}
 
 		static GameObject Message(GameObject parent, string name, string text)

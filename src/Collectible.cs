@@ -17,7 +17,7 @@ namespace LORVINEX
 		void OnTriggerEnter2D(Collider2D other)
 		{
 			RunnerController rc = other.GetComponentInParent<RunnerController>();
-			if (rc == null || rc.IsDead() || rc.IsDying() || GetNotifyMgr() == null)
+			if (!gameObject.activeSelf || rc == null || rc.IsDead() || rc.IsDying() || GetNotifyMgr() == null)
 			{
 				return;
 			}

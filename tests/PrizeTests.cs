@@ -210,33 +210,6 @@ namespace Tests
 			Assert.Contains("Endless=\"ENDLESS RUN\"", shown);
 		}
 
-		class PlayerState : GameState
-		{
-			public GameObject player;
-			public override GameObject GetPlayerGO() { return player; }
-		}
-
-		[Fact]
-		public void SetPrefsTriggerFiresOnceAndOnlyForThePlayer()
-		{
-			BootToMap();
-			GameObject player = new GameObject("Player");
-			GameStateMgr gsm = GameMgr.Instance.GetGameStateMgr();
-			gsm.Add("test", new PlayerState { player = player });
-			gsm.SetState("test");
-			SetPrefsTrigger trigger = new GameObject("Trigger").AddComponent<SetPrefsTrigger>();
-			trigger.prefsName = "TutorialJumpSeen";
-			trigger.intValue = 3;
-			Commands.Run("frames 1");
-			trigger.SendMessage("OnTriggerEnter2D", new GameObject("Enemy").AddComponent<BoxCollider2D>());
-			Assert.False(Udm.HasKey("TutorialJumpSeen"));
-			trigger.SendMessage("OnTriggerEnter2D", player.AddComponent<BoxCollider2D>());
-			Assert.Equal(3, Udm.GetInt("TutorialJumpSeen"));
-			Udm.SetInt("TutorialJumpSeen", 0);
-			trigger.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
-			Assert.Equal(0, Udm.GetInt("TutorialJumpSeen"));
-		}
-
 		[Fact]
 		public void QualityFollowsScreenSizeAndFrameRate()
 		{

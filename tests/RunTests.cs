@@ -239,40 +239,130 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		static void PlaceEnemy(float ahead, float width = 1f)
+		static GameObject Minion => GameObject.Find("Minion(Clone)");
+
+		/// <summary>How far the enemy section's minion is ahead of the runner (it walks towards it).</summary>
+		static float Gap() => Minion == null ? float.MaxValue : Minion.transform.position.x - Runner.transform.position.x;
+
+		/// <summary>A jump that clears the pit at 160 (the jump is about 4 m long).</summary>
+		static void JumpThePit()
 		{
-			GameObject go = new GameObject("Minion");
-			go.layer = LayerMask.NameToLayer("Enemy");
-			go.AddComponent<BoxCollider2D>().size = new Vector2(width, 2f);
-			go.transform.position = new Vector3(Runner.transform.position.x + ahead, 1f, 0f);
-			go.AddComponent<Enemy>();
+			Until(() => Runner.transform.position.x > 157.5f, 600);
+			Run("key Space");
 		}
 
 		[Fact]
-		public void AStompOrASwordSlashKillsAnEnemyAndAnEnemyInTheWayKillsTheRunner()
+		public void ThePowerUpSectionsSwordShowsOnTheHudAndTheNextWithinTheSpacingIsGone()
 		{
 			Boot();
 			StartRun(500);
-			Listen(NotifyType.RunPlayerJumpOverEnemy, NotifyType.RunSwordKillEnemy, NotifyType.RunPlayerDying);
+			Listen(NotifyType.PowerUpCollect);
+			// Coming down on the sword, the runner's body and its jump trigger touch it at once: one pickup.
+			Until(() => Runner.transform.position.x > 117f, 400);
 			Run("key Space");
-			Until(() => Runner.rigidbody2D.velocity.y < 0f, 30);
-			PlaceEnemy(1.5f, 3f);
-			Until(() => Count(NotifyType.RunPlayerJumpOverEnemy) == 1, 30);
-			Run("frames 1");
-			Assert.Null(GameObject.Find("Minion"));
+			Until(() => Count(NotifyType.PowerUpCollect) > 0, 30);
+			Assert.Contains("PowerUp=\"SWORD\"", Show());
 
-			Until(() => Runner.IsGrounded(), 60);
-			Run("key P");
-			PlaceEnemy(2.5f);
+			// The pit kills; the free revive's shield carries the runner past the minion and the
+			// second power-up section (at 240, within 150 m of the first).
+			Until(() => Runner.transform.position.x > 262f, 900);
+			Assert.Equal(1, Count(NotifyType.PowerUpCollect));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheSwordSlashesTheWalkingEnemy()
+		{
+			Boot(",\"TutorialRobotDone\":1");
+			StartRun(500);
+			JumpThePit();
+			Listen(NotifyType.RunSwordKillEnemy);
+			Until(() => Gap() < 5f, 150);
 			Run("key X");
-			Run("frames 2");
-			Assert.Equal(1, Count(NotifyType.RunSwordKillEnemy));
-			Assert.Null(GameObject.Find("Minion"));
+			Until(() => Count(NotifyType.RunSwordKillEnemy) == 1, 15);
+			Run("frames 1");
+			Assert.Null(Minion);
+			Assert.Empty(Engine.Exceptions);
+		}
 
-			Run("frames 20");
-			PlaceEnemy(3f);
-			Until(() => Count(NotifyType.RunPlayerDying) == 1, 30);
-			Assert.True(Runner.IsDying());
+		[Fact]
+		public void RunningIntoTheEnemyKillsTheRunner()
+		{
+			Boot(",\"TutorialRobotDone\":1");
+			StartRun(500);
+			JumpThePit();
+			Listen(NotifyType.RunPlayerDying);
+			Shown("UIRevive");
+			Assert.Equal(1, Count(NotifyType.RunPlayerDying));
+			Assert.InRange(Runner.transform.position.x, 185f, 195f);
+			Assert.NotNull(Minion);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AJumpOntoTheEnemyStompsItAndBounces()
+		{
+			Boot();
+			StartRun(500);
+			Listen(NotifyType.RunPlayerStartRun, NotifyType.RunPlayerJumpOverEnemy);
+			// The pit kills; the free revive swaps the sword (which would slash in the air) for a shield.
+			Until(() => Count(NotifyType.RunPlayerStartRun) == 1, 600);
+			Until(() => Gap() < 4.5f, 150);
+			Run("key Space");
+			Until(() => Count(NotifyType.RunPlayerJumpOverEnemy) == 1, 15);
+			Assert.True(Runner.rigidbody2D.velocity.y > 0f);
+			Run("frames 1");
+			Assert.Null(Minion);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheEnemyWalksIntoThePitPastTheTutorialTriggerWhileTheRunnerLiesInIt()
+		{
+			Boot(",\"TutorialRobotDone\":1");
+			StartRun(500);
+			Listen(NotifyType.RunPitKillPlayer, NotifyType.RunPitKillEnemy);
+			Until(() => Count(NotifyType.RunPitKillEnemy) == 1, 1200);
+			Assert.Equal(1, Count(NotifyType.RunPitKillPlayer));
+			Run("frames 1");
+			Assert.Null(Minion);
+			Assert.Equal(0, Udm.GetInt("TutorialRunDone", 0));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void PassingThePitMarksTheRunTutorialDoneSoARevivesShieldRunsOut()
+		{
+			Boot();
+			StartRun(500);
+			JumpThePit();
+			Until(() => Runner.transform.position.x > 173f, 60);
+			Assert.Equal(0, Udm.GetInt("TutorialRunDone", 0));
+			Until(() => Udm.GetInt("TutorialRunDone", 0) == 1, 10);
+			Run("key D");
+			Until(() => Runner.IsShielded(), 120);
+			Until(() => !Runner.IsShielded(), 160);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void CoinsCollectedShowOnTheHudInTheSummaryAndInTheWallet()
+		{
+			Boot(",\"TutorialRobotDone\":1,\"RunReviveTutorialDone\":1,\"TotalCoins\":100");
+			StartRun(500);
+			JumpThePit();
+			Until(() => Gap() < 5f, 150);
+			Run("key X");
+			Until(() => Udm.GetInt("CurrentCoins", 0) == 5, 400);
+			Run("frames 1");
+			Assert.Matches("show UINemesisHUD:.* CurrentCoins=\"5\\(c\\)\"", Show());
+			Assert.Equal(105, Udm.GetInt("TotalCoins", 0));
+
+			Run("key D");
+			Shown("UIRevive");
+			Run("key Escape");
+			Shown("UIStageSummary");
+			Assert.Matches("show UIStageSummary:.* CurrentCoins=\"5\\(c\\)\"", Show());
 			Assert.Empty(Engine.Exceptions);
 		}
 

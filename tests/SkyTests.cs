@@ -67,7 +67,8 @@ namespace Tests
 			Assert.Contains("VehicleTimer=0.9", Show());
 			Shown("UIVehicleSummary", 400);
 			Assert.Contains("show UIVehicleSummary: WinLabel=\"YOU WIN\"", Show());
-			Assert.Equal(15, Coins("CurrentCoins"));
+			// Five coins on the ground, fifteen in the sky.
+			Assert.Equal(20, Coins("CurrentCoins"));
 			Run("frames 30");
 			Assert.Equal(1, Count(NotifyType.VehicleEndReached));
 

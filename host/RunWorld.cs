@@ -105,8 +105,7 @@ namespace LorvinexHost
 
 		/// <summary>
 		/// A 40 m section: a trigger box on the section root gives its length. Frequency 0 keeps it
-		/// out of the random picks (the end section, and those a part names) as long as a section
-		/// with a frequency comes first among the templates.
+		/// out of the random picks (the end section, and those a part names).
 		/// </summary>
 		static GameObject Section(GameObject parent, string name, RunnerPlane plane, bool terminal, int frequency)
 		{

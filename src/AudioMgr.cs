@@ -128,11 +128,17 @@ namespace LORVINEX
 
 		public AudioClip GetBGMusic()
 		{
+			if (this.asBGMusic == null)
+				return null;
+
 			return this.asBGMusic.clip;
 		}
 
 		public void RestartBGMusic()
 		{
+			if (this.asBGMusic == null)
+				return;
+
 			asBGMusic.Stop ();
 			asBGMusic.Play ();
 		}
@@ -178,9 +184,9 @@ namespace LORVINEX
 			if (this.asSting == null)
 				return;
 
-			// Replaying the same clip is ignored, so a sting cannot restart itself or queue a
-			// second fade pair.
-			if (this.asSting.clip == clip)
+			// Replaying the same clip while it plays is ignored, so a sting cannot restart itself
+			// or queue a second fade pair.
+			if (this.asSting.clip == clip && this.asSting.isPlaying)
 				return;
 
 			// Play sting

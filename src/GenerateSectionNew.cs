@@ -279,6 +279,7 @@ public class GenerateSectionNew : ALTBehaviour
 		}
 		
 		DataProcSections procData = GetDataProcSections(currProcSectionsIdx);
+		currProcSections = procData;
 		if(procData != null && GetAudioMgr() != null)
 		{
 			GetAudioMgr().SetBGMusic(procData.bgMusic, true);
@@ -605,17 +606,16 @@ public class GenerateSectionNew : ALTBehaviour
 					{
 						int fixedFreq = 0;
 						// Picks in [0, activeSectionFrequency); the walk takes the first section
-						// whose running total reaches the pick. Example: frequencies 3 and 5 give
-						// totals 3 and 8, so picks 0 to 3 choose the first and 4 to 7 the second.
-						// A section with frequency 0 placed first can still be chosen on a pick of
-						// 0.
+						// whose running total passes the pick. Example: frequencies 3 and 5 give
+						// totals 3 and 8, so picks 0 to 2 choose the first and 3 to 7 the second.
+						// A section with frequency 0 is never chosen.
 						int randFreq = UnityEngine.Random.Range(0, activeSectionFrequency);
 						foreach(DataSection ds in activeSet)
 						{
 							fixedFreq += ds.frequency;
 							// If every candidate here is on another plane, the loop ends without
 							// placing anything and the method falls through to IncPartIdx.
-							if(randFreq <= fixedFreq)
+							if(randFreq < fixedFreq)
 							{
 								if(ds.plane != this.runnerPlane)
 								{
@@ -664,8 +664,7 @@ public class GenerateSectionNew : ALTBehaviour
 					int index = UnityEngine.Random.Range(0, lastIdx+1);
 
 					// When there are several obstacles, a roll that repeats the previous index
-					// places nothing and returns false, and the part then advances through
-					// IncPartIdx.
+					// places nothing and returns false, and the next call rolls again.
 					if(length == 1 || (prevSubPartIdx != index && length > 1 ) )
 					{
 						int posXOld = (int)nextPos.x;
@@ -680,6 +679,7 @@ public class GenerateSectionNew : ALTBehaviour
 						
 						return true;
 					}
+					return false;
 				}
 
 			}
@@ -834,9 +834,8 @@ public class GenerateSectionNew : ALTBehaviour
 			if(ds != null)
 			{
 				bool anyDiff = false;
-				// anyDiff is set when the last kept power-up is within 100 units of nextPos. That
-				// position is where generation has reached, not where this clone is.
-				if(nextPos.x - lastPowerUpX <= 100f && lastPowerUpX > 0f)
+				// anyDiff is set when the last kept power-up is within 100 units of this clone.
+				if(param.posX - lastPowerUpX <= 100f && lastPowerUpX > 0f)
 				{
 					anyDiff = true;
 				}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LORVINEX
 {
@@ -120,14 +121,14 @@ namespace LORVINEX
 			// Move the children of all root objects under GameMgr
 			Transform tGameMgr = GameMgr.Instance.gameObject.transform;
 			// Reparents every child before destroying the root, otherwise the children would be
-			// destroyed with it.
+			// destroyed with it. The children are listed first: each reparent shifts the rest.
 			GameObject[] goA = GameObject.FindGameObjectsWithTag("Root");
 			foreach (GameObject go in goA)
 			{
 				if (go == null)
 					continue;
 
-				foreach (Transform t in go.transform)
+				foreach (Transform t in go.transform.Cast<Transform>().ToArray())
 				{
 					t.parent = tGameMgr;
 					// Each moved child adds 5%; clamping in NotifyProgress keeps many children

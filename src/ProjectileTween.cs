@@ -40,8 +40,8 @@ namespace LORVINEX {
 			Util.Log(GetType().Name + "::" + MethodBase.GetCurrentMethod().Name);
 			if (destroyOnEnd)
 			{
-				// The object is destroyed 0.1 s later.
-				gameObject.SetActive(true);
+				// The object is hidden now and destroyed 0.1 s later.
+				gameObject.SetActive(false);
 				Destroy (gameObject, 0.1f);
 			}
 

@@ -64,13 +64,14 @@ namespace LORVINEX
 				return;
 			// The multiplier must be boxed as a float, or the cast throws.
 			rangeFactor = (float)n.data["multiplier"];
-			
-			if (goTarget == null)
-				return;
 
 			// Only the player path paused the game, so only it unpauses.
 			if (isPlayer)
 				UnpauseGame();
+			
+			if (goTarget == null)
+				return;
+
 			isAttacking = true;
 		}
 

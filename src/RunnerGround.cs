@@ -1225,12 +1225,12 @@ namespace LORVINEX
 				}
 				
 				// Run dust is hidden while airborne. It is moved and shown on the ground only in
-				// the Dead state.
+				// the Run state.
 				if (runDust && runDust.renderer) {
 					if (!GroundCheck(goGroundCheck, 0.5f)) {
 						runDust.gameObject.SetActive(false);	
 					}
-					else if (fsm.GetCurrentState() == "Dead") {
+					else if (fsm.GetCurrentState() == "Run") {
 						runDust.gameObject.SetActive(true);
 						Vector3 pos = raycastDownHit.point;
 						// The dust is lowered by half its height so it sits on the ground hit
@@ -1715,7 +1715,8 @@ namespace LORVINEX
 						raycastHits[0] = Physics2D.Raycast(pos[0], -Vector2.up, rayDist, rayLayerMask);
 						raycastHits[1] = Physics2D.Raycast(pos[1], -Vector2.up, rayDist, rayLayerMask);
 						
-						bool bHitSomething = false;
+						// A probe with no ground below is not safe either
+						bool bHitSomething = raycastHits[0].collider == null || raycastHits[1].collider == null;
 						
 						// Analyze the raycast results
 						foreach (RaycastHit2D raycastHit in raycastHits) {

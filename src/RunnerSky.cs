@@ -49,7 +49,7 @@ namespace LORVINEX
 			// Setup states
 			fsm.AddState("Stop", new FSMStateEventDg(EnterStop), new FSMStateEventDg(UpdateStop), new FSMStateEventDg(ExitStop), true);
 			fsm.AddState("Run", new FSMStateEventDg(EnterRun), new FSMStateEventDg(UpdateRun), new FSMStateEventDg(ExitRun));
-			fsm.AddState("Dying", new FSMStateEventDg(EnterDying), new FSMStateEventDg(UpdateDying));
+			fsm.AddState("Dying", new FSMStateEventDg(EnterDying), new FSMStateEventDg(UpdateDying), new FSMStateEventDg(ExitDying));
 			fsm.AddState("Dead", new FSMStateEventDg(EnterDead), new FSMStateEventDg(UpdateDead));
 			fsm.AddState("Revive", new FSMStateEventDg(EnterRevive), new FSMStateEventDg(UpdateRevive));
 			

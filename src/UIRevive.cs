@@ -270,8 +270,8 @@ namespace LORVINEX
 
         public void OnSkip()
         {
-            // Skipping is blocked until the revive tutorial is marked done.
-            if (GetUserDataMgr() != null && GetUserDataMgr().GetInt("RunReviveTutorialDone", 0) == 0)
+            // Skipping is blocked while the revive tutorial is enabled and not yet marked done.
+            if (!finishedReviveTutorial && GetUserDataMgr() != null && GetUserDataMgr().GetInt("RunReviveTutorialDone", 0) == 0)
             {
                 return;
             }

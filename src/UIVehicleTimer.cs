@@ -116,15 +116,15 @@ namespace LORVINEX
         /// true.
         /// </summary>
         void ResetValues() {
-            if(this.vehicleTimeLimit <= 0.0f) {
-                Util.LogWarning("vehicleTimeLimit value is invalid, using 10.0f");
-                this.vehicleTimeLimit = this.udm.GetFloat("RunVehicleMaxDuration", 10.0f);
-            }
             if(this.udm == null) {
                 this.udm = GetUserDataMgr();
                 if(this.udm == null) {
                     return;
                 }
+            }
+            if(this.vehicleTimeLimit <= 0.0f) {
+                Util.LogWarning("vehicleTimeLimit value is invalid, using 10.0f");
+                this.vehicleTimeLimit = this.udm.GetFloat("RunVehicleMaxDuration", 10.0f);
             }
             this.udm.SetFloat("RunVehicleMaxDuration", this.vehicleTimeLimit);
             this.currentTime = this.vehicleTimeLimit;

@@ -124,6 +124,56 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		/// <summary>The run scene as the host builds it, then changed by edit before it loads.</summary>
+		static void EditRunScene(Action<GameObject> edit)
+		{
+			Engine.RegisterScene(Scene.RunSceneName, () =>
+			{
+				Scene.BuildRunWorld();
+				edit(Commands.FindPath(Scene.RunSceneName + "/RunWorld/Sections"));
+			});
+		}
+
+		[Fact]
+		public void AReviveAfterAFallIntoAWidePitLandsOnTheGroundPastIt()
+		{
+			Boot(",\"TutorialRobotDone\":1,\"TutorialRunDone\":1,\"RunReviveTutorialDone\":1,\"TotalGems\":10");
+			// The pit's far floor starts 14 m past its near edge instead of 3 m.
+			EditRunScene(sections =>
+			{
+				Transform far = sections.transform.Find("SectionPit00/GroundR");
+				far.localPosition = new Vector3(17.75f, -1f, 0f);
+				far.GetComponent<BoxCollider2D>().size = new Vector2(4.5f, 2f);
+			});
+			StartRun(500);
+			Listen(NotifyType.RunPlayerDying, NotifyType.RunPlayerStartRun);
+			Shown("UIRevive");
+			Run("click \"UI Root/UIRevive/OnRevive\"");
+			Until(() => Count(NotifyType.RunPlayerStartRun) == 1, 120);
+			Run("frames 30");
+			Assert.Equal(1, Count(NotifyType.RunPlayerDying));
+			Assert.True(Runner.IsGrounded());
+			Assert.True(Runner.transform.position.x > 175.5f);
+		}
+
+		[Fact]
+		public void AnAutoPartNeverPicksASectionOfFrequencyZero()
+		{
+			Boot();
+			// The flat section (frequency 1) moves behind the end section and the others of frequency 0.
+			EditRunScene(sections =>
+			{
+				Transform flat = sections.transform.Find("SectionFlat00");
+				flat.parent = null;
+				flat.parent = sections.transform;
+			});
+			StartRun(500);
+			GameObject generator = Commands.FindPath("GameMgr/RunWorld/GroundGenerator");
+			Until(() => generator.GetComponentsInChildren<DataSection>().Length >= 2, 300);
+			string[] placed = generator.GetComponentsInChildren<DataSection>().OrderBy(ds => ds.transform.position.x).Select(ds => ds.name).Take(2).ToArray();
+			Assert.Equal(new[] { "SectionFlat00(Clone)", "SectionFlat00(Clone)" }, placed);
+		}
+
 		[Fact]
 		public void BeforeTheRobotTutorialADeathIsRevivedForFree()
 		{

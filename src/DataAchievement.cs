@@ -138,12 +138,12 @@ namespace LORVINEX
 
         void OnEnable()
         {
-
+            this.AddListeners();
         }
 
         /// <summary>
-        /// Listeners come off on disable but are only added in Start, so a re-enabled object stays
-        /// unsubscribed.
+        /// Listeners come off on disable and go back on in OnEnable, so a re-enabled object is
+        /// subscribed again.
         /// </summary>
         void OnDisable()
         {
@@ -556,14 +556,14 @@ namespace LORVINEX
             if (this.state == AchievementState.Completed)
                 return;
 
-            // With no Start condition, the first track event starts the achievement and is
-            // counted. If a Start condition exists, the event is dropped until it is met.
+            // With no active Start condition needing a nonzero count, the first track event starts
+            // the achievement and is counted. If one exists, the event is dropped until it is met.
             if (this.state == AchievementState.None)
             {
                 bool startingCondExists = false;
                 foreach (AchievementCondition ac in this.conditions)
                 {
-                    if (ac.type == AchievementCondType.Start)
+                    if (ac.type == AchievementCondType.Start && ac.notify != NotifyType.Null && ac.count != 0)
                     {
                         startingCondExists = true;
                         break;
@@ -619,6 +619,7 @@ namespace LORVINEX
         public void NotifyResetPrefs(LORVINEX.Notify n)
         {
             state = AchievementState.None;
+            timeStarted = 0;
             Start();
         }
 

@@ -90,6 +90,9 @@ namespace LORVINEX
         }
 
         void EnableOverlay() {
+            // A focus from an earlier step must not be re-enabled or restored by this one.
+            this.overlayFocus = null;
+            this.overlayFocusButton = null;
             if(!this.info.hasOverlay || this.findRoot == null) {
                 return;
             }

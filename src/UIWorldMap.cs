@@ -204,7 +204,7 @@ namespace LORVINEX
             }
 
             bool mapTut = (GameMgr.GetUDM().GetInt("TutorialMapDone", 0) == 1);
-            if(!mapTut)
+            if(!mapTut && tutMgr != null)
             {
                 tutMgr.StartTutorial("_DataMapTutorial");
             }
@@ -461,6 +461,7 @@ namespace LORVINEX
             kaijuCityIndex[WorldCity.SilverCity.ToString()] = 0;
             kaijuCityIndex[WorldCity.Technopolis.ToString()] = 0;
             kaijuCityIndex[WorldCity.WallOfOrient.ToString()] = 0;
+            nextKaijuCity = WorldCity.None;
 
             var citiesWithKaiju = new List<DataRobotFight>();
             int i = 0;
@@ -496,6 +497,7 @@ namespace LORVINEX
 
                 if (fightLevel == robotFight.fightLevel)
                 {
+                    nextKaijuCity = robotFight.city;
                     GlobeController gc = GetGlobeController();
 
                     if (gc != null)

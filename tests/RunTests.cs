@@ -440,6 +440,10 @@ namespace Tests
 		public void GoalsCountTheirNotificationsCompleteOnTheHudPersistAndShowInTheChecklist()
 		{
 			Boot();
+			// A goal disabled and enabled again keeps counting.
+			GameObject goal = GameObject.Find("WorldData/Achievements/Level0/GoalJump10");
+			goal.SetActive(false);
+			goal.SetActive(true);
 			StartRun(500);
 			for (int i = 0; i < 10; i++)
 			{

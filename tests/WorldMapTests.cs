@@ -33,6 +33,8 @@ namespace Tests
 			Assert.Null(GSRun.GetRunDataObject(1));
 			Assert.Equal(new[] { "Crabzilla", "Sandworm", "Frostbite" }, GSRobot.GetFights().Select(f => f.kaijuName));
 			Assert.Contains("show UIWorldMap:", Show());
+			// The new-kaiju warning ran on the show.
+			Assert.Equal(0, Udm.GetInt("NewLockedKaijuAvailable", 1));
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -158,6 +158,9 @@ namespace LORVINEX
 			if (request.response != null) {
 				parseAccessToken( request.response.Text );
 			}
+			if( GameMgr.GetUDM().GetInt("AccessTokenState", 0) == (int)AccessTokenState.AcessTokenBeingRetrieved ){
+				GameMgr.GetUDM().SetInt("AccessTokenState", (int)AccessTokenState.AccessTokenInvalid);
+			}
 
 			hasPendingAccessTokenRequest = false;
 		}
@@ -193,6 +196,8 @@ namespace LORVINEX
 		#region CallBacks
 		void SyncRequestCallback(HTTP.Request request)
 		{
+			if(request.response == null)
+				return;
 			// update the gems to reward
 			this.bufferedGemsToReward += this.parseGemsToReward(request.response.Text);
 			if (bufferedGemsToReward > 0)
@@ -204,6 +209,8 @@ namespace LORVINEX
 
 		void HeartbeatCallback(HTTP.Request request)
 		{
+			if(request.response == null)
+				return;
 			// check the subscription state
 			bool isSubscribed = this.parseUserSubscribed(request.response.Text);
 			if(!isSubscribed)
@@ -217,6 +224,8 @@ namespace LORVINEX
 
 		void SubscriptionCheckCallback(HTTP.Request request)
 		{
+			if(request.response == null)
+				return;
 			// check the subscription state
 			bool isSubscribed = this.parseUserSubscribed(request.response.Text);
 
@@ -320,6 +329,9 @@ namespace LORVINEX
 				bool accessTokenValid = GameMgr.GetUDM().GetInt( "AccessTokenState", 0) == (int)AccessTokenState.AccessTokenValid;
 				if( !accessTokenValid ){
 					altitudeConsole.LogWarning( "unable to get valid access token" );
+					if(waitForEnd){
+						hasPendingRequest = false;
+					}
 					yield break;
 				}
 			}
@@ -334,11 +346,14 @@ namespace LORVINEX
 					form.AddField("session",sessionId);
 				}else{
 					altitudeConsole.LogWarning( "unable to get valid session id" );
+					if(waitForEnd){
+						hasPendingRequest = false;
+					}
 					yield break;
 				}
 			}
 
-			apiRequest = new HTTP.Request (method, altitudeURL+url, form);
+			HTTP.Request apiRequest = new HTTP.Request (method, altitudeURL+url, form);
 
 			if(requiresAccessToken){
 				apiRequest.AddHeader( "Authorization", "Bearer " + GameMgr.GetUDM().GetString("AccessToken", string.Empty) );
@@ -469,7 +484,8 @@ namespace LORVINEX
 				
 				string platformIdx = "market://details?id="+bundle;
 				
-				isValidVersion = this.parseBoolFromJson(response, "is_compatible");
+				var dict = Json.Deserialize(response) as Dictionary<string,object>;
+				isValidVersion = dict == null || this.GetDictVal<bool>(dict, "is_compatible", true);
 				
 				Debug.LogError(isValidVersion);
 				
@@ -910,7 +926,9 @@ namespace LORVINEX
 				yield return null;
 			}
 
-			parseSessionToken( request.response.Text);
+			if (request.response != null) {
+				parseSessionToken( request.response.Text);
+			}
 
 			sessionIdBeingRetrieved = false;
 			
@@ -1019,7 +1037,7 @@ namespace LORVINEX
 				Debug.Log(timePassed.Seconds);
 				
 				
-				if(timePassed.Seconds > heartbeatFrequencyInSeconds){
+				if(timePassed.TotalSeconds > heartbeatFrequencyInSeconds){
 					callHeartbeat = true;
 				}
 				

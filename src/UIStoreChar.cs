@@ -56,6 +56,11 @@ namespace LORVINEX
 			AddListeners( );
 		}
 
+		void OnDestroy( )
+		{
+			RemoveListeners( );
+		}
+
 		//
 		// IOVERRIDERS
 		//

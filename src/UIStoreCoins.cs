@@ -18,6 +18,7 @@ namespace LORVINEX
 
         int coinTweenCounter = 0;
         int coinPrev = 0;
+        int coinEnd = -1;
 
         string gemsIAPID = string.Empty;
         int gemsBought;
@@ -62,6 +63,7 @@ namespace LORVINEX
             Unibiller.onPurchaseCompleteEvent -= OnPurchaseComplete;
             Unibiller.onPurchaseFailed -= OnPurchaseFailed;
             Unibiller.onTransactionsRestored -= OnTransactionsRestored;
+            TweenCoinsCB(this.coinEnd);
         }
 
         /// <summary>
@@ -140,10 +142,12 @@ namespace LORVINEX
 
         /// <summary>
         /// Coins are credited only if UseGems accepts the spend. TweenCoins writes the new total,
-        /// so TotalCoins reaches the end value only when the tween ends.
+        /// so TotalCoins reaches the end value when the tween ends, or at once when the tab closes
+        /// or another conversion starts before that.
         /// </summary>
         void ConvertGems(int gems, int coins, string id) {
             if(GameMgr.GetUDM().UseGems(gems, id, "convert")) {
+                TweenCoinsCB(this.coinEnd);
                 int start = GameMgr.GetUDM().GetInt("TotalCoins", 0);
                 int end = start + coins;
                 TweenCoins(start, end, this.coinsCountUpTime);
@@ -194,6 +198,7 @@ namespace LORVINEX
         /// </summary>
         IEnumerator VerifyPurchase(PurchasableItem item) {
             bool validTransaction = false;
+            bool restored = this.restoreInProgress;
 
             ResourcesStore dataIAP = Resources.Load<ResourcesStore>("Store");
             if(dataIAP == null) {
@@ -269,8 +274,8 @@ namespace LORVINEX
             }
 
             // Revenue and purchase analytics are sent only for live purchases, not for items
-            // replayed by a restore.
-            if(!this.restoreInProgress && validTransaction) {
+            // replayed by a restore (as the flag stood when the purchase event arrived).
+            if(!restored && validTransaction) {
                 string currency = item.isoCurrencySymbol;
                 double price = System.Convert.ToDouble(item.priceInLocalCurrency);
                 this.localizedCurrency = item.localizedPriceString;
@@ -302,7 +307,7 @@ namespace LORVINEX
                     if(!udm.HasKey("FirstPurchaseItem") && GetGameStateMgr() != null) {
                         float playtime = GetGameStateMgr().GetTotalPlayingTime();
                         udm.SetString("FirstPurchaseItem", item.Id);
-                        udm.SetFloat("FirstPurchaseItem", playtime);
+                        udm.SetFloat("FirstPurchasePlayTime", playtime);
                     }
                 }
             }
@@ -342,18 +347,23 @@ namespace LORVINEX
             tweenArgs.Add("easetype", "easeOutCubic");
             iTween.ValueTo(this.gameObject, tweenArgs);
             this.coinPrev = start;
+            this.coinEnd = end;
         }
 
         /// <summary>
-        /// Every whole-number step is saved as TotalCoins. The sound plays on the 1st, 4th, 7th…
-        /// changed value. For example, a count from 100 to 106 plays at 101 and 104.
+        /// Every whole-number step above the last is saved as TotalCoins, and reaching coinEnd ends
+        /// the count. The sound plays on the 1st, 4th, 7th… changed value. For example, a count
+        /// from 100 to 106 plays at 101 and 104.
         /// </summary>
         public void TweenCoinsCB(float val) {
-            if(this.coinPrev == (int) val) {
+            if(this.coinPrev >= (int) val) {
                 return;
             }
             this.coinPrev = (int) val;
             GameMgr.GetUDM().SetInt("TotalCoins", (int) val);
+            if(this.coinPrev == this.coinEnd) {
+                this.coinEnd = -1;
+            }
             if(this.coinTweenCounter % 3 == 0) {
                 AudioMgr am = GetAudioMgr();
                 if(am != null) {
@@ -424,7 +434,7 @@ namespace LORVINEX
                 realMoney = this.localizedCurrency,
                 extras = ALTMiniJSON.Json.Serialize(combinedExtras),
                 realMoneyCurrency = this.transactionCurrency,
-                realMoneyAmount = this.transactionPrice.ToString("F2")
+                realMoneyAmount = this.transactionPrice.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)
             };
             Transactions.Add(tr);
 

@@ -18,7 +18,7 @@ namespace Tests
 		protected const string Id = "9171234567";
 		readonly StringWriter serverText = new StringWriter();
 		readonly TextWriter serverLog;
-		readonly AltitudeServer.Server server;
+		protected readonly AltitudeServer.Server server;
 
 		protected PlatformTestBase(string minVersion = "1.0", string saved = "")
 		{
@@ -176,6 +176,23 @@ namespace Tests
 			Assert.EndsWith("-> 200", Served("/iap/purchase/verify/"));
 			Assert.Contains("\"is_valid\":false", Apm.lastRequest.response.Text);
 			Assert.False(Apm.IAPTransactionWasValid());
+		}
+
+		[Fact]
+		public void ASessionRequestWithoutAnAnswerEndsTheCallWaitingForIt()
+		{
+			server.Stop();
+			Assert.Contains("unable to get valid session id", CaptureLog(() => Call("apiSendTermsAndConditions")));
+		}
+
+		[Fact]
+		public void AVersionAnswerWithoutTheCompatibilityFieldKeepsTheGameRunning()
+		{
+			Udm.SetString("AccessToken", "");
+			Call("ApiCheckVersion", "");
+			Assert.Equal(401, Apm.lastRequest.response.status);
+			Assert.Null(Application.lastOpenedURL);
+			Assert.False(Application.quitRequested);
 		}
 
 		[Fact]

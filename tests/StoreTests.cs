@@ -70,7 +70,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ConvertingGemsSpendsThemAndCountsTheCoinsUpAndWithoutEnoughGemsChangesNothing()
+		public void ConvertingGemsSpendsThemAndCountsTheCoinsUpKeepsThemWhenCutShortAndWithoutEnoughGemsChangesNothing()
 		{
 			Udm.SetInt("TotalGems", 9);
 			OpenCoinStore();
@@ -89,6 +89,15 @@ namespace Tests
 			Commands.Run("frames 20");
 			Assert.Equal(1000, Udm.GetInt("TotalCoins", 0));
 			Assert.Contains("TotalCoins=\"1000(c)\"", Show());
+
+			// Two quick conversions, the store closed before they have counted up: every coin is kept.
+			Udm.SetInt("TotalGems", 20);
+			Click(GemsTab + "convert1");
+			Commands.Run("frames 3");
+			Click(GemsTab + "convert1");
+			Click("UI Root/UIStoreCoins/OnCancel");
+			Commands.Run("frames 30");
+			Assert.Equal(new[] { 0, 3000 }, new[] { Udm.GetInt("TotalGems", 0), Udm.GetInt("TotalCoins", 0) });
 		}
 
 		[Fact]

@@ -351,9 +351,8 @@ namespace LORVINEX
         }
 
         /// <summary>
-        /// Every whole-number step above the last is saved as TotalCoins, and reaching coinEnd ends
-        /// the count. The sound plays on the 1st, 4th, 7th… changed value. For example, a count
-        /// from 100 to 106 plays at 101 and 104.
+        /// Every whole-number step above the last is saved as TotalCoins. The sound plays on the
+        /// 1st, 4th, 7th… changed value. For example, a count from 100 to 106 plays at 101 and 104.
         /// </summary>
         public void TweenCoinsCB(float val) {
             if(this.coinPrev >= (int) val) {
@@ -361,9 +360,6 @@ namespace LORVINEX
             }
             this.coinPrev = (int) val;
             GameMgr.GetUDM().SetInt("TotalCoins", (int) val);
-            if(this.coinPrev == this.coinEnd) {
-                this.coinEnd = -1;
-            }
             if(this.coinTweenCounter % 3 == 0) {
                 AudioMgr am = GetAudioMgr();
                 if(am != null) {

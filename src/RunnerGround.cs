@@ -390,8 +390,8 @@ namespace LORVINEX
 				
 			// The widest and tallest collider bounds, including children, are recorded. The revive
 			// search uses the width.
-			Collider2D[] results = this.GetComponentsInChildren<Collider2D>();
-			foreach (Collider2D col in results) {
+			Collider2D[] colliders = this.GetComponentsInChildren<Collider2D>();
+			foreach (Collider2D col in colliders) {
 				if (col.bounds.size.x > colliderMaxSize.x) {
 					colliderMaxSize.x = col.bounds.size.x;
 				}
@@ -415,10 +415,10 @@ namespace LORVINEX
 		private void AdjustJumpSpeed()
 		{
 			// Half the run speed, used as the horizontal speed term in the gravity formula.
-			float tab = 0.5f * speedCurrent;
+			float halfSpeed = 0.5f * speedCurrent;
 			
 			// Physics
-			jumpGravity = (-8.0f * jumpHeight * (tab * tab)) / Mathf.Pow(jumpDistance, 2);
+			jumpGravity = (-8.0f * jumpHeight * (halfSpeed * halfSpeed)) / Mathf.Pow(jumpDistance, 2);
 			// This reduces to 2·h·v/d, the launch speed that reaches height h at d/2. With h = 3,
 			// d = 1.7 and v = 5 it is ≈ 17.6 units/s.
 			jumpSpeed = (4.0f * jumpHeight * (speedCurrent / 2)) / jumpDistance;

@@ -864,7 +864,7 @@ namespace LORVINEX
 				// OnComplete Callback
 				ht.Add("oncomplete", "OnHeadStartComplete");
 				
-				iTween.MoveTo(this.gameObject.gameObject, ht);
+				iTween.MoveTo(this.gameObject, ht);
 				
 				GetNotifyMgr().PostNotify(NotifyType.RunHeadStartBegin, this);
 			}

@@ -383,10 +383,10 @@ namespace LORVINEX
 			float timeInSky = this.TimeSpentInMode;
 			// Passes this mode's coins to GSRun so they carry over to the ground section.
 			this.UpdateSkyCoinList();
-			string plane = gameObject.name.Replace("Vehicle", string.Empty);
+			string vehicleName = gameObject.name.Replace("Vehicle", string.Empty);
 			// Event name takes the form run.<vehicle name without "Vehicle">.<kaiju
 			// target>.death.<cause>.
-			string eventName = string.Format("run.{0}.death.{1}", plane + "." + GetUserDataMgr().GetCurrKaijuTarget(), cause);
+			string eventName = string.Format("run.{0}.death.{1}", vehicleName + "." + GetUserDataMgr().GetCurrKaijuTarget(), cause);
 			detail = eventName;
 			
 			Analytics.EventDataBegin();
@@ -695,8 +695,8 @@ namespace LORVINEX
 				return;
 			}
 
-			string prevVehicle = gameObject.name.Replace("Vehicle", string.Empty);
-			Enemy.TrackDeath(((GameObject)n.data["gameobject"]).name, prevVehicle + "." + GameMgr.GetUDM().GetString("CurrentKaijuTarget", string.Empty), "Laser");
+			string vehicleName = gameObject.name.Replace("Vehicle", string.Empty);
+			Enemy.TrackDeath(((GameObject)n.data["gameobject"]).name, vehicleName + "." + GameMgr.GetUDM().GetString("CurrentKaijuTarget", string.Empty), "Laser");
 		}
 		
 		public void OnVehicleDead (Notify n)

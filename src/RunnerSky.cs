@@ -376,7 +376,6 @@ namespace LORVINEX
 		
 		public override void TrackRunDeath(string cause)
 		{
-			string detail;
 			int level = GameMgr.GetUDM().GetInt("PlayerLevel", 0);
 			int coins = this.CoinsCollectedInMode;
 			int distance = this.DistanceTravelledInMode;
@@ -387,10 +386,9 @@ namespace LORVINEX
 			// Event name takes the form run.<vehicle name without "Vehicle">.<kaiju
 			// target>.death.<cause>.
 			string eventName = string.Format("run.{0}.death.{1}", vehicleName + "." + GetUserDataMgr().GetCurrKaijuTarget(), cause);
-			detail = eventName;
 			
 			Analytics.EventDataBegin();
-			Analytics.EventSetName(detail);
+			Analytics.EventSetName(eventName);
 			Analytics.EventAddData("distancetravelled", distance.ToString());
 			Analytics.EventAddData("timeinsky", timeInSky.ToString());
 			// Section, coin prefab and difficulty are joined with semicolons.

@@ -142,7 +142,7 @@ namespace LORVINEX
 		/// </summary>
 		void FixedUpdate()
 		{
-			Vector3 tmp =  (Vector3) rigidbody2D.velocity;
+			Vector3 velocity =  (Vector3) rigidbody2D.velocity;
 			float tiltAngle = 0.0f;
 			
 			// Check that we are not hitting null exception
@@ -151,12 +151,12 @@ namespace LORVINEX
 				return;
 			}
 			
-			tmp.x = horzSpeed;
+			velocity.x = horzSpeed;
 			
 			if (jumpBtn == ButtonState.Pressed || jumpBtn == ButtonState.Repeat) {
 				// Holding jump while dying gives no lift, only the tilt-down.
 				if (!IsDying()) {
-					tmp.y = vertSpeed;
+					velocity.y = vertSpeed;
 					
 					// Small tilt-up add-on
 					tiltAngle = tiltUpDegrees;						
@@ -173,7 +173,7 @@ namespace LORVINEX
 			if( dashActive == true && dashEnabled == true ) {
 				// For example, a press at x 100 with dashDistance 30 keeps dash speed until x
 				// reaches 130.
-				tmp.x = dashSpeed;
+				velocity.x = dashSpeed;
 				
 				// Calculate distance
 				float dashMeter = transform.position.x - dashStartX;
@@ -187,13 +187,13 @@ namespace LORVINEX
 			transform.localRotation = Quaternion.AngleAxis(tiltAngle, new Vector3(0.0f, 0.0f, 1.0f));
 			
 			// Check in case we reach limit
-			if (tmp.y <= downSpeedLimit) {
+			if (velocity.y <= downSpeedLimit) {
 				// Only the fall is capped. With the default -10, a fall of -14 becomes -10; upward
 				// speed is not limited here.
-				tmp.y = downSpeedLimit;
+				velocity.y = downSpeedLimit;
 			} 
 
-			rigidbody2D.velocity = (Vector2) tmp;
+			rigidbody2D.velocity = (Vector2) velocity;
 		}
 
 		

@@ -412,8 +412,8 @@ public class GenerateSectionNew : ALTBehaviour
 			return;
 		}
 		
-		string[] obstacleSet = part.obstacleNames.Split( (char[])null, StringSplitOptions.RemoveEmptyEntries );
-		foreach(string s in obstacleSet)
+		string[] obstacleNames = part.obstacleNames.Split( (char[])null, StringSplitOptions.RemoveEmptyEntries );
+		foreach(string s in obstacleNames)
 		{
 			GameObject go = Util.Find(goBase, s);
 			if(go == null)

@@ -207,10 +207,10 @@ namespace Tests
 			Assert.Equal(coins, Coins("CurrentCoins"));
 			Assert.Equal(coins, Coins("TotalCoins"));
 
-			int meters = Coins("RunPlayerDistance");
+			int meters = Udm.GetInt("RunPlayerDistance", 0);
 			Run("frames 30");
 			Assert.True(Ground.IsRunStarted());
-			Assert.InRange(Coins("RunPlayerDistance"), meters + 8, meters + 12);
+			Assert.InRange(Udm.GetInt("RunPlayerDistance", 0), meters + 8, meters + 12);
 			Assert.Equal(coins, Coins("CurrentCoins"));
 			Assert.Equal(1, Count(NotifyType.VehicleEndReached));
 			Assert.DoesNotContain("VehicleTimer", Show());

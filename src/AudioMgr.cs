@@ -233,13 +233,13 @@ namespace LORVINEX
 
 			// Get next source no.
 			coinLastIdx = (coinLastIdx + 1) % coinCount;
-			AudioSource clip = this.coinSet [coinLastIdx];
-			if (clip == null)
+			AudioSource asrc = this.coinSet [coinLastIdx];
+			if (asrc == null)
 				return; // Error!
 
 			// Fixed pitch, leaving the streak pitch used by PlayCoinCollect untouched.
-			clip.pitch = 0.9f;
-			clip.PlayOneShot (coinClip, 1f);
+			asrc.pitch = 0.9f;
+			asrc.PlayOneShot (coinClip, 1f);
 
 		}
 
@@ -271,12 +271,12 @@ namespace LORVINEX
 
 			// Get next source no.
 			coinLastIdx = (coinLastIdx+1)%coinCount;
-			AudioSource clip = this.coinSet[coinLastIdx];
-			if(clip == null)
+			AudioSource asrc = this.coinSet[coinLastIdx];
+			if(asrc == null)
 				return; // Error!
 
-			clip.pitch = coinPitch;
-			clip.PlayOneShot(coinClip, 1.0f);
+			asrc.pitch = coinPitch;
+			asrc.PlayOneShot(coinClip, 1.0f);
 		}
 
 		public void PlaySFX(AudioClip clip)

@@ -87,13 +87,13 @@ namespace LORVINEX
 				this.asBGMusic.mute = !IsBGMusicEnabled ();
 			}
 
-			DataConstants dictAS;
-			dictAS = GameMgr.Instance.GetDataConstants ();
-			if (dictAS != null) {
-				coinClip = dictAS.coinCollect;
-				coinCount = dictAS.coinCollectSourceCount;
-				coinPitchDelta = dictAS.coinCollectPitchDelta;
-				coinPitchMax = dictAS.coinCollectPitchMax;
+			DataConstants dc;
+			dc = GameMgr.Instance.GetDataConstants ();
+			if (dc != null) {
+				coinClip = dc.coinCollect;
+				coinCount = dc.coinCollectSourceCount;
+				coinPitchDelta = dc.coinCollectPitchDelta;
+				coinPitchMax = dc.coinCollectPitchMax;
 
 				// A coin source count of zero leaves an empty pool, and the modulo in the coin
 				// players would then divide by zero.

@@ -58,8 +58,8 @@ namespace LORVINEX
 
 			name = infoAttack.name;
 			cooldown.SetLimit(infoAttack.baseCooldown * infoMult.multCooldown);
-			damage = (int)((float)infoAttack.baseDamage * infoMult.multDamage);
-			heal = (int)((float)infoAttack.baseHeal * infoMult.multHeal);
+			damage = (int)(infoAttack.baseDamage * infoMult.multDamage);
+			heal = (int)(infoAttack.baseHeal * infoMult.multHeal);
 			// A negative tellDelay on the multiplier means the attack's own value is used.
 			tellDelay = (infoMult.tellDelay < 0) ? (infoAttack.tellDelay) : (infoMult.tellDelay);
 		}

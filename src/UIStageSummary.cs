@@ -298,7 +298,7 @@ namespace LORVINEX
 
 			if( screenshot != null )
 			{
-				screenshot.mainTexture = (Texture) GameMgr.Instance.GetScreenshotTaker( ).GetScreenshotTexture( );
+				screenshot.mainTexture = GameMgr.Instance.GetScreenshotTaker( ).GetScreenshotTexture( );
 			}
 		
 		}

@@ -74,7 +74,7 @@ namespace LORVINEX
             if(this.timerBar && vehicleTimeLimit != 0.0f) {
                 // The fill is the remaining fraction. With a 10 s limit and 2.5 s left the value
                 // is 0.25. Overtime clamps to 0.
-                this.timerBar.value = Mathf.Clamp((float)this.currentTime / vehicleTimeLimit, 0, 1);
+                this.timerBar.value = Mathf.Clamp(this.currentTime / vehicleTimeLimit, 0, 1);
             }
             else {
                 Util.LogWarning("UIVehicleTimer: Update: timerBar not found or vehicleTimeLimit == 0");

@@ -12,7 +12,7 @@ namespace LORVINEX {
 		public Team		team;
 
 		private float	cameraHalfWidth;
-		private const float	DIST_FROM_CAM = 10f;
+		private const float	OFFSCREEN_CHECK_INTERVAL = 10f;
 
 		// Use this for initialization
 		void Start() {
@@ -66,16 +66,15 @@ namespace LORVINEX {
 			cameraHalfWidth = camWidth * 0.5f;
 		}
 		
-		// Force a check of boundaries every "DIST_FROM_CAM" seconds
+		// Force a check of boundaries every "OFFSCREEN_CHECK_INTERVAL" seconds
 		private IEnumerator CheckForOffscreen()
 		{
 			while (gameObject.activeSelf)
 			{
 				ComputeCameraHalfWidth();
 				
-				// The value is used as seconds, not distance, so the half-width refreshes every 10
-				// s.
-				yield return new WaitForSeconds(DIST_FROM_CAM);
+				// The half-width refreshes every 10 s.
+				yield return new WaitForSeconds(OFFSCREEN_CHECK_INTERVAL);
 			}
 			yield return null;
 		}

@@ -97,36 +97,36 @@ namespace LORVINEX
         public string GetFormattedDesc ()
         {
             string ret = string.Empty;
-            bool first = false;
+            bool hasPrevious = false;
             string separator = ", ";
 
             if (baseDamage > 0) {
                 ret = Util.GetLocReplace ("UIRobot/Attack_Damage", baseDamage.ToString ());
-                first = true;
+                hasPrevious = true;
             }
 
             if (baseHeal > 0) {
-                if (first)
+                if (hasPrevious)
                     ret += separator;
 
                 ret += Util.GetLocReplace ("UIRobot/Attack_Heal", baseHeal.ToString ());
-                first = true;
+                hasPrevious = true;
             }
 
             if (interrupt) {
-                if (first)
+                if (hasPrevious)
                     ret += separator;
 
                 ret += Util.GetLoc ("UIStoreRobot/Skill_Counter_Desc");
-                first = true;
+                hasPrevious = true;
             }
 
             if (!string.IsNullOrEmpty (otherDescription)) {
-                if (first)
+                if (hasPrevious)
                     ret += separator;
 
                 ret += Util.GetLoc (otherDescription);
-                first = true;
+                hasPrevious = true;
             }
             return ret;
         }

@@ -87,13 +87,13 @@ namespace LORVINEX
 				this.asBGMusic.mute = !IsBGMusicEnabled ();
 			}
 
-			DataConstants dictAS;
-			dictAS = GameMgr.Instance.GetDataConstants ();
-			if (dictAS != null) {
-				coinClip = dictAS.coinCollect;
-				coinCount = dictAS.coinCollectSourceCount;
-				coinPitchDelta = dictAS.coinCollectPitchDelta;
-				coinPitchMax = dictAS.coinCollectPitchMax;
+			DataConstants dc;
+			dc = GameMgr.Instance.GetDataConstants ();
+			if (dc != null) {
+				coinClip = dc.coinCollect;
+				coinCount = dc.coinCollectSourceCount;
+				coinPitchDelta = dc.coinCollectPitchDelta;
+				coinPitchMax = dc.coinCollectPitchMax;
 
 				// A coin source count of zero leaves an empty pool, and the modulo in the coin
 				// players would then divide by zero.
@@ -233,13 +233,13 @@ namespace LORVINEX
 
 			// Get next source no.
 			coinLastIdx = (coinLastIdx + 1) % coinCount;
-			AudioSource clip = this.coinSet [coinLastIdx];
-			if (clip == null)
+			AudioSource asrc = this.coinSet [coinLastIdx];
+			if (asrc == null)
 				return; // Error!
 
 			// Fixed pitch, leaving the streak pitch used by PlayCoinCollect untouched.
-			clip.pitch = 0.9f;
-			clip.PlayOneShot (coinClip, 1f);
+			asrc.pitch = 0.9f;
+			asrc.PlayOneShot (coinClip, 1f);
 
 		}
 
@@ -271,12 +271,12 @@ namespace LORVINEX
 
 			// Get next source no.
 			coinLastIdx = (coinLastIdx+1)%coinCount;
-			AudioSource clip = this.coinSet[coinLastIdx];
-			if(clip == null)
+			AudioSource asrc = this.coinSet[coinLastIdx];
+			if(asrc == null)
 				return; // Error!
 
-			clip.pitch = coinPitch;
-			clip.PlayOneShot(coinClip, 1.0f);
+			asrc.pitch = coinPitch;
+			asrc.PlayOneShot(coinClip, 1.0f);
 		}
 
 		public void PlaySFX(AudioClip clip)

@@ -11,7 +11,7 @@ namespace LORVINEX
 		public string prefName;
 		public GameObject go;
 
-		public float interval = 1f / 10f;
+		public float interval = DEFAULT_INTERVAL;
 
 		private const float DEFAULT_INTERVAL = 1f / 10f;
 

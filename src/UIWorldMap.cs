@@ -463,7 +463,7 @@ namespace LORVINEX
             kaijuCityIndex[WorldCity.WallOfOrient.ToString()] = 0;
             nextKaijuCity = WorldCity.None;
 
-            var citiesWithKaiju = new List<DataRobotFight>();
+            var beatenFights = new List<DataRobotFight>();
             int i = 0;
             // Fights are walked in player-level order so slotIndex within each city follows the
             // unlock order.
@@ -490,7 +490,7 @@ namespace LORVINEX
                 if (kaijuCityData.button != null && fightLevel > robotFight.fightLevel)
                 {
                     GrayOutKaijuButton(kaijuCityData.button);
-                    citiesWithKaiju.Add(robotFight);
+                    beatenFights.Add(robotFight);
                 }
 
                 cities.Add(kaijuCityData);
@@ -509,15 +509,15 @@ namespace LORVINEX
             
             // A city qualifies for an endless button only when every kaiju in it has been beaten,
             // so any unbeaten kaiju name removes the city.
-            var citiesWithoutKaiju = new List<DataRobotFight>(list);
+            var unbeatenFights = new List<DataRobotFight>(list);
             foreach (DataRobotFight kaiju in list)
             {
-                foreach (DataRobotFight ckaiju in citiesWithKaiju)
+                foreach (DataRobotFight beatenKaiju in beatenFights)
                 {
-                    if (kaiju.kaijuName != ckaiju.kaijuName)
+                    if (kaiju.kaijuName != beatenKaiju.kaijuName)
                         continue;
 
-                    citiesWithoutKaiju.Remove(kaiju);
+                    unbeatenFights.Remove(kaiju);
                     break;
                 }
             }
@@ -525,7 +525,7 @@ namespace LORVINEX
             var cityChecklist = true;
 
             int cityCount = Enum.GetNames(typeof(WorldCity)).Length;
-            var casheCities = new List<WorldCity>();
+            var endlessCities = new List<WorldCity>();
             for (int cityindex = 0; cityindex < cityCount; cityindex++)
             {
                 cityChecklist = true;
@@ -533,7 +533,7 @@ namespace LORVINEX
                 // Index 0 is skipped; the code treats enum value 0 as no city.
                 if (cityindex == 0) continue;
 
-                foreach (DataRobotFight kaij in citiesWithoutKaiju)
+                foreach (DataRobotFight kaij in unbeatenFights)
                 {
                     if ((int) kaij.city != cityindex) continue;
 
@@ -544,18 +544,18 @@ namespace LORVINEX
                 if (!cityChecklist)
                     continue;
 
-                foreach (DataRobotFight kaiju in citiesWithKaiju)
+                foreach (DataRobotFight kaiju in beatenFights)
                 {
                     if ((int)kaiju.city != cityindex)
                         continue;
 
-                    casheCities.Add((WorldCity)cityindex);
+                    endlessCities.Add((WorldCity)cityindex);
                     break;
                 }
             }
             var endlessCity = WorldCity.None;
 
-            foreach (WorldCity city in casheCities)
+            foreach (WorldCity city in endlessCities)
             {
                 var endlessData = new CityData
                 {

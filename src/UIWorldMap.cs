@@ -248,9 +248,9 @@ namespace LORVINEX
             {
                 UIButton[] buttons = button.GetComponentsInChildren<UIButton>();
 
-                foreach (UIButton bbutton in buttons)
+                foreach (UIButton uiButton in buttons)
                 {
-                    bbutton.defaultColor = Color.white;
+                    uiButton.defaultColor = Color.white;
                 }
             }
 
@@ -866,15 +866,15 @@ namespace LORVINEX
 
                 // Vector3.back is the sentinel for a slot the globe controller could not place, so
                 // the button is hidden rather than moved.
-                Vector3 cityPitchPos = gc.GetObjectPos(city.city, city.slotIndex.ToString());
-                if (cityPitchPos == Vector3.back)
+                Vector3 cityViewPos = gc.GetObjectPos(city.city, city.slotIndex.ToString());
+                if (cityViewPos == Vector3.back)
                 {
                     NGUITools.SetActive(cityObj, false);
                     continue;
                 }
 
                 // Whether show or not, object still exists, so calculate position and scale
-                cityPitchPos.z = 0;
+                cityViewPos.z = 0;
 
                 if (!cityObj.activeSelf || refreshCityButtons)
                 {
@@ -922,7 +922,7 @@ namespace LORVINEX
                 }
 
                 // Object is shown, calculate position and scale
-                Vector3 newButtonPos = UICamera.mainCamera.ViewportToWorldPoint(cityPitchPos);
+                Vector3 newButtonPos = UICamera.mainCamera.ViewportToWorldPoint(cityViewPos);
 
 
                 cityObj.transform.position = newButtonPos;
@@ -931,7 +931,7 @@ namespace LORVINEX
                 // worldButtonMaxDist 0.4, a city 0.2 away gives dist 0.5 and scale Lerp(1, 0.4,
                 // 0.5) = 0.7; any ratio above 0.8 snaps straight to 1 and so to
                 // worldButtonMinScale.
-                float magnitude = (cityPitchPos - globeCenter).magnitude;
+                float magnitude = (cityViewPos - globeCenter).magnitude;
                 float dist = magnitude / worldButtonMaxDist;
 
                 float minDist = 0;
@@ -1051,14 +1051,14 @@ namespace LORVINEX
         {
             try
             {
-                SwrveResourceManager m_resMan = SwrveComponent.Instance.SDK.ResourceManager;
-                SwrveResource m_res = m_resMan.GetResource("SingleKaijuFight");
-                if (m_res != null && m_res.Attributes != null)
+                SwrveResourceManager resMan = SwrveComponent.Instance.SDK.ResourceManager;
+                SwrveResource res = resMan.GetResource("SingleKaijuFight");
+                if (res != null && res.Attributes != null)
                 {
                     string key = "IsEnabled";
-                    if (m_res.Attributes.ContainsKey(key))
+                    if (res.Attributes.ContainsKey(key))
                     {
-                        int isEnabled = Convert.ToInt32(m_res.Attributes[key]);
+                        int isEnabled = Convert.ToInt32(res.Attributes[key]);
                         return (isEnabled == 0) ? false : true;
                     }
                 }

@@ -48,10 +48,10 @@ namespace LORVINEX
 			foreach(var item in items)
 				NGUITools.SetActive(item.gameObject, false);
 
-			var leadboardData = GetAchievementMgr().GetCurrentList();
-			for(int i = 0; i < leadboardData.Length; i++)
+			var goals = GetAchievementMgr().GetCurrentList();
+			for(int i = 0; i < goals.Length; i++)
 			{
-				var data = leadboardData[i];
+				var data = goals[i];
 				if(data == null)
 					continue;
 

@@ -501,22 +501,19 @@ namespace LORVINEX
 
         string GetPrefsNameState()
         {
-            string state = this.GetPrefsName() + ".State";
-            return state;
+            return this.GetPrefsName() + ".State";
         }
 
         string GetPrefsNameCondition(AchievementCondition ac)
         {
             // The key is name.Type.Notify, so two conditions with the same type and notify share
             // one counter.
-            string cond = this.GetPrefsName() + "." + ac.type.ToString() + "." + ac.notify.ToString();
-            return cond;
+            return this.GetPrefsName() + "." + ac.type.ToString() + "." + ac.notify.ToString();
         }
 
         public string GetDebugString()
         {
-            string desc = description + " " + debugTrackValue + "/" + debugTargetValue;
-            return desc;
+            return description + " " + debugTrackValue + "/" + debugTargetValue;
         }
 
         /// <summary>

@@ -25,8 +25,7 @@ namespace LORVINEX
 
         string GetPrefsNameStartVal()
         {
-            string n = this.GetPrefsName() + ".StartValue";
-            return n;
+            return this.GetPrefsName() + ".StartValue";
         }
 
         /// <summary>

@@ -19,8 +19,7 @@ namespace LORVINEX
             }
 
             // This store URL scheme opens the app's own listing in the Android store app.
-            string url = "market://details?id=";
-            string fullURL = url + bundleIdentifier;
+            string fullURL = "market://details?id=" + bundleIdentifier;
 
             Util.Log(fullURL);
             Application.OpenURL(fullURL);

@@ -87,15 +87,13 @@ namespace LORVINEX
 
 		private void Reset()
 		{
-			DateTime dtNow = DateTime.Now;
-			this.SetStartDay (dtNow);
+			this.SetStartDay (DateTime.Now);
 		}
 
 		// Since we have to increment the day ONLY by 1 day
 		private void ResetToYesterday()
 		{
-			DateTime dtNow = DateTime.Now.AddDays (-1);
-			this.SetStartDay (dtNow);
+			this.SetStartDay (DateTime.Now.AddDays (-1));
 		}
 
 		// Set the start day and reset count

@@ -38,8 +38,7 @@ namespace LORVINEX
             if (!GameMgr.GetUDM().HasKey(prefsName))
                 return;
 
-            int startingC = GameMgr.GetUDM().GetInt(prefsName);
-            GameMgr.GetUDM().SetInt(GetPrefsNameStartVal(), startingC);
+            GameMgr.GetUDM().SetInt(GetPrefsNameStartVal(), GameMgr.GetUDM().GetInt(prefsName));
         }
 
         // Update is called once per frame

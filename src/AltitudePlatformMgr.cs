@@ -482,7 +482,7 @@ namespace LORVINEX
 				
 				bool isValidVersion = true;
 				
-				string platformIdx = "market://details?id="+bundle;
+				string storeURL = "market://details?id="+bundle;
 				
 				var dict = Json.Deserialize(response) as Dictionary<string,object>;
 				isValidVersion = dict == null || this.GetDictVal<bool>(dict, "is_compatible", true);
@@ -491,7 +491,7 @@ namespace LORVINEX
 				
 				if (!isValidVersion) 
 				{
-					Application.OpenURL (platformIdx);
+					Application.OpenURL (storeURL);
 					Application.Quit();
 				} 
 				else 

@@ -513,8 +513,7 @@ namespace LORVINEX
 			if(!source.ContainsKey( key )){
 				return defaultValue;
 			}
-			T val = (T)source[key];
-			return val;
+			return (T)source[key];
 		}
 
 		public void ApiGetNotifications(string id){

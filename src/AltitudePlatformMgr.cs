@@ -593,9 +593,7 @@ namespace LORVINEX
 			var success = (bool)read_notifs[ "success" ];
 		}
 
-		public bool apiSendLog(string fullPayload){
-			string csvContents = fullPayload;
-			
+		public bool apiSendLog(string csvContents){
 			WWWForm form = new WWWForm ();
 			form.AddField("csv",csvContents);
 			

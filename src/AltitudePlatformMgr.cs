@@ -482,7 +482,7 @@ namespace LORVINEX
 				
 				bool isValidVersion = true;
 				
-				string platformIdx = "market://details?id="+bundle;
+				string storeURL = "market://details?id="+bundle;
 				
 				var dict = Json.Deserialize(response) as Dictionary<string,object>;
 				isValidVersion = dict == null || this.GetDictVal<bool>(dict, "is_compatible", true);
@@ -491,7 +491,7 @@ namespace LORVINEX
 				
 				if (!isValidVersion) 
 				{
-					Application.OpenURL (platformIdx);
+					Application.OpenURL (storeURL);
 					Application.Quit();
 				} 
 				else 
@@ -513,8 +513,7 @@ namespace LORVINEX
 			if(!source.ContainsKey( key )){
 				return defaultValue;
 			}
-			T val = (T)source[key];
-			return val;
+			return (T)source[key];
 		}
 
 		public void ApiGetNotifications(string id){
@@ -594,9 +593,7 @@ namespace LORVINEX
 			var success = (bool)read_notifs[ "success" ];
 		}
 
-		public bool apiSendLog(string fullPayload){
-			string csvContents = fullPayload;
-			
+		public bool apiSendLog(string csvContents){
 			WWWForm form = new WWWForm ();
 			form.AddField("csv",csvContents);
 			

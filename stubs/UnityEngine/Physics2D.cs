@@ -192,7 +192,7 @@ namespace UnityEngine
 		{
 			if (self.wasDestroyed || other.wasDestroyed) return;
 			var body = self.attachedRigidbody;
-			object arg = trigger ? other : (object)new Collision2D { collider = other };
+			object arg = trigger ? other : new Collision2D { collider = other };
 			Engine.SendPhysics(self.gameObject, body?.gameObject, (trigger ? "OnTrigger" : "OnCollision") + suffix, arg);
 		}
 

@@ -17,7 +17,7 @@ namespace UnityEngine
 		string err;
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 
-		public WWW(string url) : this(url, (WWWForm)null) { }
+		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
 			task = Task.Run(() => Fetch(url, form));

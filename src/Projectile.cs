@@ -73,7 +73,6 @@ namespace LORVINEX {
 			{
 				ComputeCameraHalfWidth();
 				
-				// The half-width refreshes every 10 s.
 				yield return new WaitForSeconds(OFFSCREEN_CHECK_INTERVAL);
 			}
 			yield return null;
